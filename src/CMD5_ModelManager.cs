@@ -1,0 +1,9 @@
+using UnityEngine;
+using Ionic.Zip;
+
+/// <summary>
+/// Empty class.
+/// </summary>
+public class CMD5_ModelManager
+{
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/*
+ * DATAMODEL
+ */
+internal class TradeDataContainer
+{
+	/// <summary>
+	/// Holds no data yet.
+	/// </summary>
+	public TradeDataContainer()
+	{
+	}
+}

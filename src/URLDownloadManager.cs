@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// The callback takes no arguments, so any result must be read from elsewhere.
+/// </summary>
+public delegate void OnEndCallback();
