@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
-using Game.World;
 
 /// <summary>
 /// This loads the item templates, the icon templates and the string tables from TextFiles resources

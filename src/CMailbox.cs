@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using T3Events;
 using Lidgren;
 using Lidgren.Network;
 

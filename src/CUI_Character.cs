@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using com.alvato.vlok.bridge;
 
 /// <summary>
 /// Character sheet screen. Pending attribute spending is kept locally in the m_temp fields until

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zoo;
 
 /// <summary>
 /// Support screen: both fields must be filled before the subject and description are sent to the

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Game.World;
 
 /// <summary>
 /// Lays out inventory icons in a fixed-column grid inside a clipped NGUI panel. m_iconList holds

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TALNENIX.PropertySystem;
 
 internal class ShopData
 {

@@ -1,5 +1,4 @@
 using System;
-using Zenmetor.Localization;
 using UnityEngine;
 using Random=UnityEngine.Random;
 

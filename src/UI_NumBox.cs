@@ -1,20 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// Callbacks a UI_NumBox sends to whoever registered through SetUp; every call is skipped when no
-/// owner is set.
-/// </summary>
-public interface INumBoxOwner
-{
-	/// <summary>
-	/// The number is passed by ref so the owner can adjust it, and the box then shows whatever
-	/// value the owner leaves behind.
-	/// </summary>
-	void NumBox_NumberChanged( ref int number, UI_NumBox caller );
-	void NumBox_ConfirmPressed( int number, UI_NumBox caller );
-	void NumBox_CancelPressed( UI_NumBox caller );
-}
-
 public class UI_NumBox : MonoBehaviour, IButtonHandler
 {
 
