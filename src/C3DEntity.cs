@@ -12,7 +12,8 @@ public class C3DEntity
 			ENTITY_MOB,
 			ENTITY_NPC,
 			ENTITY_CHARACTER,
-			ENTITY_3DS_PICKUP
+			ENTITY_3DS_PICKUP,
+			ENTITY_NONE = -1	// nothing to select
 	};
 
 	// Member Variables

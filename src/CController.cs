@@ -838,7 +838,7 @@ class CController : MonoBehaviour
 		
 		if(m_networkManager!=null)
 		{
-			if(m_networkManager.m_waitingForServer== NetworkManager.SERVER_ACKNOWLEDGEMENT.SERVER_ACKNOWLEDGEMENT_RECEIVED)
+			if(m_networkManager.m_waitingForServer== NetworkManager.SERVER_ACKNOWLEDGEMENT.SERVER_ACKNOWLEDGEMENT_WAITING_FOR_SERVER)
 			{
 				if(m_networkManager.m_loggedIn==true && m_networkManager.m_currentCommandStatus== NetworkManager.NetworkCommandStatus.Accepted)
 				{
@@ -884,7 +884,7 @@ class CController : MonoBehaviour
 						}
 					}
 				}
-				else if(m_networkManager.m_currentCommandStatus== NetworkManager.NetworkCommandStatus.Declined)
+				else if(m_networkManager.m_currentCommandStatus== NetworkManager.NetworkCommandStatus.Rejected)
 				{
 					m_networkManager.m_waitingForServer= NetworkManager.SERVER_ACKNOWLEDGEMENT.SERVER_ACKNOWLEDGEMENT_NO_REQUEST;
 					CreateAlert("Alert",m_networkManager.m_currentNetworkCommandReplyString);
@@ -925,13 +925,13 @@ class CController : MonoBehaviour
 							{
 								//popup handled by patcher
 							}
-							else if(m_networkManager.m_LastConnectionError==NetworkManager.SERVER_CONNECTION_ERRROR.SCE_NONE && status>NetworkManager.NetworkConnectionStatus.CS_ReadyToConnect)
+							else if(m_networkManager.m_LastConnectionError==NetworkManager.SERVER_CONNECTION_ERRROR.SCE_NO_ERROR && status>NetworkManager.NetworkConnectionStatus.CS_ReadyToConnect)
 							{
 								//This only occurs if the ipad is disconnected from the server
 								CreateAlert("Cannot Connect To Server",m_networkManager.m_currentNetworkCommandReplyString);
 							}
 								
-							if(m_networkManager.m_LastConnectionError==NetworkManager.SERVER_CONNECTION_ERRROR.SCE_NONE)
+							if(m_networkManager.m_LastConnectionError==NetworkManager.SERVER_CONNECTION_ERRROR.SCE_NO_ERROR)
 							{
 								if(m_networkManager.m_connectionstage>NetworkManager.NetworkConnectionStatus.CS_ReadyToConnect || 
 									status>NetworkManager.NetworkConnectionStatus.CS_ReadyToConnect)
@@ -1180,7 +1180,7 @@ class CController : MonoBehaviour
 					m_loadingFeedBack = "Loading level";
 					AddToProgress(10);
 				} 	
-				else if(status == NetworkManager.NetworkCommandStatus.Declined){
+				else if(status == NetworkManager.NetworkCommandStatus.Rejected){
 					m_loadingStage = LOADING_STATE.LOADING_FINISHED;
 				}
 			}
@@ -1864,9 +1864,9 @@ class CController : MonoBehaviour
 		else if(m_networkManager != null)
 		{	
 			
-			if(m_networkManager.m_waitingForServer == NetworkManager.SERVER_ACKNOWLEDGEMENT.SERVER_ACKNOWLEDGEMENT_RECEIVED)
+			if(m_networkManager.m_waitingForServer == NetworkManager.SERVER_ACKNOWLEDGEMENT.SERVER_ACKNOWLEDGEMENT_WAITING_FOR_SERVER)
 			{
-				if(m_networkManager.m_connectionstage<NetworkManager.NetworkConnectionStatus.CS_EstablishingWorldServer)
+				if(m_networkManager.m_connectionstage<NetworkManager.NetworkConnectionStatus.CS_Connecting)
 					switch(m_networkManager.m_connectionstage)
 					{
 					case NetworkManager.NetworkConnectionStatus.CS_NotStarted:

@@ -1572,8 +1572,8 @@ internal class CGame : MonoBehaviour
                     if (diffyPlane.magnitude > 0)
                     {
                         diffyPlane.Normalize();
-                        Quaternion rotationY = Quaternion.AngleAxis(m_yangle, Vector3.up);
-                        diffyPlane = rotationY * diffyPlane;
+                        Quaternion joypadRotationY = Quaternion.AngleAxis(m_yangle, Vector3.up);
+                        diffyPlane = joypadRotationY * diffyPlane;
                         diffyPlane = processJoypad(percentage, diffyPlane);
                     }
                 }
@@ -2156,7 +2156,7 @@ internal class CGame : MonoBehaviour
                     CActor theActor = entityToSelect.m_Actor;
                     ACTOR_TYPE actorType = theActor.getType();
 
-                    if (actorType == ACTOR_TYPE.ACTOR_TYPE_PLAYER || actorType == ACTOR_TYPE.ACTOR_TYPE_MOB)
+                    if (actorType == ACTOR_TYPE.ACTOR_TYPE_HUMAN || actorType == ACTOR_TYPE.ACTOR_TYPE_MOB)
                     {
                         CCharacter currentEntity = ((CMD5_ModelController)entityToSelect).Character;
                         if (currentEntity.GetBehaviourState() == CCharacter.CHARACTER_BEHAVIOUR_STATE.CHARACTER_BEHAVIOUR_STATE_DEAD)

@@ -81,7 +81,7 @@ class CH_ItemShopNetworkHandler
         // screen returns to Game.
         NetworkManager.NetworkCommandStatus result = (NetworkManager.NetworkCommandStatus)buffer.ReadByte();
         
-        if (result == NetworkManager.NetworkCommandStatus.Failed)
+        if (result == NetworkManager.NetworkCommandStatus.Rejected)
         {
             // this means we failed to add something to the inventory - too many items already
             m_networkManager.m_currentCommandStatus = result;

@@ -88,7 +88,7 @@ internal class CH_PVPNetworkHandler
         bufferToServer.WriteVariableUInt32((uint)characterToChallengeID);
 
         if (m_controller.m_game != null && m_controller.m_game.GetPlayer() != null)
-            m_controller.m_game.GetPlayer().CreateRequest((int)CPlayableCharacter.PendingRequestType.DUEL, characterToChallengeID);
+            m_controller.m_game.GetPlayer().CreateRequest((int)CPendingRequest.REQUEST_TYPE.DUEL, characterToChallengeID);
        
         m_networkManager.m_client.SendMessage(bufferToServer, NetDeliveryMethod.ReliableOrdered);
     }
@@ -145,7 +145,7 @@ internal class CH_PVPNetworkHandler
             // The pending duel is cleared whether the reply was accept or decline, so another
             // challenge to the same id can be made.
             if (m_controller.m_game.GetPlayer() != null)
-                m_controller.m_game.GetPlayer().EndPendingRequest((int)CPlayableCharacter.PendingRequestType.DUEL, (int)targetCharacterID);
+                m_controller.m_game.GetPlayer().EndPendingRequest((int)CPendingRequest.REQUEST_TYPE.DUEL, (int)targetCharacterID);
 
 
             CSocialPlayerCharacter playerFound = m_controller.m_game.GetSocialPC((int)targetCharacterID);
@@ -199,7 +199,7 @@ internal class CH_PVPNetworkHandler
 		if(m_controller.m_game != null && m_controller.m_game.GetPlayer() != null)
         {
             if (m_controller.m_game.GetPlayer() != null)
-                m_controller.m_game.GetPlayer().EndPendingRequest((int)CPlayableCharacter.PendingRequestType.DUEL, (int)targetCharacterID);
+                m_controller.m_game.GetPlayer().EndPendingRequest((int)CPendingRequest.REQUEST_TYPE.DUEL, (int)targetCharacterID);
             
 			m_controller.m_game.GetPlayer().SetUpDuel(targetCharacterID, duelTimeOverValue, duelEndTimeValue);
 		}
@@ -218,7 +218,7 @@ internal class CH_PVPNetworkHandler
 		if(m_controller.m_game != null && m_controller.m_game.GetPlayer() != null)
         {
             CPlayableCharacter localPlayer = m_controller.m_game.GetPlayer();
-            localPlayer.EndPendingRequest((int)CPlayableCharacter.PendingRequestType.DUEL, (int)targetCharacterID);
+            localPlayer.EndPendingRequest((int)CPendingRequest.REQUEST_TYPE.DUEL, (int)targetCharacterID);
 			localPlayer.EndDuel(winningTeamFlag, targetCharacterID);
 		}
 	}

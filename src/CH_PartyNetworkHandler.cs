@@ -154,7 +154,7 @@ internal class CH_PartyNetworkHandler
         m_controller.m_game.AddLine( message, HW_CHAT_BOX_CHANNEL.HW_CHAT_BOX_CHANNEL_SYSTEM );
 		// Clears the flag set in SendPartyRequest so that another invite can be sent. The flag is
 		// not cleared when the replying player is unknown, because the method returns early.
-		m_controller.m_game.m_pending[(byte)CGame.HW_PENDING_REQUEST.PURCHASE_GROUP] = false;
+		m_controller.m_game.m_pending[(byte)CGame.PENDING.GROUP] = false;
     }
 
     /// <summary>
@@ -244,7 +244,7 @@ internal class CH_PartyNetworkHandler
 
 		if(m_controller.m_game != null)
 		{
-			m_controller.m_game.m_pending[(byte)CGame.HW_PENDING_REQUEST.PURCHASE_GROUP] = true;
+			m_controller.m_game.m_pending[(byte)CGame.PENDING.GROUP] = true;
 		}
 
         NetOutgoingMessage bufferLogin = m_networkManager.createMessage( NetworkManager.NetworkCommandType.PartyMessage );

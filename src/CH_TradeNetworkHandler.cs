@@ -285,7 +285,7 @@ internal class CH_TradeNetworkHandler
 	{
 		NetworkManager.NetworkCommandStatus resultStatus = (NetworkManager.NetworkCommandStatus)(buffer.ReadByte());
 
-		if(resultStatus == NetworkManager.NetworkCommandStatus.HW_CLIENT_SERVER_COMMAND_FAILED)
+		if(resultStatus == NetworkManager.NetworkCommandStatus.Rejected)
 		{
 			m_networkManager.m_currentNetworkCommandReplyString = buffer.ReadString();
 

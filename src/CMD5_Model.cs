@@ -268,7 +268,7 @@ class CMD5_Model : IHelpTarget
 			// Only the player gets a capsule: height is two radii plus the cylinder part, and the
 			// centre is lifted by half of that so the bottom sits at the offset. With the
 			// defaults, height is 2.2 and centre y is 0.08 + 1.0 + 0.1 = 1.18.
-			if (m_CharacterType == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_PLAYER)
+			if (m_CharacterType == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_THE_PLAYER)
 			{
 				m_CharacterController.radius = PLAYER_COLLISION_RAD;
 				m_CharacterController.height = PLAYER_COLLISION_RAD * 2 + PLAYER_COLLISION_HEIGHT;
@@ -289,7 +289,7 @@ class CMD5_Model : IHelpTarget
 		CUtilities.logDebug("character " + theCharacter.GetName() + " " + m_CharacterType.ToString());
 
 		// other characters needs a collision object
-		if (m_CharacterType != CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_PLAYER)
+		if (m_CharacterType != CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_THE_PLAYER)
 		{
 			// Building Collider. We have to do this after setting up ID information, because currently the step to set up mesh filenames sets
 			// up the animation file as well, and thus we need to know which skeleton we are using.

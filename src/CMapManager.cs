@@ -2,6 +2,7 @@ using System.IO;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using MapLinkOrientation = CSRetroMapLayout.MapLinkOrientation;
 
 	public enum POINT_TYPE {
 		POINT_NONE = 0,

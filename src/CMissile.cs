@@ -14,9 +14,9 @@ class CMissileComponent
 	internal CParticleFileConfig m_particleEffect=null;
 	internal int m_splash=0;
 	internal float m_scale=0.0f;
-	internal BONE_POSITION  m_attachBone1=BONE_POSITION.NO_BONE;
+	internal BONE_POSITION  m_attachBone1=BONE_POSITION.BONE_POSITION_NONE;
 	internal Vector3 m_attachBone1Offset=Vector3.zero;
-	internal BONE_POSITION  m_attachBone2=BONE_POSITION.NO_BONE;
+	internal BONE_POSITION  m_attachBone2=BONE_POSITION.BONE_POSITION_NONE;
 	internal Vector3 m_attachBone2Offset=Vector3.zero;
 	internal double m_startTime=0.0;
 	internal float m_pc_length=0.0f;

@@ -231,9 +231,9 @@ public class CModelIDParticleComponent
     public int m_component_id;
     public CParticleFileConfig m_particleEffect = null;
     public float m_scale = 0.0f;
-    public BONE_POSITION m_attachBone1 = BONE_POSITION.NO_BONE;
+    public BONE_POSITION m_attachBone1 = BONE_POSITION.BONE_POSITION_NONE;
     public Vector3 m_attachBone1Offset=Vector3.zero;
-    public BONE_POSITION m_attachBone2 = BONE_POSITION.NO_BONE;
+    public BONE_POSITION m_attachBone2 = BONE_POSITION.BONE_POSITION_NONE;
     public Vector3 m_attachBone2Offset=Vector3.zero;
     public bool m_orientateToBones = false;
     public CInventory.EQUIP_SLOT m_slot = CInventory.EQUIP_SLOT.EQUIP_SLOT_NONE;

@@ -1454,12 +1454,12 @@ class CModelIDs
                         // Other components keep both textures and their own tex1 colour.
                         if (theComponent.m_skinUnderlay)
                         {
-                            theMeshData = new CMeshData(theComponent.getMeshName(), theComponent.getTextureName(), string.Empty, (int)HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_HEAD, theComponent.m_shaderSpecification, theColour, theComponent.m_alphaCutoff);
+                            theMeshData = new CMeshData(theComponent.getMeshName(), theComponent.getTextureName(), string.Empty, (int)HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_HELMET, theComponent.m_shaderSpecification, theColour, theComponent.m_alphaCutoff);
                         }
                         else
                         {
                             Color componentColour = m_ModelIDTemplateManager.getComponentColour(theComponent.m_tex1Colour);
-                            theMeshData = new CMeshData(theComponent.getMeshName(), theComponent.getTextureName(), theComponent.getTexture2Name(), (int)HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_HEAD, theComponent.m_shaderSpecification, componentColour, theComponent.m_alphaCutoff);
+                            theMeshData = new CMeshData(theComponent.getMeshName(), theComponent.getTextureName(), theComponent.getTexture2Name(), (int)HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_HELMET, theComponent.m_shaderSpecification, componentColour, theComponent.m_alphaCutoff);
                         }
                                                 
                         newBodyPart.AddMeshData(theMeshData);

@@ -736,7 +736,7 @@ class CNonPlayerCharacter : CCharacter
     {
         // Only other-player characters use the actor's opinion; everything else, or an NPC with no
         // actor, gets 100.
-        if (otherCharacter.GetCharacterType() == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_PC && m_theActor != null)
+        if (otherCharacter.GetCharacterType() == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_OTHER_PLAYER && m_theActor != null)
         {
             return m_theActor.GetOpinion();
         }

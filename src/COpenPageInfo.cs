@@ -53,7 +53,7 @@ class COpenPageInfo
     {
         // The order of action IDs is item, shop, tab; readers depend on this order.
         m_actionIDs.Clear();
-        m_openPageID = (int)(CGame.GameScreen.ItemShopSelectingItem);
+        m_openPageID = (int)(CGame.GameScreen.ItemShop);
         m_actionIDs.Add(itemTempID);
         m_actionIDs.Add(shopID);
         m_actionIDs.Add(tabID);

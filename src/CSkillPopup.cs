@@ -73,7 +73,7 @@ class CSkillPopup : IButtonHandler
                                 -1, 
                                 -1, 
                                 serverID, 
-                                CIcon.ICON_TYPE.NONE, 
+                                ICON_TYPE.NONE, 
                                 iconsize, 
                                 m_text.font, 
                                 false 
@@ -186,7 +186,7 @@ class CSkillPopup : IButtonHandler
         // line appears at the top level.
         if (temp_tier <= template.GetMaxLevel())
         {
-            level_component = template.getSkillTemplateLevelComponent(temp_tier);
+            level_component = template.getSkillTemplateLevelComponent(temp_tier, false);
         }
 
         if (level_component != null)
@@ -449,7 +449,7 @@ class CSkillPopup : IButtonHandler
             if (tempSkill != null)
             {
                 skillNameString = tempSkill.m_name;
-                CSkillTemplateLevelComponent tempSkillLevelComp = tempSkill.getSkillTemplateLevelComponent(itemTemp.m_procSkillLevel);
+                CSkillTemplateLevelComponent tempSkillLevelComp = tempSkill.getSkillTemplateLevelComponent(itemTemp.m_procSkillLevel, false);
                 if (tempSkillLevelComp != null)
                     skillEnergyCost = tempSkillLevelComp.m_energyCost;
             }

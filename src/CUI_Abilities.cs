@@ -172,7 +172,7 @@ internal class CUI_Abilities : MonoBehaviour
         CCharacterData pd = m_game.GetPlayer().CharacterData;
 		Vector3 tmp_pos = m_pnlScrolling.transform.localPosition;
 		Vector4 clipRange = m_pnlScrolling.GetComponent<UIPanel>().clipRange;
-        int levelCap = pd.m_level * 10;
+        int levelCap = (int)pd.m_level * 10;
         
 		int offsetValue = 0;
         bool created = false;

@@ -2526,7 +2526,7 @@ internal class CUI_Hud : IButtonHandler, IIconProcessor
 
         if (notification_type != NOTIFICATION_TYPE.LEVELUP)
         {
-            SoundInfo PopupSound = new SoundInfo(this.m_objNotifyPopup, SEi, 0, GENDER.GENDER_BOTH);
+            SoundInfo PopupSound = new SoundInfo(this.m_objNotifyPopup, SEi, 0, GENDER.GENDER_BOTH, 0);
             EventManager.instance.QueueEvent(new CHEvent(CelticHeroesEvent.PlaySound, PopupSound));
         }
         m_notificationStartTime = m_game.m_controller.SystemcurrentTimeSeconds();
@@ -2655,7 +2655,7 @@ internal class CUI_Hud : IButtonHandler, IIconProcessor
                     // 0. Consumables are keyed by their inventory server ID, and skills by their
                     // template skill ID.
                     newIcon = new CIcon(this, iconImageName, m_pnlHud, string.Empty, 1000 + i,
-                        0, skill.GetTemplate().GetSkillID(), ICON_TYPE.SKILL, BOX_SIZE, m_numberFont);
+                        0, skill.GetTemplate().GetSkillID(), ICON_TYPE.SKILL, BOX_SIZE, m_numberFont, true);
                     break;
                 }
                 case ICON_TYPE.CONSUMABLE:
@@ -2668,7 +2668,7 @@ internal class CUI_Hud : IButtonHandler, IIconProcessor
                         string iconImageName = item.m_itemTemplate.getIconImage(
                             m_game.m_thePlayer.CharacterData.GetAppearance().GetGender());
                         newIcon = new CIcon(this, iconImageName, m_pnlHud, string.Empty, 1000 + i,
-                            item.m_number, item.m_ServerInventoryID, ICON_TYPE.CONSUMABLE, BOX_SIZE, m_numberFont);
+                            item.m_number, item.m_ServerInventoryID, ICON_TYPE.CONSUMABLE, BOX_SIZE, m_numberFont, true);
                     }
                     break;
                 }

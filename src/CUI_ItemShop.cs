@@ -417,7 +417,7 @@ public class CUI_ItemShop : MonoBehaviour, iItemPopupHandler, iPremiumItemPopupH
                 layout();
             }
             else if (m_game.m_controller.m_networkManager.m_currentCommandStatus ==
-                     NetworkManager.NetworkCommandStatus.Error)
+                     NetworkManager.NetworkCommandStatus.Rejected)
             {
                 m_waitingforShopStart = false;
                 layout();

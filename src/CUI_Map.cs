@@ -1,4 +1,5 @@
 using UnityEngine;
+using MapLinkOrientation = CSRetroMapLayout.MapLinkOrientation;
 using System;
 using System.Collections.Generic;
 

@@ -1406,7 +1406,7 @@ class CUI_Social : MonoBehaviour, INumBoxOwner, IButtonHandler
                 }
                 else if (player == null)
                 {
-                    longID = (int)((CBasicPC)m_game.GetPlayer().CharacterData).m_ServerCharacter_id;
+                    longID = (int)m_game.GetPlayer().CharacterData.m_ServerCharacter_id;
                 }
 
                 if (isGrouped(longID))

@@ -88,7 +88,7 @@ class ChangePassword : MonoBehaviour , UIMainMenuSubPage, IButtonHandler
 				m_mainMenu.SetNextPage(UIMainMenu.SIGNIN_PAGES.CharacterSelect);
 				Destroy( gameObject );
 			}
-			else if ( currentStatus == NetworkManager.NetworkCommandStatus.None )
+			else if ( currentStatus == NetworkManager.NetworkCommandStatus.Rejected )
 			{
 				//Failed
 				m_awaitingApproval	= false;

@@ -669,7 +669,7 @@ internal class CharacterCreate :
 
                 m_currentZoom += delta;
 
-                Vector3 keyBonePos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSIITON_HEAD, new Vector3(0, -0.1f, 0));
+                Vector3 keyBonePos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSITION_HEAD, new Vector3(0, -0.1f, 0));
 
                 // 0 at ZOOM_OUT_ZOOM and 1 at ZOOM_IN_ZOOM; for example, a zoom of 6.78 gives
                 // (9.404 - 6.78) / (9.404 - 4.153) ≈ 0.5.
@@ -2227,7 +2227,7 @@ internal class CharacterCreate :
     {
         // This needs a displayed character with a model controller, so the zoom paths must not run
         // before PageOpening has created one.
-        Vector3 keyBonePos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSIITON_HEAD, new Vector3(0, -0.1f, 0));
+        Vector3 keyBonePos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSITION_HEAD, new Vector3(0, -0.1f, 0));
 
         float zoomPercentage = (ZOOM_OUT_ZOOM - m_desiredZoom) / (ZOOM_OUT_ZOOM - ZOOM_IN_ZOOM);
 

@@ -513,7 +513,7 @@ class CharacterSelect : MonoBehaviour, UIMainMenuSubPage
 				
 				CUtilities.logDebug("****************CHARACTER LIST RECIEVED*********************");
 			}
-			else if(result == NetworkManager.NetworkCommandStatus.Finished_Fail)
+			else if(result == NetworkManager.NetworkCommandStatus.Rejected)
 			{
 				m_loadingCharacterList = false;
 				
@@ -533,7 +533,7 @@ class CharacterSelect : MonoBehaviour, UIMainMenuSubPage
 				m_dataRetrieved = false;
 				m_waitingForDeleteReply = false;
 			}
-			else if(result == NetworkManager.NetworkCommandStatus.Finished_Fail)
+			else if(result == NetworkManager.NetworkCommandStatus.Rejected)
 			{
 				m_loadingCharacterList = false;
 				m_dataRetrieved = true;
@@ -884,7 +884,7 @@ class CharacterSelect : MonoBehaviour, UIMainMenuSubPage
 			    if(m_currentZoom < MIN_ZOOM) m_currentZoom = MIN_ZOOM;
 				if(m_currentZoom > MAX_ZOOM) m_currentZoom = MAX_ZOOM;
 				
-				Vector3 pos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSIITON_HEAD, new Vector3(0,-0.1f,0));
+				Vector3 pos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSITION_HEAD, new Vector3(0,-0.1f,0));
 				
 				const float CHARPOSLEN = 5.6339397f;
 				
@@ -1235,7 +1235,7 @@ class CharacterSelect : MonoBehaviour, UIMainMenuSubPage
 		
 		if(m_displayedCharacter != null)
 		{
-			Vector3 pos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSIITON_HEAD, new Vector3(0,-0.1f,0));
+			Vector3 pos = m_displayedCharacter.GetModelController().getKeyBonePos(BONE_POSITION.BONE_POSITION_HEAD, new Vector3(0,-0.1f,0));
 				
 			const float CHARPOSLEN = 5.6339397f;
 			

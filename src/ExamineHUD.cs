@@ -251,7 +251,7 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
                 m_game.m_controller.m_networkManager.ClanNetworkHandler.SendClanOrganisationMessage(m_basicPC.m_serverID, CH_ClanNetworkHandler.HW_CLAN_MESSAGE_TYPE.HW_CLAN_MESSAGE_TYPE_INVITE_MEMBER_REQUEST);
                 // Marks a clan change as pending so other code can wait for the server's answer to
                 // the invite.
-                m_game.m_pending[(int)CGame.pendingProcess.PENDING_CHANGE_CLAN] = true;
+                m_game.m_pending[(int)CGame.PENDING.CLAN] = true;
             }
         }
         else if (button == m_btnLeaveGroup)     //request to leave group

@@ -185,7 +185,8 @@ public enum PRIMARY_STAT_TYPE
 	PRIMARY_STAT_STRENGTH = 0,
 	PRIMARY_STAT_DEXTERITY = 1,
 	PRIMARY_STAT_FOCUS = 2,
-	PRIMARY_STAT_VITALITY = 3
+	PRIMARY_STAT_VITALITY = 3,
+	PRIMARY_STAT_NONE = -1		// a skill template's primary stat modifier of -1: no stat
 };
 
 public enum RESOURCE_TYPE
@@ -253,3 +254,287 @@ public enum ShiftState
 	Numbers,
 	Symbols
 }
+
+/////////////////////////
+// Characters
+/////////////////////////
+
+//! The classes; numbered as the server and the class_names data file number them (1 to 5)
+public enum CLASS_TYPE
+{
+	CLASS_TYPE_UNDEFINED = 0,
+	CLASS_TYPE_WARRIOR = 1,
+	CLASS_TYPE_DRUID = 2,
+	CLASS_TYPE_MAGE = 3,
+	CLASS_TYPE_RANGER = 4,
+	CLASS_TYPE_ROGUE = 5,
+	CLASS_TYPE_NONE = 6,				// one past the last class: the end of the loops over the classes
+	CLASS_TYPE_MAX = CLASS_TYPE_NONE,
+};
+
+//! Genders as the server sends them (male 1, female 2) and as the model, sound and item data give them
+public enum GENDER
+{
+	GENDER_UNIVERSAL = 0,				// a model part or sound for every gender
+	GENDER_BOTH = GENDER_UNIVERSAL,		// an item with no gender requirement (requirement 0)
+	GENDER_MALE = 1,
+	GENDER_FEMALE = 2,
+	GENDER_NEUTER = 3,					// creatures; the loops over the players' genders end here
+	GENDER_MAX = GENDER_NEUTER,
+	GENDER_MALE_MODELVIEWER = 4,		// the main menu's model viewer, male and female
+	GENDER_FEMALE_MODELVIEWER = 5,
+};
+
+//! Races as the server and the model data give them
+public enum RACE_TYPE
+{
+	RACE_TYPE_IRRELEVANT = -1,			// any number that names no race
+	RACE_TYPE_UNIVERSAL = 0,			// a model part for every race
+	RACE_TYPE_HIGHLANDER = 1,
+};
+
+//! What an actor is taken for when it is selected
+public enum ACTOR_TYPE
+{
+	ACTOR_TYPE_HUMAN,
+	ACTOR_TYPE_MOB,
+};
+
+//! The kind of a damage report; numbered as the server's combat damage messages number them
+public enum ATTACK_TYPE
+{
+	ATTACK_TYPE_NONE = 0,
+	ATTACK_TYPE_ATTACK = 1,
+	ATTACK_TYPE_SKILL = 2,
+	ATTACK_TYPE_AOE_SKILL = 3,
+	ATTACK_TYPE_ATTACK_TRIGGERED_SKILL = 4,
+	ATTACK_TYPE_STATUS_EFFECT = 5,
+};
+
+//! The bonuses of a character; numbered as the server's stats messages and the item data number them.
+//! The resistances follow the order of DAMAGE_TYPE.
+public enum BONUS_TYPE
+{
+	BONUS_TYPE_STRENGTH = 0,
+	BONUS_TYPE_DEXTERITY = 1,
+	BONUS_TYPE_FOCUS = 2,
+	BONUS_TYPE_VITALITY = 3,
+	BONUS_TYPE_HEALTH_TOTAL = 4,
+	BONUS_TYPE_ENERGY_TOTAL = 5,
+	BONUS_TYPE_OFFENSE = 6,
+	BONUS_TYPE_DEFENSE = 7,
+	BONUS_TYPE_ARMOR = 8,
+	BONUS_TYPE_ENCUMBERANCE = 9,
+	BONUS_TYPE_ATTACKDAMAGE = 10,
+	BONUS_TYPE_DEFENSEDAMAGE = 11,
+	BONUS_TYPE_REGEN = 12,
+	BONUS_TYPE_ENERGY_REGEN = 13,
+	BONUS_TYPE_WEAPON_DAMAGE = 14,
+	BONUS_TYPE_MOVEMENTSPEED = 15,
+	BONUS_TYPE_ATTACKSPEED = 16,
+	BONUS_TYPE_SCALE = 17,
+	BONUS_TYPE_SPECIALSTAT = 18,
+	BONUS_TYPE_MATERIAL = 19,
+	PIERCING_RESIST = 20,
+	SLASHING_RESIST = 21,
+	CRUSHING_RESIST = 22,
+	HEAT_RESIST = 23,
+	COLD_RESIST = 24,
+	MAGIC_RESIST = 25,
+	POISON_RESIST = 26,
+	BONUS_TYPE__AVOIDANCE = 27,				// followed by an avoidance type and its value
+	BONUS_TYPE__COMPILED_ABILITIES = 28,	// followed by the compiled abilities
+	BONUS_TYPE__COMPILED_SKILLS = 29,		// followed by the compiled skills
+	BONUS_TYPE_FAST_TRAVEL_ITEM_LIMIT = 30,
+	BONUS_TYPE_SKILL_POINTS = 31,
+	BONUS_TYPE_ATTRIBUTE_POINTS = 32,
+	BONUS_TYPE_RANGE = 33,
+	BONUS_TYPE_CURRENT_HEALTH = 34,
+	BONUS_TYPE_CURRENT_ENERGY = 35,
+	BONUS_TYPE_WEAPON_DAMAGE_BASE = 36,
+	BONUS_TYPE_SOLO_BANK_LIMIT = 37,
+	BONUS_TYPE_PVP_XP = 38,
+};
+
+/////////////////////////
+// Items and equipment
+/////////////////////////
+
+//! Points of the equipment; the same numbers as CInventory.EQUIP_SLOT
+public enum EQUIP_POINT
+{
+	EQUIP_SHIELD = 5,					// the off hand
+	EQUIP_NUM_EQUIPMENT_SLOTS = 20,		// the equipment slots the server sends
+};
+
+//! Places in the equipped items; the same numbers as CInventory.EQUIP_SLOT
+public enum INVENTORY_INDEX
+{
+	II_WEAPON_MAIN_HAND = 0,
+	II_WEAPON_OFF_HAND = 5,
+};
+
+// The three enums below name numbers of the same list: an item template's subtype (the item data's
+// third column), which is also the animation set of the character that holds it. 0 is nothing in
+// the hand, and 11 the bow (CCharacter fires subtype 11 from the off hand's missile).
+
+//! Subtypes that the weapon requirements of skills and the item popups test
+public enum ITEM_SUB_TYPE
+{
+	ITEM_SUB_TYPE_NONE = 0,
+	ITEM_SUB_TYPE_SWORD_TWO_HANDED = 5,
+	ITEM_SUB_TYPE_AXE_TWO_HANDED = 6,
+	ITEM_SUB_TYPE_BLUNT_TWO_HANDED = 7,
+	ITEM_SUB_TYPE_STAFF = 8,
+	ITEM_SUB_TYPE_BOW = 11,
+	ITEM_SUB_TYPE_BROOM = 13,
+};
+
+//! Subtypes that change how a character holds, blocks and is labelled
+public enum INVENTORY_WEAPON_TYPE
+{
+	INVENTORY_WEAPON_TYPE_NONE = 0,
+	INVENTORY_WEAPON_TYPE_STAFF = 8,
+	INVENTORY_WEAPON_TYPE_SHIELD = 10,
+	INVENTORY_WEAPON_TYPE_BOW = 11,
+	INVENTORY_WEAPON_TYPE_HORSE = 20,
+	INVENTORY_WEAPON_TYPE_GHOST_HORSESPECTER = 21,
+	INVENTORY_WEAPON_TYPE_TREE = 22,
+};
+
+//! Subtypes that change the attack range and speed from the server's equipment
+public enum EQUIP_SUBTYPE
+{
+	EST_NOTHING = 0,
+	EST_DUALWIELD = 12,					// the off hand's range adds to the main hand's
+};
+
+//! Filters of the inventory pages
+public enum FILTER_TYPE
+{
+	NONE = 0,							// every item
+	ARMOUR,
+	WEAPONS,
+	OTHER,
+};
+
+//! The pages of the equipment panel
+public enum EQUIPMENT_PAGE
+{
+	NONE = 0,
+	EQUIPMENT,
+	JEWELLERY,
+	FASHION,
+};
+
+/////////////////////////
+// Models
+/////////////////////////
+
+//! The detail of a model part in the model data (0 in both columns: unset)
+public enum RENDER_RANGE
+{
+	RANGE_LOW_DETAIL = 1,
+	RANGE_MEDIUM_DETAIL = 2,
+	RANGE_HIGH_DETAIL = 3,
+};
+
+//! The details at which a model part is drawn, from its RENDER_RANGE pair
+public enum HW_MD5_MODEL_RANGE
+{
+	HW_MD5_MODEL_RANGE_UNSET = 0,
+	HW_MD5_MODEL_RANGE_LOW,
+	HW_MD5_MODEL_RANGE_MED,
+	HW_MD5_MODEL_RANGE_HIGH,
+	HW_MD5_MODEL_RANGE_MED_LOW,
+	HW_MD5_MODEL_RANGE_HIGH_MED,
+};
+
+/////////////////////////
+// HUD, chat and sound
+/////////////////////////
+
+//! Chat channels; numbered as the server's chat messages number them
+public enum HW_CHAT_BOX_CHANNEL
+{
+	HW_CHAT_BOX_CHANNEL_LOCAL = 0,
+	HW_CHAT_BOX_CHANNEL_GLOBAL = 1,
+	HW_CHAT_BOX_CHANNEL_ZONE = 2,
+	HW_CHAT_BOX_CHANNEL_TEAM = 3,
+	HW_CHAT_BOX_CHANNEL_GUILD = 4,
+	HW_CHAT_BOX_CHANNEL_WHISPER_INCOMING = 5,
+	HW_CHAT_BOX_CHANNEL_WHISPER_OUTGOING = 6,
+	HW_CHAT_BOX_CHANNEL_SYSTEM = 7,
+	HW_CHAT_BOX_CHANNEL_COMMAND = 8,	// a typed command ("/..."), not said on a channel
+};
+
+//! The sender id of a confirm popup that asks for something more
+public enum HW_CONFIRM_POPUP_TYPE
+{
+	HCPT_END_GAME_FOR_REGISTRATION = 2,	// the register account popup leaves the game on yes
+};
+
+//! Sound effect actions; numbered as sound_effect_config and the skill effect data number them
+public enum HW_SOUND_EFFECT_ID
+{
+	INVALID_SOUND_ID = -1,				// no sound
+	HW_SEI_FOOTSTEP_WALK = 0,
+	HW_SEI_FOOTSTEP_RUN = 1,
+	HW_SEI_HIT = 2,
+	HW_SEI_DIE = 3,
+	HW_SEI_POPUP = 4,
+	HW_SEI_NOTIFY = 5,
+};
+
+//! The icon of a creature on the HUD and the map (spawn_icon_info data); from shop, the lowest, up
+public enum SII_TYPE
+{
+	SII_NONE = 0,
+	SII_SHOP = 1,
+	SII_TRAINER = 2,
+	SII_QUEST_GIVER_NOT_YET = 3,
+	SII_QUEST_GIVER = 4,
+	SII_QUEST_ADVANCER = 5,
+	SII_MAIL = 6,
+};
+
+//! The lock of a creature; the same numbers as TargetLockType
+public enum SII_ACCESS
+{
+	Locked = 2,
+	Owned = 3,
+};
+
+//! The lists of players to write to on the mail page, in the order that its arrows step through
+public enum MAIL_SOCIAL_LISTS
+{
+	Zone = 0,
+	Clan,
+	Friends,
+	Group,
+	AltCharacters,
+};
+
+/////////////////////////
+// Options
+/////////////////////////
+
+//! The graphics quality; the presets are the quality bar's steps from 1
+public enum eQualitySettings
+{
+	CUSTOM = 0,							// a setting that is none of the presets
+	FASTEST = 1,
+	FAST = 2,
+	GOOD = 3,
+	GREAT = 4,
+	BEST = 5,
+};
+
+//! The tabs of the game options page
+public enum OPTIONS_MENU
+{
+	Gameplay = 0,
+	Graphics,
+	Audio,
+	Notify,
+};

@@ -85,7 +85,7 @@ class MeshTemplate:CBaseResource
 			return true;
 		}
 
-		if(m_loadingTask!=null && m_loadingTask.m_LoadingStage>CBGLoadingTask.LoadingStage.Downloading)
+		if(m_loadingTask!=null && m_loadingTask.m_LoadingStage>CBGLoadingTask.LoadingStage.LoadingAsset)
 		{
 			if(m_loadingTask.m_LoadingStage==CBGLoadingTask.LoadingStage.CompleteSuccess)
 			{

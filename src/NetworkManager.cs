@@ -504,7 +504,7 @@ public class NetworkManager  {
 					break;
 
 			}
-			m_controller.setSocketStatus(s);
+			updateStatus(s);
 		}
 	}
 
@@ -1764,7 +1764,7 @@ public class NetworkManager  {
 			num_changes = buffer.ReadVariableInt32();
 			missChance = buffer.ReadVariableInt32();
 
-			if (attackType == (int)ATTACK_TYPE.ATTACKTYPE_SKILL) {
+			if (attackType == (int)ATTACK_TYPE.ATTACK_TYPE_SKILL) {
 				CUtilities.logDebug("Read damage for skill " + skill + " damage " + damage);
 			}
 			if (m_controller.m_game != null) {
@@ -4445,7 +4445,7 @@ public class NetworkManager  {
 
 	internal void SendTutorialCompleted(int tutorialID) {
 		NetOutgoingMessage msg = createMessage(NetworkCommandType.Tutorial);
-		msg.WriteVariableInt32((int)CPlayableCharacter.Tutorial_Message_type.CompletedTutorial);
+		msg.WriteVariableInt32((int)CPlayableCharacter.Tutorial_Message_type.TutorialComplete);
 		msg.WriteVariableInt32(tutorialID);
 		m_client.SendMessage(msg, NetDeliveryMethod.ReliableOrdered);
 

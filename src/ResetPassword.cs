@@ -88,7 +88,7 @@ class ResetPassword : MonoBehaviour, UIMainMenuSubPage, IButtonHandler
 				// menu.
 				m_mainMenu.SetNextPage(UIMainMenu.SIGNIN_PAGES.MainMenu);
 			}
-			else if(result == NetworkManager.NetworkCommandStatus.Fail)
+			else if(result == NetworkManager.NetworkCommandStatus.Rejected)
 			{
 				m_awaitingApproval = false;
 			}

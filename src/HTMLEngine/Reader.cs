@@ -1,0 +1,9 @@
+namespace HTMLEngine
+{
+    /// <summary>
+    /// The reader of HTML text that reader delegates are given to work on.
+    /// </summary>
+    class Reader
+    {
+    }
+}

@@ -1,0 +1,110 @@
+// The start: the engine's part of starting the client, and no more. It makes what the first scene
+// holds (the objects that the code finds by name before it creates anything itself), steps frames
+// through the engine stand-in's loop and reads typed lines from standard input, as a person at the
+// device would act:
+//   frames N          run N frames (about 30 a second)
+//   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
+//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   show              each active widget with its text: what the screen shows
+//   quit              ends the program
+using System;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	const int FRAME_MILLISECONDS = 33;
+
+	public static int Main(string[] args)
+	{
+		CreateFirstScene();
+		string line;
+		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			string answer = Execute(line);
+			if (answer == null)
+			{
+				break;
+			}
+			if (answer.Length > 0)
+			{
+				Console.WriteLine(answer);
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// The first scene: "ControllerObject" with CController, its overlay camera and anchor and the
+	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
+	/// plug-in's object.
+	/// </summary>
+	public static GameObject CreateFirstScene()
+	{
+		GameObject nativeX = new GameObject("NativeXHandler");
+		nativeX.AddComponent<NativeXHandler>();
+
+		GameObject controller = new GameObject("ControllerObject");
+		GameObject camera = AddChild(controller, "ControllerOverlaysCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
+		GameObject anchor = AddChild(controller, "ControllerOverlaysAnchor");
+		anchor.AddComponent<UIAnchor>();
+		AddChild(anchor, "Panel").AddComponent<UIPanel>();
+		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
+		downloadingScreen.name = "DownloadingScreenTemplate";
+		downloadingScreen.transform.parent = controller.transform;
+		controller.AddComponent<CController>();
+		return controller;
+	}
+
+	static GameObject AddChild(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	/// <summary>
+	/// Carries out one typed line and gives what it prints; null for quit.
+	/// </summary>
+	public static string Execute(string line)
+	{
+		string[] words = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return string.Empty;
+		}
+		switch (words[0])
+		{
+		case "frames":
+			int count = words.Length > 1 ? int.Parse(words[1]) : 1;
+			for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+			{
+				EngineLoop.Step();
+				Thread.Sleep(FRAME_MILLISECONDS);
+			}
+			return string.Empty;
+		case "click":
+			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "type":
+			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "show":
+			return UICamera.Describe();
+		case "quit":
+			return null;
+		default:
+			return "unknown command: " + words[0];
+		}
+	}
+
+	static GameObject Widget(string[] words, int needed)
+	{
+		return words.Length >= needed ? GameObject.Find(words[1]) : null;
+	}
+
+	static string Path(string[] words)
+	{
+		return words.Length > 1 ? words[1] : "(no path)";
+	}
+}

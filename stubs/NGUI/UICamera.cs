@@ -1,0 +1,266 @@
+// Replaces the UI kit (NGUI): the event side. UICamera sends the events of a touch to an object as
+// messages (and a copy to genericEventHandler); UIEventListener turns those messages into delegates;
+// EventDelegate is the kit's callback list. UICamera.Click, UICamera.Type and UICamera.Describe are
+// what the start uses for a tap, typed text and the list of what the screen shows.
+using System.Collections.Generic;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+/// The state of the touch (or mouse) that is sending events.
+public class MouseOrTouch
+{
+	public GameObject current;
+	public Vector2 delta;
+}
+
+public class UICamera : MonoBehaviour
+{
+	/// Gets a copy of every event sent to any object.
+	public static GameObject genericEventHandler;
+	public static MouseOrTouch currentTouch;
+
+	/// How far (pixels) a touch may move and still count as a click.
+	public float mouseClickThreshold = 10f;
+
+	static GameObject mSelected;
+
+	/// The object that has the focus (an input being typed into); a change sends OnSelect.
+	public static GameObject selectedObject
+	{
+		get { return mSelected; }
+		set
+		{
+			if (mSelected == value) return;
+			GameObject old = mSelected;
+			mSelected = null;
+			if (old != null) Notify(old, "OnSelect", false);
+			mSelected = value;
+			if (value != null) Notify(value, "OnSelect", true);
+		}
+	}
+
+	/// Sends funcName(obj) to the object, and a copy to genericEventHandler.
+	public static void Notify(GameObject go, string funcName, object obj)
+	{
+		if (go == null || !go.activeInHierarchy) return;
+		go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+		if (genericEventHandler != null && genericEventHandler != go)
+			genericEventHandler.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// Whether a touch can reach the object: active, its collider (if any) on, and not a disabled button.
+	public static bool IsTouchable(GameObject go)
+	{
+		if (go == null || !go.activeInHierarchy) return false;
+		Collider col = go.GetComponent<Collider>();
+		if (col != null && !col.enabled) return false;
+		UIButton button = go.GetComponent<UIButton>();
+		if (button != null && !button.isEnabled) return false;
+		UIImageButton imageButton = go.GetComponent<UIImageButton>();
+		if (imageButton != null && !imageButton.isEnabled) return false;
+		return true;
+	}
+
+	static void BeginTouch(GameObject go)
+	{
+		currentTouch = new MouseOrTouch();
+		currentTouch.current = go;
+	}
+
+	static void EndTouch()
+	{
+		currentTouch = null;
+	}
+
+	/// A tap on the object: OnPress(true), the focus moves to it, OnPress(false), OnClick.
+	/// Returns false (and sends nothing) when a tap cannot reach it.
+	public static bool Click(GameObject go)
+	{
+		if (!IsTouchable(go)) return false;
+		BeginTouch(go);
+		Notify(go, "OnPress", true);
+		selectedObject = go;
+		Notify(go, "OnPress", false);
+		Notify(go, "OnClick", null);
+		EndTouch();
+		return true;
+	}
+
+	/// The keyboard's text into the object: a tap on it (see Click) gives it the focus, its UIInput
+	/// (if any) takes the text, OnInput(text) is sent, then the input is submitted and loses the focus.
+	/// Returns false (and sends nothing) when a tap cannot reach it.
+	public static bool Type(GameObject go, string text)
+	{
+		if (!Click(go)) return false;
+		UIInput input = go.GetComponent<UIInput>();
+		if (input != null) input.value = text;
+		Notify(go, "OnInput", text);
+		if (input != null) input.Submit();
+		if (selectedObject == go) selectedObject = null;
+		return true;
+	}
+
+	/// What the screen shows, one line a shown widget in creation order: its path, then for a label its
+	/// text, for an input its value, for a toggle its state, for a button whether it is enabled.
+	public static string Describe()
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour)))
+		{
+			MonoBehaviour mb = o as MonoBehaviour;
+			if (mb == null || !mb.gameObject.activeInHierarchy) continue;
+			string line = null;
+			// A disabled button is still shown (greyed); other disabled parts are not.
+			if (mb is UIButton || mb is UIImageButton) line = "button" + (IsTouchable(mb.gameObject) ? "" : " disabled");
+			else if (!mb.enabled) continue;
+			else if (mb is UILabel)
+			{
+				UILabel label = (UILabel)mb;
+				if (label.isVisible && label.text.Length > 0) line = "label \"" + UIFont.StripSymbols(label.processedText).Replace("\n", "\\n") + "\"";
+			}
+			else if (mb is UIInput)
+			{
+				UIInput input = (UIInput)mb;
+				string shown = input.inputType == UIInput.InputType.Password ? new string('*', input.value.Length) : input.value;
+				line = "input \"" + shown + "\"" + (input.isSelected ? " selected" : "");
+			}
+			else if (mb is UIToggle) line = "toggle " + (((UIToggle)mb).value ? "on" : "off");
+			if (line != null) sb.Append(NGUITools.GetPath(mb.transform)).Append(": ").Append(line).Append('\n');
+		}
+		return sb.ToString();
+	}
+}
+
+/// Turns the messages an object gets into delegates.
+public class UIEventListener : MonoBehaviour
+{
+	public delegate void VoidDelegate(GameObject go);
+	public delegate void BoolDelegate(GameObject go, bool state);
+	public delegate void VectorDelegate(GameObject go, Vector2 delta);
+	public delegate void StringDelegate(GameObject go, string text);
+
+	public VoidDelegate onClick;
+	public BoolDelegate onPress;
+	public BoolDelegate onSelect;
+	public VectorDelegate onDrag;
+	public StringDelegate onInput;
+
+	void OnClick() { if (onClick != null) onClick(gameObject); }
+	void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
+	void OnSelect(bool selected) { if (onSelect != null) onSelect(gameObject, selected); }
+	void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
+	void OnInput(string text) { if (onInput != null) onInput(gameObject, text); }
+
+	/// The object's listener, added if it has none.
+	public static UIEventListener Get(GameObject go)
+	{
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener == null) listener = go.AddComponent<UIEventListener>();
+		return listener;
+	}
+}
+
+/// A callback: a delegate, or a method (without parameters) by name on a target script.
+public class EventDelegate
+{
+	public delegate void Callback();
+
+	MonoBehaviour mTarget;
+	string mMethodName;
+	Callback mCachedCallback;
+
+	public EventDelegate(Callback call)
+	{
+		mCachedCallback = call;
+		if (call != null)
+		{
+			mTarget = call.Target as MonoBehaviour;
+			mMethodName = call.Method.Name;
+		}
+	}
+
+	public EventDelegate(MonoBehaviour target, string methodName)
+	{
+		mTarget = target;
+		mMethodName = methodName;
+	}
+
+	/// The script the method is called on; a new target drops the delegate, so the method of
+	/// that name is then looked up on the new target.
+	public MonoBehaviour target
+	{
+		get { return mTarget; }
+		set
+		{
+			if (mTarget == value) return;
+			mTarget = value;
+			mCachedCallback = null;
+		}
+	}
+
+	Callback Resolve()
+	{
+		if (mCachedCallback != null || mTarget == null || string.IsNullOrEmpty(mMethodName)) return mCachedCallback;
+		MethodInfo method = mTarget.GetType().GetMethod(mMethodName,
+			BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+		if (method != null) mCachedCallback = (Callback)System.Delegate.CreateDelegate(typeof(Callback), mTarget, method);
+		else Debug.LogError("EventDelegate: " + mTarget.GetType() + " has no method " + mMethodName + "()");
+		return mCachedCallback;
+	}
+
+	public bool Execute()
+	{
+		Callback call = Resolve();
+		if (call == null) return false;
+		call();
+		return true;
+	}
+
+	/// Runs each delegate of the list.
+	public static void Execute(List<EventDelegate> list)
+	{
+		if (list == null) return;
+		foreach (EventDelegate del in list.ToArray())
+			if (del != null) del.Execute();
+	}
+
+	bool Matches(Callback call)
+	{
+		if (mCachedCallback != null) return mCachedCallback == call;
+		return call != null && mTarget == (call.Target as MonoBehaviour) && mMethodName == call.Method.Name;
+	}
+
+	/// Adds the callback unless the list has it already.
+	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
+	{
+		if (list == null) return null;
+		foreach (EventDelegate del in list)
+			if (del != null && del.Matches(callback)) return del;
+		EventDelegate ed = new EventDelegate(callback);
+		list.Add(ed);
+		return ed;
+	}
+
+	/// Makes the callback the only one of the list.
+	public static void Set(List<EventDelegate> list, Callback callback)
+	{
+		if (list == null) return;
+		list.Clear();
+		list.Add(new EventDelegate(callback));
+	}
+
+	public static bool Remove(List<EventDelegate> list, Callback callback)
+	{
+		if (list == null) return false;
+		for (int i = 0; i < list.Count; ++i)
+		{
+			if (list[i] != null && list[i].Matches(callback))
+			{
+				list.RemoveAt(i);
+				return true;
+			}
+		}
+		return false;
+	}
+}
