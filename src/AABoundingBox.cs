@@ -1,11 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// An axis-aligned bounding box put on an object in the scene; Wipe looks it up on its own
-/// object. The box is the centre and size set on the component.
+/// Marks an object of the scene as having an axis-aligned bounding box; Wipe looks it up on its
+/// own object, and nothing reads more from it.
 /// </summary>
 public class AABoundingBox : MonoBehaviour
 {
-	public Vector3 m_centre;
-	public Vector3 m_size = new Vector3(1.0f, 1.0f, 1.0f);
 }

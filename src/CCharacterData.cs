@@ -116,7 +116,7 @@ internal class CCharacterData
 	/// <summary>
 	/// Makes this a copy of the other data. The appearance, details and inventory objects stay
 	/// this data's own (the game keeps the player's inventory object), and take copies of the
-	/// other's values and items.
+	/// other's values, bag items and worn items.
 	/// </summary>
 	internal void CopyCharacterData(CCharacterData other)
 	{
@@ -145,10 +145,14 @@ internal class CCharacterData
 			m_abilityList.Add(new CAbilityListItem(other.m_abilityList[i]));
 		}
 		m_avoidanceList.Clear();
-		m_avoidanceList.AddRange(other.m_avoidanceList);
+		for (int i = 0; i < other.m_avoidanceList.Count; i++)
+		{
+			CAvoidanceType avoidance = other.m_avoidanceList[i];
+			m_avoidanceList.Add(new CAvoidanceType(avoidance.GetAvoidanceType(), avoidance.GetValue()));
+		}
 
-		m_inventory.m_coins = other.m_inventory.m_coins;
-		m_inventory.m_platCoins = other.m_inventory.m_platCoins;
+		// The coins are not copied: the full character read puts them straight into the player's
+		// own inventory, before its data is copied over the player's.
 		m_inventory.clearInventoryItems();
 		for (int i = 0; i < other.m_inventory.m_InventoryItems.Count; i++)
 		{

@@ -4872,7 +4872,7 @@ internal class CGame : MonoBehaviour
         }
     }
 
-    internal void AddLine(String theText, HW_CHAT_BOX_CHANNEL textChannel, int textID)
+    internal void AddLine(String theText, HW_CHAT_BOX_CHANNEL textChannel, int textID = 0)
     {
         if (m_hud.GetTextBox() != null)
         {

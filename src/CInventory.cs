@@ -421,15 +421,11 @@ public class CInventory
 				m_EquipedItems[slot] = null;
 			}
 		}
-		if (dropped == null || game == null)
-		{
-			return;
-		}
-		if (sendDelete && game.m_controller != null && game.m_controller.m_networkManager != null)
+		// The pages are laid out again when the server's reply brings the inventory.
+		if (dropped != null && sendDelete && game != null && game.m_controller != null && game.m_controller.m_networkManager != null)
 		{
 			game.m_controller.m_networkManager.sendDeleteItem(dropped);
 		}
-		game.ItemDataChanged();
 	}
 
 	/// <summary>

@@ -1191,7 +1191,7 @@ class CPlayableCharacter : CCharacter
         }
     }
 
-    internal void CreateRequest(int requestType, int requestTargetID, double timeAlive)
+    internal void CreateRequest(int requestType, int requestTargetID, double timeAlive = 30)
     {
         // Only one request can be pending; a new one replaces the old. Expiry is system time now
         // plus timeAlive seconds.

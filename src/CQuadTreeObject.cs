@@ -1,14 +1,7 @@
-using UnityEngine;
-
 /// <summary>
-/// A spawned item as an entry of the quadtree of spawned items.
+/// An entry of the quadtree of spawned items (CQuadTreeNode.pObjList); the game's range search
+/// collects the entries without reading anything from them.
 /// </summary>
 internal class CQuadTreeObject
 {
-	internal CClickableObjectLoc m_spawnedItem;
-
-	internal CQuadTreeObject(CClickableObjectLoc spawnedItem)
-	{
-		m_spawnedItem = spawnedItem;
-	}
 }

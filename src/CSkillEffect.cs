@@ -33,7 +33,7 @@ internal class CSkillEffect
 		for (int i = 0; i < config.m_components.Count; i++)
 		{
 			CSkillEffectComponent component = config.m_components[i];
-			if (component.m_effectType == SpellEffectType.EFFECT_TYPE_PROJECTILE && target != null && caster != null)
+			if (component.m_effectType == SpellEffectType.EFFECT_TYPE_PROJECTILE && target != null && caster != null && target.GetModelController() != null)
 			{
 				m_projectiles.Add(new CProjectileSpellEffect(game, skillColour, component, target, actionType, actionID, caster, component.m_speed));
 			}

@@ -40,7 +40,7 @@ namespace Lidgren.Network
 			return m_serverConnection;
 		}
 
-		private static IPAddress Resolve(string host)
+		internal static IPAddress Resolve(string host)
 		{
 			IPAddress address;
 			if (IPAddress.TryParse(host, out address)) {

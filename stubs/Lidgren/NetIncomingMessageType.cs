@@ -8,7 +8,9 @@ namespace Lidgren.Network
 		StatusChanged = 1 << 0,
 		/// <summary>Data sent by the application on the other end.</summary>
 		Data = 1 << 3,
-		/// <summary>Answer to a discovery request (this stand-in sends no discovery requests).</summary>
+		/// <summary>A peer asks whether a server runs here (the server answers with SendDiscoveryResponse).</summary>
+		DiscoveryRequest = 1 << 5,
+		/// <summary>Answer to a discovery request: the answering application's message.</summary>
 		DiscoveryResponse = 1 << 6,
 		/// <summary>A debug line from the library: one string.</summary>
 		DebugMessage = 1 << 8,

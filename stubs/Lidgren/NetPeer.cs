@@ -18,6 +18,8 @@ namespace Lidgren.Network
 	///   Ack: sequence number (uint)
 	///   Ping: nothing (keeps a quiet connection alive)
 	///   Disconnect: reason (string)
+	///   Discovery: nothing (a peer asks an address whether a server runs there)
+	///   DiscoveryResponse: the answering application's message bytes
 	/// </summary>
 	public class NetPeer
 	{
@@ -29,6 +31,8 @@ namespace Lidgren.Network
 			Ack = 4,
 			Ping = 5,
 			Disconnect = 6,
+			Discovery = 7,
+			DiscoveryResponse = 8,
 		}
 
 		private const double ResendDelay = 0.2;
@@ -219,6 +223,30 @@ namespace Lidgren.Network
 			SendPacket(connection, packet, 1);
 		}
 
+		/// <summary>Asks the peer at host:port for a DiscoveryResponse, without connecting.</summary>
+		public void DiscoverKnownPeer(string host, int port)
+		{
+			SendUnconnected(new byte[] { (byte)PacketType.Discovery }, 1, new IPEndPoint(NetClient.Resolve(host), port));
+		}
+
+		/// <summary>Answers a DiscoveryRequest message, sent to its SenderEndPoint.</summary>
+		public void SendDiscoveryResponse(NetOutgoingMessage msg, IPEndPoint recipient)
+		{
+			byte[] packet = new byte[msg.LengthBytes + 1];
+			packet[0] = (byte)PacketType.DiscoveryResponse;
+			Buffer.BlockCopy(msg.Data, 0, packet, 1, msg.LengthBytes);
+			SendUnconnected(packet, packet.Length, recipient);
+		}
+
+		private void SendUnconnected(byte[] packet, int length, IPEndPoint recipient)
+		{
+			try {
+				m_socket.SendTo(packet, 0, length, SocketFlags.None, recipient);
+			} catch (SocketException) {
+				// nobody there: no answer comes
+			}
+		}
+
 		private void SendPacket(NetConnection connection, byte[] packet, int length)
 		{
 			connection.m_lastSent = NetTime.Now;
@@ -329,6 +357,14 @@ namespace Lidgren.Network
 							break;
 						}
 						case PacketType.Ping:
+							break;
+						case PacketType.Discovery:
+							if (m_acceptIncomingConnections) {
+								m_releasedIncoming.Enqueue(new NetIncomingMessage(NetIncomingMessageType.DiscoveryRequest, new byte[0], 0, null, sender));
+							}
+							break;
+						case PacketType.DiscoveryResponse:
+							m_releasedIncoming.Enqueue(new NetIncomingMessage(NetIncomingMessageType.DiscoveryResponse, packet.ReadBytes(length - 1), length - 1, null, sender));
 							break;
 						case PacketType.Disconnect: {
 							string reason = packet.ReadString();

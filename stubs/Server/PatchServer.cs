@@ -74,7 +74,7 @@ namespace StandInServer
 				try {
 					Answer(context);
 				} catch (Exception e) {
-					Console.WriteLine("[patch] " + e.Message);
+					Server.Log.WriteLine("[patch] " + e.Message);
 					context.Response.Abort();
 				}
 			}
@@ -113,7 +113,7 @@ namespace StandInServer
 						break;
 				}
 			}
-			Console.WriteLine("[patch] /" + page + (body == null ? " not found" : " -> " + body.Split('\n')[0]));
+			Server.Log.WriteLine("[patch] /" + page + (body == null ? " not found" : " -> " + body.Split('\n')[0]));
 			HttpListenerResponse response = context.Response;
 			if (body == null) {
 				response.StatusCode = 404;

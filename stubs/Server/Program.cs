@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (not a rebuilt server): starting and stopping the patch server and the two worlds.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 
 namespace StandInServer
@@ -12,6 +13,9 @@ namespace StandInServer
 	/// </summary>
 	public static class Server
 	{
+		/// <summary>Where the servers write one line a request handled (standard output unless Start is given another writer).</summary>
+		internal static TextWriter Log = Console.Out;
+
 		private static PatchServer s_patch;
 		private static readonly List<WorldServer> s_worlds = new List<WorldServer>();
 
@@ -20,9 +24,10 @@ namespace StandInServer
 			get { return s_worlds; }
 		}
 
-		public static void Start(int patchPort, int worldPort)
+		public static void Start(int patchPort, int worldPort, TextWriter log = null)
 		{
 			Stop();
+			Log = TextWriter.Synchronized(log ?? Console.Out);
 			Accounts.Reset();
 			s_worlds.Add(new WorldServer(2, "Highland", worldPort));
 			s_worlds.Add(new WorldServer(3, "Lowland", worldPort + 1));

@@ -120,6 +120,12 @@ namespace StandInServer
 						}
 					}
 					break;
+				case NetIncomingMessageType.DiscoveryRequest:
+					// the world select page asks each world for its population (CUI_WorldSelect.DiscoveryReturned)
+					NetOutgoingMessage answer = m_server.CreateMessage();
+					answer.WriteVariableInt32(Population);
+					m_server.SendDiscoveryResponse(answer, msg.SenderEndPoint);
+					break;
 				case NetIncomingMessageType.Data:
 					lock (Accounts.Sync) {
 						Session session;
@@ -209,7 +215,7 @@ namespace StandInServer
 
 		private void Log(string line)
 		{
-			Console.WriteLine("[world " + WorldId + "] " + line);
+			Server.Log.WriteLine("[world " + WorldId + "] " + line);
 		}
 	}
 }

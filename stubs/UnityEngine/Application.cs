@@ -62,6 +62,8 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
 		public static void LoadLevel(string name) { Queue(name, false); }
+		/// By build index; LevelLoaded gets the index as its name ("0" is the first scene).
+		public static void LoadLevel(int index) { Queue(index.ToString(), false); }
 		public static void LoadLevelAdditive(string name) { Queue(name, true); }
 
 		/// Done once the load has taken effect at the end of the frame.
