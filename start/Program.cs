@@ -31,6 +31,8 @@ public static class Program
 				Console.WriteLine(answer);
 			}
 		}
+		// the engine ends the process on quit, whatever threads the game still runs
+		Environment.Exit(0);
 		return 0;
 	}
 
@@ -48,7 +50,7 @@ public static class Program
 		GameObject camera = AddChild(controller, "ControllerOverlaysCamera");
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
-		GameObject anchor = AddChild(controller, "ControllerOverlaysAnchor");
+		GameObject anchor = AddChild(camera, "ControllerOverlaysAnchor");
 		anchor.AddComponent<UIAnchor>();
 		AddChild(anchor, "Panel").AddComponent<UIPanel>();
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));

@@ -27,24 +27,6 @@ namespace UnityEngine
 		float m_since;
 		float m_speed = 1f;
 
-		public string name { get { return m_name; } }
-		public AnimationClip clip { get { return m_clip; } }
-		public float length { get { return m_clip != null ? m_clip.length : 0f; } }
-		public WrapMode wrapMode { get; set; }
-		public float weight { get; set; }
-
-		public bool enabled
-		{
-			get { Settle(); return m_enabled; }
-			set { Fold(); m_enabled = value; }
-		}
-
-		public float time
-		{
-			get { Settle(); return Raw; }
-			set { m_time = value; m_since = Time.time; }
-		}
-
 		public float speed
 		{
 			get { return m_speed; }
@@ -54,37 +36,37 @@ namespace UnityEngine
 		// how many times through the clip; past 1 on a looping clip
 		public float normalizedTime
 		{
-			get { float l = length; return l > 0f ? time / l : 0f; }
-			set { time = value * length; }
+			get { Settle(); float l = Length; return l > 0f ? Raw / l : 0f; }
 		}
 
+		float Length { get { return m_clip != null ? m_clip.length : 0f; } }
 		float Raw { get { return m_enabled ? m_time + (Time.time - m_since) * m_speed : m_time; } }
 
 		void Fold() { m_time = Raw; m_since = Time.time; }
 
+		internal void Rewind() { m_time = 0f; m_since = Time.time; }
+
 		// a clip that plays once stops and rewinds when it reaches its end
 		internal void Settle()
 		{
-			if (m_enabled && (wrapMode == WrapMode.Once || wrapMode == WrapMode.Default) && Raw >= length)
+			if (m_enabled && (m_clip.wrapMode == WrapMode.Once || m_clip.wrapMode == WrapMode.Default) && Raw >= Length)
 			{
 				m_enabled = false;
-				time = 0f;
+				Rewind();
 			}
 		}
 
 		internal void Start()
 		{
 			Settle();
-			if (!m_enabled) time = 0f;
+			if (!m_enabled) Rewind();
 			m_enabled = true;
-			weight = 1f;
 		}
 
 		internal void Stop()
 		{
 			m_enabled = false;
-			time = 0f;
-			weight = 0f;
+			Rewind();
 		}
 	}
 
@@ -93,7 +75,6 @@ namespace UnityEngine
 		List<AnimationState> m_states = new List<AnimationState>();
 		List<string> m_queued = new List<string>();
 
-		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
 
 		public AnimationState this[string name]
@@ -117,7 +98,6 @@ namespace UnityEngine
 				m_states.Add(state);
 			}
 			state.m_clip = clip;
-			state.wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode;
 		}
 
 		public AnimationClip GetClip(string name)
@@ -165,7 +145,7 @@ namespace UnityEngine
 
 		public void Rewind()
 		{
-			foreach (AnimationState s in m_states) s.time = 0f;
+			foreach (AnimationState s in m_states) s.Rewind();
 		}
 
 		public IEnumerator GetEnumerator()

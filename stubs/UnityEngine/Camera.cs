@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
@@ -13,16 +11,14 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
-		public float depth;
 		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 		public bool useOcclusionCulling = true;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		// the enabled cameras of the scene's active objects
-		public static Camera[] allCameras
+		static Camera[] allCameras
 		{
 			get
 			{
@@ -49,7 +45,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Rect pixelRect
+		Rect pixelRect
 		{
 			get
 			{
@@ -60,10 +56,7 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return Mathf.RoundToInt(pixelRect.width); } }
-		public int pixelHeight { get { return Mathf.RoundToInt(pixelRect.height); } }
-
-		public float aspect
+		float aspect
 		{
 			get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
 		}
@@ -75,7 +68,7 @@ namespace UnityEngine
 			halfWidth = halfHeight * aspect;
 		}
 
-		public Vector3 WorldToViewportPoint(Vector3 position)
+		Vector3 WorldToViewportPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
 			float hw, hh;
@@ -84,7 +77,7 @@ namespace UnityEngine
 			return new Vector3((local.x * scale / hw + 1f) * 0.5f, (local.y * scale / hh + 1f) * 0.5f, local.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position)
+		Vector3 ViewportToWorldPoint(Vector3 position)
 		{
 			float hw, hh;
 			HalfSize(out hw, out hh);

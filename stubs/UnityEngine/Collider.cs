@@ -10,13 +10,12 @@ namespace UnityEngine
 		bool m_enabled = true;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public bool isTrigger { get; set; }
 
 		internal abstract Vector3 LocalCenter { get; }
 		internal abstract Vector3 LocalExtents { get; }
 
 		// the world-aligned box round the collider's box as its transform places it
-		public Bounds bounds
+		internal Bounds bounds
 		{
 			get
 			{

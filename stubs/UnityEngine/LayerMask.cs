@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		int m_mask;
 
-		public int value { get { return m_mask; } set { m_mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_mask; }
 		public static implicit operator LayerMask(int mask) { LayerMask m = new LayerMask(); m.m_mask = mask; return m; }
 	}

@@ -1,14 +1,10 @@
 // Stand-in for the game engine's Light: a property holder, nothing is lit.
 namespace UnityEngine
 {
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
-
 	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
 
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
-		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
 		public LightShadows shadows = LightShadows.None;

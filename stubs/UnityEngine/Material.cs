@@ -32,10 +32,10 @@ namespace UnityEngine
 
 		internal Material() : this(Shader.Find("Diffuse")) { }
 
-		public Shader shader { get; set; }
+		public Shader shader { get; private set; }
 
 		// the shader's own queue (2000, geometry) unless one was set
-		public int renderQueue { get { return m_renderQueue >= 0 ? m_renderQueue : 2000; } set { m_renderQueue = value; } }
+		public int renderQueue { get { return m_renderQueue >= 0 ? m_renderQueue : 2000; } }
 
 		public Color color { get { return GetColor(MainColor); } set { SetColor(MainColor, value); } }
 		public Texture mainTexture { get { return GetTexture(MainTex); } set { SetTexture(MainTex, value); } }

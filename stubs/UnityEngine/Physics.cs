@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~4;
-
 		static readonly List<KeyValuePair<Collider, Collider>> s_ignored = new List<KeyValuePair<Collider, Collider>>();
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
@@ -29,11 +27,6 @@ namespace UnityEngine
 				}
 			}
 			return found;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-		{
-			return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers);
 		}
 
 		public static void IgnoreCollision(Collider a, Collider b)

@@ -41,7 +41,6 @@ namespace UnityEngine
 				for (int i = 0; i < m_shared.Length; i++) Own(i);
 				return (Material[])m_shared.Clone();
 			}
-			set { sharedMaterials = value; if (value != null) foreach (Material m in value) if (m != null) m_own.Add(m); }
 		}
 
 		Material Own(int index)
@@ -79,18 +78,12 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		Bounds? m_localBounds;
-
 		public Mesh sharedMesh { get; set; }
 		public Transform[] bones { get; set; } = new Transform[0];
 		public bool updateWhenOffscreen { get; set; }
 
-		// the mesh's box unless one was set
-		public Bounds localBounds
-		{
-			get { return m_localBounds ?? (sharedMesh != null ? sharedMesh.bounds : new Bounds()); }
-			set { m_localBounds = value; }
-		}
+		// the mesh's box
+		public Bounds localBounds { get { return sharedMesh != null ? sharedMesh.bounds : new Bounds(); } }
 
 		public override Bounds bounds { get { return WorldBounds(localBounds); } }
 	}

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
-
 	public class Texture : Object
 	{
 		internal int m_width;
@@ -19,27 +17,19 @@ namespace UnityEngine
 	{
 		Color[] m_pixels;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
+		public Texture2D(int width, int height) { Resize(width, height); }
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-		{
-			this.format = format;
-			Resize(width, height);
-		}
-
-		public TextureFormat format { get; private set; }
 
 		// a new size clears the pixels to opaque white, as a fresh texture
-		public bool Resize(int width, int height)
+		void Resize(int width, int height)
 		{
 			m_width = Math.Max(width, 0);
 			m_height = Math.Max(height, 0);
 			m_pixels = new Color[m_width * m_height];
 			for (int i = 0; i < m_pixels.Length; i++) m_pixels[i] = Color.white;
-			return true;
 		}
 
-		public Color GetPixel(int x, int y)
+		Color GetPixel(int x, int y)
 		{
 			if (m_width == 0 || m_height == 0) return Color.clear;
 			x = Mathf.Clamp(x, 0, m_width - 1);
@@ -47,22 +37,13 @@ namespace UnityEngine
 			return m_pixels[y * m_width + x];
 		}
 
-		public void SetPixel(int x, int y, Color color)
+		void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;
 			m_pixels[y * m_width + x] = color;
 		}
 
 		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != m_pixels.Length) throw new ArgumentException("SetPixels: the array does not match the texture's size.");
-			Array.Copy(colors, m_pixels, colors.Length);
-		}
-
-		// the pixels are already the texture's; there is no graphics card to upload to
-		public void Apply() { }
 
 		// Packs the textures in rows (tallest first) into this texture, sized to the next powers of
 		// two and scaled down to fit maximumAtlasSize; returns each texture's rect in UV space.
