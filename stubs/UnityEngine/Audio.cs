@@ -21,7 +21,6 @@ namespace UnityEngine
 		public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
 		public float maxDistance { get; set; } = 500f;
 
-
 		public bool isPlaying
 		{
 			get

@@ -10,6 +10,7 @@ namespace UnityEngine
 		bool m_enabled = true;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+		public bool isTrigger { get; set; }
 
 		internal abstract Vector3 LocalCenter { get; }
 		internal abstract Vector3 LocalExtents { get; }
@@ -32,16 +33,13 @@ namespace UnityEngine
 
 		// the ray tested against the box in the collider's local space; the distance along a
 		// normalized world ray is the same parameter there
-		internal bool Raycast(Ray ray, out float distance, out Vector3 normal)
+		internal bool Raycast(Ray ray, out float distance)
 		{
 			Vector3 o = transform.InverseTransformPoint(ray.origin);
 			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
 			Vector3 lo = LocalCenter - LocalExtents, hi = LocalCenter + LocalExtents;
 			float tmin = 0f, tmax = float.PositiveInfinity;
-			int axis = -1;
-			float side = 0f;
 			distance = 0f;
-			normal = Vector3.zero;
 			for (int i = 0; i < 3; i++)
 			{
 				if (System.Math.Abs(d[i]) < 1e-12f)
@@ -50,23 +48,12 @@ namespace UnityEngine
 					continue;
 				}
 				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				float s = -1f;
-				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; s = 1f; }
-				if (t1 > tmin) { tmin = t1; axis = i; side = s; }
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				if (t1 > tmin) tmin = t1;
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax) return false;
 			}
 			distance = tmin;
-			if (axis >= 0)
-			{
-				Vector3 n = Vector3.zero;
-				n[axis] = side;
-				normal = (transform.rotation * n).normalized;
-			}
-			else
-			{
-				normal = -ray.direction;
-			}
 			return true;
 		}
 

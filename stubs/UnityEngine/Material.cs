@@ -1,5 +1,5 @@
 // Stand-in for the game engine's Material: a shader and named properties (colours, floats,
-// textures with their offsets and scales); nothing is drawn.
+// textures and their offsets); nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,8 +13,6 @@ namespace UnityEngine
 		readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 		readonly Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
-		readonly Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
-		int m_renderQueue = -1;
 
 		public Material(Shader shader) { this.shader = shader; m_name = shader != null ? shader.name : string.Empty; }
 
@@ -22,20 +20,25 @@ namespace UnityEngine
 		{
 			shader = source.shader;
 			m_name = source.name;
-			m_renderQueue = source.m_renderQueue;
 			foreach (KeyValuePair<string, Color> p in source.m_colors) m_colors[p.Key] = p.Value;
 			foreach (KeyValuePair<string, float> p in source.m_floats) m_floats[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Texture> p in source.m_textures) m_textures[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Vector2> p in source.m_offsets) m_offsets[p.Key] = p.Value;
-			foreach (KeyValuePair<string, Vector2> p in source.m_scales) m_scales[p.Key] = p.Value;
 		}
 
 		internal Material() : this(Shader.Find("Diffuse")) { }
 
-		public Shader shader { get; private set; }
+		public Shader shader { get; set; }
 
-		// the shader's own queue (2000, geometry) unless one was set
-		public int renderQueue { get { return m_renderQueue >= 0 ? m_renderQueue : 2000; } }
+		// the shader's queue: transparent shaders 3000, cut-out ones 2450, others 2000 (geometry)
+		public int renderQueue
+		{
+			get
+			{
+				string name = shader != null ? shader.name : string.Empty;
+				return name.Contains("Cutout") ? 2450 : name.Contains("Transparent") ? 3000 : 2000;
+			}
+		}
 
 		public Color color { get { return GetColor(MainColor); } set { SetColor(MainColor, value); } }
 		public Texture mainTexture { get { return GetTexture(MainTex); } set { SetTexture(MainTex, value); } }

@@ -16,14 +16,11 @@ namespace UnityEngine
 			{
 				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				float d;
-				Vector3 n;
-				if (c.Raycast(ray, out d, out n) && d <= distance && (!found || d < hitInfo.distance))
+				if (c.Raycast(ray, out d) && d <= distance && (!found || d < hitInfo.distance))
 				{
 					found = true;
 					hitInfo.m_collider = c;
 					hitInfo.distance = d;
-					hitInfo.point = ray.GetPoint(d);
-					hitInfo.normal = n;
 				}
 			}
 			return found;

@@ -5,7 +5,7 @@ namespace UnityEngine
 	{
 		internal Collider m_collider;
 
-		public float distance { get; set; }
+		public float distance { get; internal set; }
 		public Collider collider { get { return m_collider; } }
 	}
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height) { Resize(width, height); }
 
-
 		// a new size clears the pixels to opaque white, as a fresh texture
 		void Resize(int width, int height)
 		{

@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The program as its start joins it: the client (Game.dll, the start's frame loop and typed input)
+/// in a process of its own, with its own data folder, against the game-server stand-in started in
+/// this process on free ports.
+/// </summary>
+sealed class GameSession : IDisposable
+{
+	readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	readonly int m_patchPort = FreePort(SocketType.Stream, ProtocolType.Tcp);
+
+	internal GameSession()
+	{
+		int worldPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
+		StandInServer.Server.Start(m_patchPort, worldPort, TextWriter.Null);
+	}
+
+	/// <summary>Types the lines into the client, then "quit"; gives what it printed.</summary>
+	internal string Run(params string[] lines)
+	{
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+		};
+		info.Environment["GAME_DATA_DIR"] = m_dataDir;
+		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + m_patchPort + "/";
+		using (Process game = Process.Start(info))
+		{
+			game.ErrorDataReceived += delegate { };
+			game.BeginErrorReadLine();
+			StringBuilder output = new StringBuilder();
+			game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+			game.BeginOutputReadLine();
+			foreach (string line in lines)
+			{
+				game.StandardInput.WriteLine(line);
+			}
+			game.StandardInput.WriteLine("quit");
+			Assert.True(game.WaitForExit(120000), "the client did not end");
+			game.WaitForExit();
+			lock (output) return output.ToString();
+		}
+	}
+
+	static int FreePort(SocketType socketType, ProtocolType protocol)
+	{
+		using (Socket socket = new Socket(AddressFamily.InterNetwork, socketType, protocol))
+		{
+			socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+			return ((IPEndPoint)socket.LocalEndPoint).Port;
+		}
+	}
+
+	public void Dispose()
+	{
+		StandInServer.Server.Stop();
+		if (Directory.Exists(m_dataDir))
+		{
+			Directory.Delete(m_dataDir, true);
+		}
+	}
+}
