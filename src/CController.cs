@@ -696,7 +696,7 @@ class CController : MonoBehaviour
 				else
 				{
 					//File has not been mounted properly. Download it just to be safe.
-					m_currentDownloader = new FileDownloader("http://203.0.113.8:14246/obb/celticheroes.main.obb", mainObbPath, DateTime.Now);
+					m_currentDownloader = new FileDownloader(CUtilities.OBB_DOWNLOAD_ADDR, mainObbPath, DateTime.Now);
 					CUtilities.obbDownloadedManually = true;
 					EnableDownloadingScreen(true);
 					setState(ControllerState.DownloadingObb);

@@ -17,6 +17,10 @@ using System.Text.RegularExpressions;
 ///                       (default PATCH_SERVER_ROOT + "patchInfo.aspx")
 ///   SERVER_STATUS_ADDR  the page that answers the servers' status
 ///                       (default PATCH_SERVER_ROOT + "serverStatus.aspx")
+///   OBB_DOWNLOAD_ADDR   the expansion file that the Android client fetches when it has none
+///                       (default PATCH_SERVER_ROOT + "obb/main.obb")
+///   INTERNET_TEST_ADDR  the address pinged to tell whether the internet can be reached
+///                       (default 127.0.0.1)
 /// </summary>
 internal static class CUtilities
 {
@@ -27,6 +31,8 @@ internal static class CUtilities
 	private const string HW_DEFAULT_PATCH_SERVER_ROOT = "http://127.0.0.1:8480/";
 	private const string HW_DEFAULT_PATCH_PAGE = "patchInfo.aspx";
 	private const string HW_DEFAULT_SERVER_STATUS_PAGE = "serverStatus.aspx";
+	private const string HW_DEFAULT_OBB_PAGE = "obb/main.obb";
+	private const string HW_DEFAULT_INTERNET_TEST_ADDR = "127.0.0.1";
 
 	/// <summary>
 	/// The version of this client, sent to the patch server ("cver") and compared with the latest
@@ -37,6 +43,8 @@ internal static class CUtilities
 	internal static readonly string PATCH_SERVER_ROOT = ReadRootSetting("PATCH_SERVER_ROOT", HW_DEFAULT_PATCH_SERVER_ROOT);
 	internal static readonly string PATCH_SERVER_ADDR = ReadSetting("PATCH_SERVER_ADDR", PATCH_SERVER_ROOT + HW_DEFAULT_PATCH_PAGE);
 	internal static readonly string SERVER_STATUS_ADDR = ReadSetting("SERVER_STATUS_ADDR", PATCH_SERVER_ROOT + HW_DEFAULT_SERVER_STATUS_PAGE);
+	internal static readonly string OBB_DOWNLOAD_ADDR = ReadSetting("OBB_DOWNLOAD_ADDR", PATCH_SERVER_ROOT + HW_DEFAULT_OBB_PAGE);
+	internal static readonly string INTERNET_TEST_ADDR = ReadSetting("INTERNET_TEST_ADDR", HW_DEFAULT_INTERNET_TEST_ADDR);
 
 	/// <summary>
 	/// Progress of the file being downloaded, 0 to 100; FileDownloader sets it and the downloading
@@ -705,21 +713,30 @@ internal static class CUtilities
 	}
 
 	/// <summary>
-	/// Where the application's own data is: on Android the package or, when the game came without
-	/// its data, the expansion file (a "main.*.obb").
+	/// Where the application's own data is: on Android the expansion file (a "main.*.obb") once one
+	/// is in the expansion-file folder, else the package.
 	/// </summary>
 	internal static string GetDataPath()
 	{
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			string mainObbPath = GooglePlayDownloader.GetMainOBBPath(GooglePlayDownloader.GetExpansionFilePath(), true);
+			if (mainObbPath != null)
+			{
+				return mainObbPath;
+			}
+		}
 		return Application.dataPath;
 	}
 
 	/// <summary>
 	/// The folder of the files shipped beside the game (text.db ...), ending with "/" so that a file
-	/// name can follow.
+	/// name can follow. On Android they are inside the package, where a file cannot be opened, so
+	/// the copy that ObbDecompressor unpacks into the persistent data folder is used.
 	/// </summary>
 	internal static string getStreamingPath()
 	{
-		string path = Application.streamingAssetsPath;
+		string path = (Application.platform == RuntimePlatform.Android) ? Application.persistentDataPath : Application.streamingAssetsPath;
 		if (!path.EndsWith("/"))
 		{
 			path += "/";

@@ -380,7 +380,7 @@ public class NetworkManager  {
 	}
 
 	internal void createTestPing() {
-		m_internetTestPing = new Ping("173.194.34.145");
+		m_internetTestPing = new Ping(CUtilities.INTERNET_TEST_ADDR);
 		m_testingInternet = true;
 
 		m_internetTestStart = NetTime.Now;

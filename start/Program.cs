@@ -6,7 +6,11 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   show              each active widget with its text: what the screen shows
+//   touch             a finger on the screen for one frame (Input.touches)
+//   key CAPTION       a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey)
+//   pause, resume     the program goes to the background and comes back (OnApplicationPause)
 //   quit              ends the program
+// Application.LoadLevel(0), the first scene again, makes what the first scene holds again.
 using System;
 using System.Threading;
 using UnityEngine;
@@ -17,6 +21,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		EngineLoop.LevelLoaded += delegate(string level) { if (level == "0") CreateFirstScene(); };
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -93,6 +98,23 @@ public static class Program
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
+		case "touch":
+			Input.SetTouches(new Touch { phase = TouchPhase.Began });
+			EngineLoop.Step();
+			Input.SetTouches();
+			return string.Empty;
+		case "key":
+			OnScreenKeyboard keyboard = CController.onScreenKeyboard.GetKeyboardObject() != null ? CController.onScreenKeyboard.GetKeyboard() : null;
+			if (keyboard == null || words.Length < 2)
+			{
+				return "no on-screen keyboard";
+			}
+			keyboard.PressKey(line.Trim().Substring(4));
+			return string.Empty;
+		case "pause":
+		case "resume":
+			EngineLoop.SetPaused(words[0] == "pause");
+			return string.Empty;
 		case "quit":
 			return null;
 		default:

@@ -1,6 +1,8 @@
 // Stand-in for the game's servers (not a rebuilt server): the patch server's pages over HTTP.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -10,7 +12,9 @@ namespace StandInServer
 	/// <summary>
 	/// The pages that the client asks on http://127.0.0.1:PORT/ (CUtilities.PATCH_SERVER_ROOT): the patch
 	/// version and world list, the server status, and the account pages of the sign-in screens. Each answers
-	/// plain text lines, computed from the worlds and Accounts.
+	/// plain text lines, computed from the worlds and Accounts. Under obb/ it serves the Android expansion
+	/// file (CUtilities.OBB_DOWNLOAD_ADDR): a zip of the files of the folder OBB_SOURCE_DIR (setting; none
+	/// by default, then the file is not found) under assets/, dated by the newest of them.
 	/// </summary>
 	public class PatchServer
 	{
@@ -83,6 +87,10 @@ namespace StandInServer
 		private void Answer(HttpListenerContext context)
 		{
 			string page = context.Request.Url.AbsolutePath.TrimStart('/').ToLowerInvariant();
+			if (page.StartsWith("obb/")) {
+				AnswerExpansionFile(context.Response, page);
+				return;
+			}
 			Dictionary<string, string> query = ParseQuery(context.Request.Url.Query);
 			string body;
 			lock (Accounts.Sync) {
@@ -122,6 +130,38 @@ namespace StandInServer
 			byte[] bytes = Encoding.UTF8.GetBytes(body);
 			response.ContentType = "text/plain; charset=utf-8";
 			response.ContentLength64 = bytes.Length;
+			response.OutputStream.Write(bytes, 0, bytes.Length);
+			response.Close();
+		}
+
+		/// <summary>
+		/// What FileDownloader reads: the zip with its length and its Last-Modified date (it needs both).
+		/// </summary>
+		private void AnswerExpansionFile(HttpListenerResponse response, string page)
+		{
+			string source = Environment.GetEnvironmentVariable("OBB_SOURCE_DIR");
+			if (string.IsNullOrEmpty(source) || !Directory.Exists(source) || !page.EndsWith(".obb")) {
+				Server.Log.WriteLine("[patch] /" + page + " not found");
+				response.StatusCode = 404;
+				response.Close();
+				return;
+			}
+			MemoryStream zip = new MemoryStream();
+			DateTime newest = DateTime.MinValue;
+			using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true)) {
+				foreach (string file in Directory.GetFiles(source)) {
+					archive.CreateEntryFromFile(file, "assets/" + Path.GetFileName(file));
+					DateTime written = File.GetLastWriteTimeUtc(file);
+					if (written > newest) {
+						newest = written;
+					}
+				}
+			}
+			byte[] bytes = zip.ToArray();
+			Server.Log.WriteLine("[patch] /" + page + " -> " + bytes.Length + " bytes");
+			response.ContentType = "application/octet-stream";
+			response.ContentLength64 = bytes.Length;
+			response.Headers.Set("Last-Modified", newest.ToString("R"));
 			response.OutputStream.Write(bytes, 0, bytes.Length);
 			response.Close();
 		}

@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// The start-up side through the start: the Android expansion file and its patch, pausing and resuming.
+/// </summary>
+public class StartUpSideTests : IDisposable
+{
+	readonly string m_dir = Path.Combine(Path.GetTempPath(), "game-test-obb-" + Guid.NewGuid().ToString("N"));
+
+	public StartUpSideTests()
+	{
+		Directory.CreateDirectory(Path.Combine(m_dir, "obb"));
+		Directory.CreateDirectory(Path.Combine(m_dir, "source"));
+		File.WriteAllText(Path.Combine(m_dir, "source", "text.db"), "tables");
+		File.WriteAllText(Path.Combine(m_dir, "source", "GameObject_chest.unity3d"), "chest");
+		File.WriteAllText(Path.Combine(m_dir, "source", "Texture2D_chest.unity3d"), "chest texture");
+	}
+
+	/// <summary>The lines of an Android run that looks at the screen after each of the given frames.</summary>
+	static string[] WatchFrames(int count)
+	{
+		return Enumerable.Repeat(new[] { "frames 1", "show" }, count).SelectMany(l => l).ToArray();
+	}
+
+	string RunOnAndroid(GameSession session, params string[] lines)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
+		Environment.SetEnvironmentVariable("OBB_DIR", Path.Combine(m_dir, "obb"));
+		Environment.SetEnvironmentVariable("OBB_SOURCE_DIR", Path.Combine(m_dir, "source"));
+		try
+		{
+			return session.Run(lines);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+			Environment.SetEnvironmentVariable("OBB_DIR", null);
+			Environment.SetEnvironmentVariable("OBB_SOURCE_DIR", null);
+		}
+	}
+
+	void MakeZip(string name)
+	{
+		using (ZipArchive zip = ZipFile.Open(Path.Combine(m_dir, "obb", name), ZipArchiveMode.Create))
+		{
+			foreach (string file in Directory.GetFiles(Path.Combine(m_dir, "source")))
+			{
+				zip.CreateEntryFromFile(file, "assets/" + Path.GetFileName(file));
+			}
+		}
+	}
+
+	[Fact]
+	public void AndroidDownloadsTheExpansionFileThenUnpacksIt()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = RunOnAndroid(session, "frames 30", "show", "touch");
+			Assert.Contains("DownloadingScreenTemplate/rootlblTips/lblUpdateDetails: label \"Download\\nfinished.", screen);
+			Assert.True(File.Exists(Path.Combine(m_dir, "obb", "main.obb")));
+
+			screen = RunOnAndroid(session, WatchFrames(20).Concat(new[] { "frames 60", "show" }).ToArray());
+			Assert.Contains("lblUpdateDetails: label \"Installing\\nGame: ", screen);
+			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
+		}
+	}
+
+	[Fact]
+	public void PatchExpansionFileIsUnpackedWithThePatchingTips()
+	{
+		MakeZip("main.1.obb");
+		File.Delete(Path.Combine(m_dir, "source", "text.db"));
+		File.WriteAllText(Path.Combine(m_dir, "source", "GameObject_chest.unity3d"), "chest, patched");
+		MakeZip("patch.2.obb");
+		using (GameSession session = new GameSession())
+		{
+			string screen = RunOnAndroid(session, WatchFrames(20).Concat(new[] { "frames 60", "show" }).ToArray());
+			Assert.Contains("rootlblTips/lblTips: label \"Installing: the game files are being unpacked on this device.\"", screen);
+			Assert.Contains("lblUpdateDetails: label \"Patching\\nGame: ", screen);
+			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
+		}
+	}
+
+	[Fact]
+	public void PausingAndResumingAtTheMainMenuComesBackToTheMainMenu()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run("frames 90", "pause", "frames 2", "resume", "frames 30", "show");
+			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
+			Assert.Contains("btnSignIn/Account: label \"Guest\"", screen);
+		}
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(m_dir, true);
+	}
+}
