@@ -182,6 +182,10 @@ namespace StandInServer
 						OnFinishedZoning(s);
 					}
 					break;
+				// ads (Offers.cs)
+				case CommandType.OpenOffersPage:
+					OnOpenOffersPage(s, ReadSession(s, m), m);
+					break;
 				default:
 					Log("no handler for " + type);
 					break;
