@@ -7,7 +7,8 @@
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   show              each active widget with its text: what the screen shows
 //   touch             a finger on the screen for one frame (Input.touches)
-//   key CAPTION       a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey)
+//   key CAPTION       a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey);
+//                     with the device's own keyboard open instead, CAPTION is its text, then Return
 //   pause, resume     the program goes to the background and comes back (OnApplicationPause)
 //   quit              ends the program
 // Application.LoadLevel(0), the first scene again, makes what the first scene holds again.
@@ -105,12 +106,16 @@ public static class Program
 			return string.Empty;
 		case "key":
 			OnScreenKeyboard keyboard = CController.onScreenKeyboard.GetKeyboardObject() != null ? CController.onScreenKeyboard.GetKeyboard() : null;
-			if (keyboard == null || words.Length < 2)
+			if (words.Length < 2)
 			{
-				return "no on-screen keyboard";
+				return "no key";
 			}
-			keyboard.PressKey(line.Trim().Substring(4));
-			return string.Empty;
+			if (keyboard != null)
+			{
+				keyboard.PressKey(line.Trim().Substring(4));
+				return string.Empty;
+			}
+			return TouchScreenKeyboard.Feed(line.Trim().Substring(4), true) ? string.Empty : "no keyboard open";
 		case "pause":
 		case "resume":
 			EngineLoop.SetPaused(words[0] == "pause");

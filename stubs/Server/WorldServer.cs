@@ -182,6 +182,10 @@ namespace StandInServer
 						OnFinishedZoning(s);
 					}
 					break;
+				// inactivity (Inactivity.cs)
+				case CommandType.InactivityMessage:
+					OnInactivity(s, ReadSession(s, m), m);
+					break;
 				// ads (Offers.cs)
 				case CommandType.OpenOffersPage:
 					OnOpenOffersPage(s, ReadSession(s, m), m);

@@ -5,7 +5,8 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// The start-up side through the start: the Android expansion file and its patch, pausing and resuming.
+/// The start-up side through the start: the Android expansion file and its patch, pausing and resuming,
+/// the inactivity time-out.
 /// </summary>
 public class StartUpSideTests : IDisposable
 {
@@ -93,6 +94,26 @@ public class StartUpSideTests : IDisposable
 			string screen = session.Run("frames 90", "pause", "frames 2", "resume", "frames 30", "show");
 			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
 			Assert.Contains("btnSignIn/Account: label \"Guest\"", screen);
+		}
+	}
+
+	[Fact]
+	public void InactivityForTheServersLimitDisconnectsWithItsReason()
+	{
+		Environment.SetEnvironmentVariable("INACTIVITY_LIMIT", "60");
+		try
+		{
+			using (GameSession session = new GameSession())
+			{
+				// the client reports its idle time once a minute
+				string screen = session.Run("frames 90", "click btnTouch", "frames 1950", "show");
+				Assert.Contains("pnlConfirmPopup(Clone)/Title: label \"Connection lost\"", screen);
+				Assert.Contains("pnlConfirmPopup(Clone)/Text: label \"You have been disconnected for inactivity.\"", screen);
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("INACTIVITY_LIMIT", null);
 		}
 	}
 
