@@ -769,11 +769,13 @@ internal static class CUtilities
 	/// <summary>
 	/// Opens at once the uncompressed asset bundle of the object type and file name, which is found
 	/// beside the game as "&lt;type&gt;_&lt;name&gt;.unity3d" (the same file that a background
-	/// loading task fetches). Null if it cannot be opened.
+	/// loading task fetches); on Android in the folder "assets" that ObbDecompressor unpacks them
+	/// into. Null if it cannot be opened.
 	/// </summary>
 	internal static AssetBundle loadUncompressedImmediate(Type objectType, string filename)
 	{
-		string path = getStreamingPath() + objectType.Name + "_" + filename + ".unity3d";
+		string folder = (Application.platform == RuntimePlatform.Android) ? getStreamingPath() + "assets/" : getStreamingPath();
+		string path = folder + objectType.Name + "_" + filename + ".unity3d";
 		AssetBundle bundle = AssetBundle.CreateFromFile(path);
 		if (bundle == null)
 		{
