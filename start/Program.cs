@@ -6,7 +6,10 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   show              each active widget with its text: what the screen shows
+//   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
+// A level that Application.LoadLevel* loads is made from the view Resources/levels/<level>.prefab
+// when there is one: each object under its root becomes a root object of the scene.
 using System;
 using System.Threading;
 using UnityEngine;
@@ -17,6 +20,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		EngineLoop.LevelLoaded += CreateLevel;
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -37,7 +41,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The first scene: "ControllerObject" with CController, its overlay camera and anchor and the
+	/// The first scene: "ControllerObject" with CController and the audio source of the music, its overlay camera and anchor and the
 	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
 	/// plug-in's object.
 	/// </summary>
@@ -56,8 +60,29 @@ public static class Program
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
 		downloadingScreen.name = "DownloadingScreenTemplate";
 		downloadingScreen.transform.parent = controller.transform;
+		controller.AddComponent<AudioSource>();
 		controller.AddComponent<CController>();
 		return controller;
+	}
+
+	/// <summary>
+	/// What a level holds: the objects under the root of its view, each made a root of the scene.
+	/// </summary>
+	static void CreateLevel(string level)
+	{
+		if (!System.IO.File.Exists(System.IO.Path.Combine(Application.dataPath, "Resources", "levels", level + ".prefab")))
+		{
+			return;
+		}
+		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("levels/" + level));
+		foreach (Transform child in new System.Collections.Generic.List<Transform>(root.GetComponentsInChildren<Transform>(true)))
+		{
+			if (child.parent == root.transform)
+			{
+				child.parent = null;
+			}
+		}
+		UnityEngine.Object.Destroy(root);
 	}
 
 	static GameObject AddChild(GameObject parent, string name)
@@ -93,11 +118,30 @@ public static class Program
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
+		case "sounds":
+			return Sounds();
 		case "quit":
 			return null;
 		default:
 			return "unknown command: " + words[0];
 		}
+	}
+
+	/// <summary>
+	/// Each playing audio source: its object's path, its clip and whether it loops.
+	/// </summary>
+	static string Sounds()
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			AudioSource source = (AudioSource)o;
+			if (source.isPlaying && source.clip != null)
+			{
+				sb.Append(NGUITools.GetPath(source.transform)).Append(": sound \"").Append(source.clip.name).Append('"').Append(source.loop ? " loop" : "").Append('\n');
+			}
+		}
+		return sb.ToString();
 	}
 
 	static GameObject Widget(string[] words, int needed)

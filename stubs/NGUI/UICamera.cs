@@ -102,7 +102,7 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// What the screen shows, one line a shown widget in creation order: its path, then for a label its
-	/// text, for an input its value, for a toggle its state, for a button whether it is enabled.
+	/// text, for an input its value, for a toggle its state, for a button whether it is enabled, for a progress bar or slider its value.
 	public static string Describe()
 	{
 		StringBuilder sb = new StringBuilder();
@@ -126,6 +126,7 @@ public class UICamera : MonoBehaviour
 				line = "input \"" + shown + "\"" + (input.isSelected ? " selected" : "");
 			}
 			else if (mb is UIToggle) line = "toggle " + (((UIToggle)mb).value ? "on" : "off");
+			else if (mb is UIProgressBar && !(mb is UIScrollBar)) line = "bar " + ((UIProgressBar)mb).value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 			if (line != null) sb.Append(NGUITools.GetPath(mb.transform)).Append(": ").Append(line).Append('\n');
 		}
 		return sb.ToString();
