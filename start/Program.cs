@@ -6,11 +6,14 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   show              each active widget with its text: what the screen shows
+//   sounds            each playing audio source with its clip: what the speaker plays
 //   touch             a finger on the screen for one frame (Input.touches)
 //   key CAPTION       a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey);
 //                     with the device's own keyboard open instead, CAPTION is its text, then Return
 //   pause, resume     the program goes to the background and comes back (OnApplicationPause)
 //   quit              ends the program
+// A level that Application.LoadLevel* loads is made from the view Resources/levels/<level>.prefab
+// when there is one: each object under its root becomes a root object of the scene.
 // Application.LoadLevel(0), the first scene again, makes what the first scene holds again.
 using System;
 using System.Threading;
@@ -23,6 +26,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		EngineLoop.LevelLoaded += delegate(string level) { if (level == "0") CreateFirstScene(); };
+		EngineLoop.LevelLoaded += CreateLevel;
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -43,7 +47,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The first scene: "ControllerObject" with CController, its overlay camera and anchor and the
+	/// The first scene: "ControllerObject" with CController and the audio source of the music, its overlay camera and anchor and the
 	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
 	/// plug-in's object.
 	/// </summary>
@@ -62,8 +66,29 @@ public static class Program
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
 		downloadingScreen.name = "DownloadingScreenTemplate";
 		downloadingScreen.transform.parent = controller.transform;
+		controller.AddComponent<AudioSource>();
 		controller.AddComponent<CController>();
 		return controller;
+	}
+
+	/// <summary>
+	/// What a level holds: the objects under the root of its view, each made a root of the scene.
+	/// </summary>
+	static void CreateLevel(string level)
+	{
+		if (!System.IO.File.Exists(System.IO.Path.Combine(Application.dataPath, "Resources", "levels", level + ".prefab")))
+		{
+			return;
+		}
+		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("levels/" + level));
+		foreach (Transform child in new System.Collections.Generic.List<Transform>(root.GetComponentsInChildren<Transform>(true)))
+		{
+			if (child.parent == root.transform)
+			{
+				child.parent = null;
+			}
+		}
+		UnityEngine.Object.Destroy(root);
 	}
 
 	static GameObject AddChild(GameObject parent, string name)
@@ -99,6 +124,8 @@ public static class Program
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
+		case "sounds":
+			return Sounds();
 		case "touch":
 			Input.SetTouches(new Touch { phase = TouchPhase.Began });
 			EngineLoop.Step();
@@ -125,6 +152,23 @@ public static class Program
 		default:
 			return "unknown command: " + words[0];
 		}
+	}
+
+	/// <summary>
+	/// Each playing audio source: its object's path, its clip and whether it loops.
+	/// </summary>
+	static string Sounds()
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			AudioSource source = (AudioSource)o;
+			if (source.isPlaying && source.clip != null)
+			{
+				sb.Append(NGUITools.GetPath(source.transform)).Append(": sound \"").Append(source.clip.name).Append('"').Append(source.loop ? " loop" : "").Append('\n');
+			}
+		}
+		return sb.ToString();
 	}
 
 	static GameObject Widget(string[] words, int needed)
