@@ -5,9 +5,11 @@
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   drag PATH DX [DY] a drag on the widget at PATH by DX (and DY) pixels, then its release
 //   show              each active widget with its text: what the screen shows
 //   quit              ends the program
 using System;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 
@@ -91,6 +93,8 @@ public static class Program
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "drag":
+			return Widget(words, 3) is GameObject bar ? (UICamera.Drag(bar, Delta(words[2])) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
 		case "quit":
@@ -103,6 +107,13 @@ public static class Program
 	static GameObject Widget(string[] words, int needed)
 	{
 		return words.Length >= needed ? GameObject.Find(words[1]) : null;
+	}
+
+	/// "DX" or "DX DY": how far a drag moves, in pixels.
+	static Vector2 Delta(string text)
+	{
+		string[] parts = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
 	}
 
 	static string Path(string[] words)

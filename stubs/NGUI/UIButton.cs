@@ -267,9 +267,15 @@ public class UIProgressBar : MonoBehaviour
 	{
 		// A press on the bar's parts counts as one on the bar.
 		if (backgroundWidget != null && backgroundWidget.gameObject != gameObject)
+		{
 			UIEventListener.Get(backgroundWidget.gameObject).onPress += OnPartPressed;
+			UIEventListener.Get(backgroundWidget.gameObject).onDrag += OnPartDragged;
+		}
 		if (foregroundWidget != null && foregroundWidget.gameObject != gameObject)
+		{
 			UIEventListener.Get(foregroundWidget.gameObject).onPress += OnPartPressed;
+			UIEventListener.Get(foregroundWidget.gameObject).onDrag += OnPartDragged;
+		}
 		ForceUpdate();
 		if (current == null)
 		{
@@ -281,9 +287,21 @@ public class UIProgressBar : MonoBehaviour
 
 	void OnPartPressed(GameObject go, bool isPressed) { OnPress(isPressed); }
 
+	void OnPartDragged(GameObject go, Vector2 delta) { OnDrag(delta); }
+
 	void OnPress(bool isPressed)
 	{
 		if (!isPressed && onDragFinished != null) onDragFinished();
+	}
+
+	/// A drag moves the value by the dragged part of the background's length.
+	void OnDrag(Vector2 delta)
+	{
+		if (backgroundWidget == null) return;
+		float length = isHorizontal ? backgroundWidget.width : backgroundWidget.height;
+		if (length <= 0f) return;
+		float moved = (isHorizontal ? delta.x : delta.y) / length;
+		value = mValue + (isInverted ? -moved : moved);
 	}
 
 	/// Shows the value on the foreground: a filled sprite fills that far, any other widget takes that

@@ -87,6 +87,21 @@ public class UICamera : MonoBehaviour
 		return true;
 	}
 
+	/// A drag on the object by delta (pixels): OnPress(true), the focus moves to it, OnDrag(delta),
+	/// OnPress(false). Returns false (and sends nothing) when a touch cannot reach it.
+	public static bool Drag(GameObject go, Vector2 delta)
+	{
+		if (!IsTouchable(go)) return false;
+		BeginTouch(go);
+		currentTouch.delta = delta;
+		Notify(go, "OnPress", true);
+		selectedObject = go;
+		Notify(go, "OnDrag", delta);
+		Notify(go, "OnPress", false);
+		EndTouch();
+		return true;
+	}
+
 	/// The keyboard's text into the object: a tap on it (see Click) gives it the focus, its UIInput
 	/// (if any) takes the text, OnInput(text) is sent, then the input is submitted and loses the focus.
 	/// Returns false (and sends nothing) when a tap cannot reach it.
