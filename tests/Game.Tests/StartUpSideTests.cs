@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The start-up side through the start: the Android expansion file and its patch, pausing and resuming,
-/// the inactivity time-out.
+/// the restart after a graphics change, the inactivity time-out.
 /// </summary>
 public class StartUpSideTests : IDisposable
 {
@@ -94,6 +94,23 @@ public class StartUpSideTests : IDisposable
 			string screen = session.Run("frames 90", "pause", "frames 2", "resume", "frames 30", "show");
 			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
 			Assert.Contains("btnSignIn/Account: label \"Guest\"", screen);
+		}
+	}
+
+	[Fact]
+	public void RestoringTheGraphicsDefaultsClosesTheProgramAndItStartsAgain()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Run("frames 90", "click btnTouch", "frames 30");	// a guest, so the menu's button opens the options
+			string screen = session.Run("frames 90", "click UIMainMenu/UIMainMenuPanel/container/btnSignIn", "frames 30",
+				"click MainMenuOptions/UIOptionsPanel/Options/btnGraphics", "frames 30",
+				"click MainMenuOptions/UIOptionsPanel/Graphics/btnRestore", "frames 10", "show",
+				"click pnlConfirmPopup(Clone)/OkButton", "frames 5", "show");
+			Assert.Contains("pnlConfirmPopup(Clone)/OkButton/Label: label \"Yes\"", screen);
+			// the restarting screen closes the program: nothing after the popup is shown
+			Assert.Single(screen.Split("\n\n", StringSplitOptions.RemoveEmptyEntries));
+			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", session.Run("frames 90", "show"));
 		}
 	}
 
