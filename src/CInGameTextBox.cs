@@ -192,6 +192,13 @@ public class CInGameTextBox
         if(CController.useOnScreenKeyboard && CController.onScreenKeyboard != null && CController.onScreenKeyboard.GetKeyboardObject() == null){
             hideEntryWindow(); //deals with weird on-screen scenario.
         }
+        // The on-screen keyboard's text shows in the entry box, and its Enter finishes the entry.
+        if(CController.useOnScreenKeyboard && m_chatInputShowing && CController.onScreenKeyboard.GetKeyboardObject() != null){
+            UpdateChat();
+            if(CController.onScreenKeyboard.IsDone()){
+                readyToFinish = true;
+            }
+        }
         // Any change to the typed text counts as player activity.
         if (m_ChatInput != null && m_ChatInput.value != m_lastInputString){
             m_lastInputString = m_ChatInput.value;
