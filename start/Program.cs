@@ -7,7 +7,10 @@
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   show              each active widget with its text: what the screen shows
 //   quit              ends the program
+// A level that the code loads (Application.LoadLevel and its kin) is filled from the view
+// Resources/levels/<name>.prefab when there is one: its top objects become the scene's roots.
 using System;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -17,6 +20,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		EngineLoop.LevelLoaded += FillLevel;
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -37,7 +41,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The first scene: "ControllerObject" with CController, its overlay camera and anchor and the
+	/// The first scene: "ControllerObject" with CController and its audio source, its overlay camera and anchor and the
 	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
 	/// plug-in's object.
 	/// </summary>
@@ -56,8 +60,28 @@ public static class Program
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
 		downloadingScreen.name = "DownloadingScreenTemplate";
 		downloadingScreen.transform.parent = controller.transform;
+		// the music plays from the controller's audio source (CSoundManager.playMusic)
+		controller.AddComponent<AudioSource>();
 		controller.AddComponent<CController>();
 		return controller;
+	}
+
+	/// <summary>
+	/// What the level holds: the top objects of its view, made roots of the scene.
+	/// </summary>
+	static void FillLevel(string level)
+	{
+		GameObject view = Resources.Load("levels/" + level) as GameObject;
+		if (view == null)
+		{
+			return;
+		}
+		GameObject holder = (GameObject)UnityEngine.Object.Instantiate(view);
+		foreach (Transform root in new System.Collections.Generic.List<Transform>(holder.transform.Cast<Transform>()))
+		{
+			root.parent = null;
+		}
+		UnityEngine.Object.DestroyImmediate(holder);
 	}
 
 	static GameObject AddChild(GameObject parent, string name)
