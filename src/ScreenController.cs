@@ -8,9 +8,6 @@ using UnityEngine;
 /// </summary>
 class ScreenController
 {
-	//! the roots of the game level, in the order they are made; CGame is put on the last
-	private static readonly string[] GAME_LEVEL_ROOTS = { "Hud", "Switch", "GameController" };
-
 	private readonly CController m_controller;
 
 	internal ScreenController(CController controller)
@@ -114,9 +111,9 @@ class ScreenController
 	}
 
 	/// <summary>
-	/// Starts a game: the load restarts from its first stage, and the game level is made - the HUD,
-	/// the switch menu and the "GameController" object with its CGame, which registers itself as
-	/// the controller's game when it wakes.
+	/// Starts a game: the load restarts from its first stage, and the game level is loaded in place
+	/// of the menu's scene - the HUD, the switch menu and the "GameController" object with its CGame,
+	/// which registers itself as the controller's game when it wakes.
 	/// </summary>
 	internal void StartNormalGame()
 	{
@@ -124,31 +121,7 @@ class ScreenController
 		m_controller.LoadingStage = CController.LOADING_STATE.LOADING_STATE_STARTED;
 		m_controller.LoadingProgress = 0.0f;
 
-		GameObject gameController = null;
-		for (int i = 0; i < GAME_LEVEL_ROOTS.Length; i++)
-		{
-			string rootName = GAME_LEVEL_ROOTS[i];
-			GameObject root = GameObject.Find(rootName);
-			if (root == null)
-			{
-				GameObject prefab = (GameObject)Resources.Load("prefabs/" + rootName);
-				if (prefab != null)
-				{
-					root = (GameObject)GameObject.Instantiate(prefab);
-				}
-				else
-				{
-					root = new GameObject();
-				}
-				root.name = rootName;
-			}
-			gameController = root;
-		}
-
-		if (gameController.GetComponent<CGame>() == null)
-		{
-			gameController.AddComponent<CGame>();
-		}
+		Application.LoadLevel("Game");
 	}
 
 	/// <summary>

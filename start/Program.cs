@@ -5,6 +5,8 @@
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
+//                     OnPress false; no click)
 //   show              each active widget with its text: what the screen shows
 //   quit              ends the program
 // A level that the code loads (Application.LoadLevel and its kin) is filled from the view
@@ -76,8 +78,11 @@ public static class Program
 		{
 			return;
 		}
+		// made asleep, so that each top object wakes as a root under its own name, in order
+		view.SetActive(false);
 		GameObject holder = (GameObject)UnityEngine.Object.Instantiate(view);
-		foreach (Transform root in new System.Collections.Generic.List<Transform>(holder.transform.Cast<Transform>()))
+		view.SetActive(true);
+		foreach (Transform root in holder.transform.Cast<Transform>().ToList())
 		{
 			root.parent = null;
 		}
@@ -113,6 +118,19 @@ public static class Program
 			return string.Empty;
 		case "click":
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "hold":
+			if (!(Widget(words, 3) is GameObject held))
+			{
+				return "not found: " + Path(words);
+			}
+			if (!UICamera.IsTouchable(held))
+			{
+				return "not touchable: " + words[1];
+			}
+			UICamera.Notify(held, "OnPress", true);
+			Execute("frames " + words[2]);
+			UICamera.Notify(held, "OnPress", false);
+			return string.Empty;
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
