@@ -6,6 +6,8 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   drag PATH DX [DY] a drag on the widget at PATH by DX (and DY) pixels, then its release
+//   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
+//                     OnPress false; no click)
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   touch             a finger on the screen for one frame (Input.touches)
@@ -13,11 +15,12 @@
 //                     with the device's own keyboard open instead, CAPTION is its text, then Return
 //   pause, resume     the program goes to the background and comes back (OnApplicationPause)
 //   quit              ends the program
-// A level that Application.LoadLevel* loads is made from the view Resources/levels/<level>.prefab
-// when there is one: each object under its root becomes a root object of the scene.
+// A level that the code loads (Application.LoadLevel and its kin) is filled from the view
+// Resources/levels/<name>.prefab when there is one: its top objects become the scene's roots.
 // Application.LoadLevel(0), the first scene again, makes what the first scene holds again.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -27,8 +30,8 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		EngineLoop.LevelLoaded += FillLevel;
 		EngineLoop.LevelLoaded += delegate(string level) { if (level == "0") CreateFirstScene(); };
-		EngineLoop.LevelLoaded += CreateLevel;
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -49,7 +52,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The first scene: "ControllerObject" with CController and the audio source of the music, its overlay camera and anchor and the
+	/// The first scene: "ControllerObject" with CController and its audio source, its overlay camera and anchor and the
 	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
 	/// plug-in's object.
 	/// </summary>
@@ -68,29 +71,31 @@ public static class Program
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
 		downloadingScreen.name = "DownloadingScreenTemplate";
 		downloadingScreen.transform.parent = controller.transform;
+		// the music plays from the controller's audio source (CSoundManager.playMusic)
 		controller.AddComponent<AudioSource>();
 		controller.AddComponent<CController>();
 		return controller;
 	}
 
 	/// <summary>
-	/// What a level holds: the objects under the root of its view, each made a root of the scene.
+	/// What the level holds: the top objects of its view, made roots of the scene.
 	/// </summary>
-	static void CreateLevel(string level)
+	static void FillLevel(string level)
 	{
-		if (!System.IO.File.Exists(System.IO.Path.Combine(Application.dataPath, "Resources", "levels", level + ".prefab")))
+		GameObject view = Resources.Load("levels/" + level) as GameObject;
+		if (view == null)
 		{
 			return;
 		}
-		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("levels/" + level));
-		foreach (Transform child in new System.Collections.Generic.List<Transform>(root.GetComponentsInChildren<Transform>(true)))
+		// made asleep, so that each top object wakes as a root under its own name, in order
+		view.SetActive(false);
+		GameObject holder = (GameObject)UnityEngine.Object.Instantiate(view);
+		view.SetActive(true);
+		foreach (Transform root in holder.transform.Cast<Transform>().ToList())
 		{
-			if (child.parent == root.transform)
-			{
-				child.parent = null;
-			}
+			root.parent = null;
 		}
-		UnityEngine.Object.Destroy(root);
+		UnityEngine.Object.DestroyImmediate(holder);
 	}
 
 	static GameObject AddChild(GameObject parent, string name)
@@ -122,6 +127,19 @@ public static class Program
 			return string.Empty;
 		case "click":
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "hold":
+			if (!(Widget(words, 3) is GameObject held))
+			{
+				return "not found: " + Path(words);
+			}
+			if (!UICamera.IsTouchable(held))
+			{
+				return "not touchable: " + words[1];
+			}
+			UICamera.Notify(held, "OnPress", true);
+			Execute("frames " + words[2]);
+			UICamera.Notify(held, "OnPress", false);
+			return string.Empty;
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "drag":
@@ -175,16 +193,16 @@ public static class Program
 		return sb.ToString();
 	}
 
-	static GameObject Widget(string[] words, int needed)
-	{
-		return words.Length >= needed ? GameObject.Find(words[1]) : null;
-	}
-
 	/// "DX" or "DX DY": how far a drag moves, in pixels.
 	static Vector2 Delta(string text)
 	{
 		string[] parts = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
+	}
+
+	static GameObject Widget(string[] words, int needed)
+	{
+		return words.Length >= needed ? GameObject.Find(words[1]) : null;
 	}
 
 	static string Path(string[] words)
