@@ -12,7 +12,8 @@
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   touch             a finger on the screen for one frame (Input.touches)
 //   key CAPTION       a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey);
-//                     with the device's own keyboard open instead, CAPTION is its text, then Return
+//                     with the device's own keyboard open instead, CAPTION becomes its text (Enter
+//                     or Done: its Return)
 //   pause, resume     the program goes to the background and comes back (OnApplicationPause)
 //   quit              ends the program
 // A level that the code loads (Application.LoadLevel and its kin) is filled from the view
@@ -164,7 +165,9 @@ public static class Program
 				keyboard.PressKey(line.Trim().Substring(4));
 				return string.Empty;
 			}
-			return TouchScreenKeyboard.Feed(line.Trim().Substring(4), true) ? string.Empty : "no keyboard open";
+			string caption = line.Trim().Substring(4);
+			bool done = caption == "Enter" || caption == "Done";
+			return TouchScreenKeyboard.Feed(done ? null : caption, done) ? string.Empty : "no keyboard open";
 		case "pause":
 		case "resume":
 			EngineLoop.SetPaused(words[0] == "pause");

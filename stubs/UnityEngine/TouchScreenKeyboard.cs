@@ -24,12 +24,12 @@ namespace UnityEngine
 			return s_last;
 		}
 
-		/// Types into the keyboard opened last: its text becomes the given text; done (Return or
-		/// Cancel pressed) closes it. Returns false when no keyboard is open.
+		/// Types into the keyboard opened last: its text becomes the given text (null leaves it); done
+		/// (Return or Cancel pressed) closes it. Returns false when no keyboard is open.
 		public static bool Feed(string text, bool done, bool canceled = false)
 		{
 			if (s_last == null || s_last.done) return false;
-			s_last.text = text;
+			if (text != null) s_last.text = text;
 			if (done)
 			{
 				s_last.done = true;

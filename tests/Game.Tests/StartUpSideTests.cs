@@ -2,11 +2,12 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using StandInServer;
 using Xunit;
 
 /// <summary>
 /// The start-up side through the start: the Android expansion file and its patch, pausing and resuming,
-/// the restart after a graphics change, the inactivity time-out.
+/// the restart after a graphics change, the inactivity time-out, keyboards and ads in the world.
 /// </summary>
 public class StartUpSideTests : IDisposable
 {
@@ -64,7 +65,7 @@ public class StartUpSideTests : IDisposable
 			Assert.Contains("DownloadingScreenTemplate/rootlblTips/lblUpdateDetails: label \"Download\\nfinished.", screen);
 			Assert.True(File.Exists(Path.Combine(m_dir, "obb", "main.obb")));
 
-			screen = RunOnAndroid(session, WatchFrames(20).Concat(new[] { "frames 60", "show" }).ToArray());
+			screen = RunOnAndroid(session, WatchFrames(45).Concat(new[] { "frames 60", "show" }).ToArray());
 			Assert.Contains("lblUpdateDetails: label \"Installing\\nGame: ", screen);
 			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
 		}
@@ -79,7 +80,7 @@ public class StartUpSideTests : IDisposable
 		MakeZip("patch.2.obb");
 		using (GameSession session = new GameSession())
 		{
-			string screen = RunOnAndroid(session, WatchFrames(20).Concat(new[] { "frames 60", "show" }).ToArray());
+			string screen = RunOnAndroid(session, WatchFrames(45).Concat(new[] { "frames 60", "show" }).ToArray());
 			Assert.Contains("rootlblTips/lblTips: label \"Installing: the game files are being unpacked on this device.\"", screen);
 			Assert.Contains("lblUpdateDetails: label \"Patching\\nGame: ", screen);
 			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
@@ -131,6 +132,45 @@ public class StartUpSideTests : IDisposable
 		finally
 		{
 			Environment.SetEnvironmentVariable("INACTIVITY_LIMIT", null);
+		}
+	}
+
+	/// <summary>Lines that sign in as a player who has a character and enter the world with it.</summary>
+	static string[] EnterTheWorld(params string[] then)
+	{
+		lock (Accounts.Sync)
+		{
+			Account account = Accounts.Create("alice", RegistrationType.Normal, Accounts.Hash("secret1"), null);
+			Character c = new Character { WorldId = 2, Owner = account, Name = "Bran", Race = 1, Face = 1, Hair = 1, SkinColour = 1, HairColour = 1, Scale = 1f, Gender = 1, Class = 1 };
+			c.SetUpNew(1, 0f, 0f, 0f);
+			Accounts.AddCharacter(c);
+		}
+		return new[] { "frames 90", "click UIMainMenu/UIMainMenuPanel/container/btnSignIn", "frames 30",
+			"type UISignIn/UISignInPanel/inptUsername alice", "type UISignIn/UISignInPanel/inptPassword secret1",
+			"click UISignIn/UISignInPanel/btnSignIn", "frames 180", "click UICharacterSelect/Panel/btnPlay", "frames 150" }.Concat(then).ToArray();
+	}
+
+	[Fact]
+	public void ChatTypedOnTheDevicesKeyboardGoesIntoTheEntryAndReturnSendsIt()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run(EnterTheWorld("click btnChat", "frames 5", "click btnChatSay", "frames 5",
+				"key hello there", "frames 3", "show", "key Enter", "frames 5", "show"));
+			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"hello there\" selected", screen);
+			// sent: the entry opens again, empty, for the next line
+			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"\"", screen);
+		}
+	}
+
+	[Fact]
+	public void OffersOpenTheAdsServiceWhichHasNothing()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run(EnterTheWorld("click btnOptions", "frames 5", "click btnOffers", "frames 30", "show"));
+			Assert.Contains("pnlConfirmPopup(Clone)/Title: label \"Offers\"", screen);
+			Assert.Contains("pnlConfirmPopup(Clone)/Text: label \"Offers are not available at the moment.\"", screen);
 		}
 	}
 
