@@ -88,17 +88,6 @@ public class StartUpSideTests : IDisposable
 	}
 
 	[Fact]
-	public void PausingAndResumingAtTheMainMenuComesBackToTheMainMenu()
-	{
-		using (GameSession session = new GameSession())
-		{
-			string screen = session.Run("frames 90", "pause", "frames 2", "resume", "frames 30", "show");
-			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
-			Assert.Contains("btnSignIn/Account: label \"Guest\"", screen);
-		}
-	}
-
-	[Fact]
 	public void RestoringTheGraphicsDefaultsClosesTheProgramAndItStartsAgain()
 	{
 		using (GameSession session = new GameSession())
@@ -160,6 +149,19 @@ public class StartUpSideTests : IDisposable
 			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"hello there\" selected", screen);
 			// sent: the entry opens again, empty, for the next line
 			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"\"", screen);
+		}
+	}
+
+	[Fact]
+	public void GoingToTheBackgroundInTheWorldLeavesTheGameAndResumingOpensTheMainMenu()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run(EnterTheWorld("show", "pause", "resume", "frames 150", "show"));
+			int resumed = screen.LastIndexOf("\n\n", screen.Length - 2);
+			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatToggle/btnChatToggle", screen.Substring(0, resumed));
+			Assert.DoesNotContain("Switch/Switch Camera", screen.Substring(resumed));
+			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnContinue: button", screen.Substring(resumed));
 		}
 	}
 
