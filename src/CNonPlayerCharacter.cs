@@ -734,9 +734,9 @@ class CNonPlayerCharacter : CCharacter
     /// <returns>The opinion we have of the character.</returns>
     public override int GetOpinionOf(CCharacter otherCharacter)
     {
-        // Only other-player characters use the actor's opinion; everything else, or an NPC with no
-        // actor, gets 100.
-        if (otherCharacter.GetCharacterType() == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_OTHER_PLAYER && m_theActor != null)
+        // Only player characters (this device's player and the others) use the actor's opinion;
+        // everything else, or an NPC with no actor, gets 100.
+        if ((otherCharacter.GetCharacterType() == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_THE_PLAYER || otherCharacter.GetCharacterType() == CCharacter.CHARACTER_TYPE.CHARACTER_TYPE_OTHER_PLAYER) && m_theActor != null)
         {
             return m_theActor.GetOpinion();
         }

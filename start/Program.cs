@@ -5,6 +5,8 @@
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   hold KEY N        holds the key (w, a, s, d ...) down for N frames, then lets it go
+//   point X Y         puts the pointer at screen position X Y (pixels from the bottom left), where the next tap falls
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
@@ -111,6 +113,24 @@ public static class Program
 				EngineLoop.Step();
 				Thread.Sleep(FRAME_MILLISECONDS);
 			}
+			return string.Empty;
+		case "hold":
+			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
+			{
+				return "usage: hold KEY FRAMES";
+			}
+			Input.SetKey(key, true);
+			Execute("frames " + words[2]);
+			Input.SetKey(key, false);
+			return Execute("frames 1");
+		case "point":
+			string[] xy = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (xy.Length < 3 || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ||
+				!float.TryParse(xy[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+			{
+				return "usage: point X Y";
+			}
+			Input.mousePosition = new Vector3(x, y, 0f);
 			return string.Empty;
 		case "click":
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);

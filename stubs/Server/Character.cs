@@ -50,6 +50,14 @@ namespace StandInServer
 		public readonly int[] HudSlotTypes = new int[HudSlots];
 		public readonly int[] HudSlotIds = new int[HudSlots];
 
+		/// <summary>The skills it knows (ids of the client's TextFiles/skills_list.txt), each at level 1.</summary>
+		public readonly System.Collections.Generic.List<int> Skills = new System.Collections.Generic.List<int>();
+
+		/// <summary>The skill a new character of every class starts with, on the first slot of its hot-bar.</summary>
+		public const int FirstSkill = 1;
+		/// <summary>ICON_TYPE.SKILL of the client: a hot-bar slot holding a skill.</summary>
+		public const int SkillSlot = 1;
+
 		public const float AttackRange = 1.0f;
 		public const int AttackSpeed = 1000;
 		public const float MaxSpeed = 5.0f;
@@ -95,7 +103,7 @@ namespace StandInServer
 			return classType >= 1 && classType < s_classAttributes.Length;
 		}
 
-		/// <summary>A new character of its class: base attributes, full health and energy, empty hot-bar, at the start point.</summary>
+		/// <summary>A new character of its class: base attributes, full health and energy, its first skill on the hot-bar, at the start point.</summary>
 		public void SetUpNew(int zone, float x, float y, float z)
 		{
 			int[] a = s_classAttributes[IsClass(Class) ? Class : 0];
@@ -113,6 +121,9 @@ namespace StandInServer
 				HudSlotTypes[i] = 0;
 				HudSlotIds[i] = -1;
 			}
+			Skills.Add(FirstSkill);
+			HudSlotTypes[0] = SkillSlot;
+			HudSlotIds[0] = FirstSkill;
 		}
 	}
 }

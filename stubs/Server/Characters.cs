@@ -172,9 +172,10 @@ namespace StandInServer
 			o.Write(c.Direction);
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
-			o.WriteVariableUInt32(0);	// other players in the zone
+			WriteOtherPlayers(s, o);
 			o.WriteVariableInt32(0);	// friends
 			Send(s, o);
+			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			Log(c.Name + " entered zone " + c.Zone);
 		}
@@ -226,7 +227,13 @@ namespace StandInServer
 			o.Write(c.Experience);
 			o.WriteVariableInt32(0);	// PVP experience
 			o.WriteVariableInt32(0);	// abilities
-			o.WriteVariableInt32(0);	// skills
+			o.WriteVariableInt32(c.Skills.Count);
+			foreach (int skill in c.Skills) {
+				o.WriteVariableInt32(skill);
+				o.WriteVariableInt32(1);	// level
+				o.WriteVariableInt32(1);	// compiled level
+				o.Write(0f);				// seconds until it is ready
+			}
 			WriteStats(o, c);
 			o.WriteVariableInt32(c.Level);
 			o.WriteVariableInt32(c.Coins);

@@ -82,6 +82,7 @@ namespace StandInServer
 		private void OnLogout(Session s)
 		{
 			Log("logout " + s.Account.Name);
+			LeaveWorld(s);
 			s.Account = null;
 			s.SessionId = 0;
 			s.Character = null;

@@ -20,7 +20,7 @@ namespace StandInServer
 	/// A world: a NetServer on 127.0.0.1 with the client's application identifier, polled on its own thread.
 	/// Each data message starts with its CommandType; Dispatch reads the rest in the layout that the client's
 	/// NetworkManager writes it and answers in the layout that NetworkManager reads. The handlers are grouped by
-	/// area in the other parts of this class (SignIn.cs, Characters.cs); a new area adds its file and its cases.
+	/// area in the other parts of this class (SignIn.cs, Characters.cs, World.cs); a new area adds its file and its cases.
 	/// </summary>
 	public partial class WorldServer
 	{
@@ -91,6 +91,9 @@ namespace StandInServer
 		private void Loop()
 		{
 			while (m_running) {
+				lock (Accounts.Sync) {
+					Tick();
+				}
 				NetIncomingMessage msg = m_server.ReadMessage();
 				if (msg == null) {
 					Thread.Sleep(2);
@@ -115,6 +118,10 @@ namespace StandInServer
 							m_sessions[msg.SenderConnection] = new Session { Connection = msg.SenderConnection };
 							Log("connected " + msg.SenderConnection.RemoteEndPoint);
 						} else if (status == NetConnectionStatus.Disconnected) {
+							Session gone;
+							if (m_sessions.TryGetValue(msg.SenderConnection, out gone)) {
+								LeaveWorld(gone);
+							}
 							m_sessions.Remove(msg.SenderConnection);
 							Log("disconnected " + msg.SenderConnection.RemoteEndPoint + " " + reason);
 						}
@@ -180,6 +187,42 @@ namespace StandInServer
 				case CommandType.FinishedZoning:
 					if (ReadSession(s, m)) {
 						OnFinishedZoning(s);
+					}
+					break;
+				// the zone (World.cs)
+				case CommandType.PlayerMove:
+					if (ReadSession(s, m)) {
+						OnPlayerMove(s, m);
+					}
+					break;
+				case CommandType.StartAttackingNPC:
+					if (ReadSession(s, m)) {
+						OnStartAttacking(s, m);
+					}
+					break;
+				case CommandType.StopAttackingNPC:
+					if (ReadSession(s, m)) {
+						OnStopAttacking(s, m);
+					}
+					break;
+				case CommandType.UseSkillOnNPC:
+					if (ReadSession(s, m)) {
+						OnUseSkill(s, m);
+					}
+					break;
+				case CommandType.SkillBarUpdate:
+					if (ReadSession(s, m)) {
+						OnSkillBarUpdate(s, m);
+					}
+					break;
+				case CommandType.RessurectionRequest:
+					if (ReadSession(s, m)) {
+						OnResurrectionRequest(s, m);
+					}
+					break;
+				case CommandType.GeneralChat:
+					if (ReadSession(s, m)) {
+						OnChat(s, m);
 					}
 					break;
 				default:
