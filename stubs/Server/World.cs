@@ -86,8 +86,8 @@ namespace StandInServer
 
 		/// <summary>The mobs of the zones: a weak wolf and a strong boar near the start point of zone 1.</summary>
 		private static readonly MobSpawn[] s_spawns = {
-			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 30, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 20, Coins = 5 },
-			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 150, Damage = 45, Defence = 4, AttackSpeed = 1500, X = -4f, Z = 5f, Experience = 80, Coins = 12 },
+			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 120, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 20, Coins = 5 },
+			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 400, Damage = 60, Defence = 4, AttackSpeed = 1000, X = -4f, Z = 5f, Experience = 80, Coins = 12 },
 		};
 
 		/// <summary>The skills a character knows: id, the status effect it puts on its target, its level, seconds it lasts, damage a second; bonus damage; recharge seconds.</summary>
@@ -104,7 +104,7 @@ namespace StandInServer
 
 		/// <summary>The skills, as TextFiles/skills_list.txt and status_effects_list.txt describe them to the client.</summary>
 		private static readonly SkillRule[] s_skills = {
-			new SkillRule { Id = 1, StatusEffect = 1, EffectSeconds = 6, EffectDamagePerSecond = 2, BonusDamage = 5, RechargeSeconds = 6, EnergyCost = 5 },
+			new SkillRule { Id = 1, StatusEffect = 1, EffectSeconds = 3, EffectDamagePerSecond = 2, BonusDamage = 5, RechargeSeconds = 6, EnergyCost = 5 },
 		};
 
 		private const float RespawnMobSeconds = 20f;
@@ -360,12 +360,13 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// RessurectionRequest: with an item (byte), item id. A dead player stands up again at the zone's
-		/// start point with half its health (RespawnPlayer to everyone in the zone).
+		/// RessurectionRequest: with an item (byte), the item's inventory id. A dead player stands up again:
+		/// with a scroll where it fell, with all its health; at the leystone (the zone's start point) with
+		/// half of it. RespawnPlayer goes to everyone in the zone: count, then id, position, health.
 		/// </summary>
 		private void OnResurrectionRequest(Session s, NetIncomingMessage m)
 		{
-			m.ReadByte();
+			bool withItem = m.ReadByte() == 1;
 			m.ReadVariableInt32();
 			Character c = s.Character;
 			Fighter f = FighterOf(s);
@@ -374,10 +375,14 @@ namespace StandInServer
 			}
 			f.Dead = false;
 			f.Target = null;
-			c.Health = c.MaxHealth / 2;
-			c.X = StartX;
-			c.Y = StartY;
-			c.Z = StartZ;
+			if (withItem) {
+				c.Health = c.MaxHealth;
+			} else {
+				c.Health = c.MaxHealth / 2;
+				c.X = StartX;
+				c.Y = StartY;
+				c.Z = StartZ;
+			}
 			List<Session> everyone = PlayersIn(c.Zone, s);
 			everyone.Add(s);
 			foreach (Session to in everyone) {
