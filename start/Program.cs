@@ -4,7 +4,7 @@
 // device would act:
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
-//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
 //                     OnPress false; no click)
 //   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
@@ -154,7 +154,7 @@ public static class Program
 			Input.mousePosition = new Vector3(x, y, 0f);
 			return string.Empty;
 		case "type":
-			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2] == "\"\"" ? string.Empty : words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
 		case "sounds":

@@ -80,14 +80,15 @@ namespace StandInServer
 			public int AttackSpeed;
 			public float X;
 			public float Z;
+			/// <summary>Experience it is worth, in hundredths of a level at level 1 (less at higher levels).</summary>
 			public int Experience;
 			public int Coins;
 		}
 
 		/// <summary>The mobs of the zones: a weak wolf and a strong boar near the start point of zone 1.</summary>
 		private static readonly MobSpawn[] s_spawns = {
-			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 120, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 20, Coins = 5 },
-			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 400, Damage = 60, Defence = 4, AttackSpeed = 1000, X = -4f, Z = 5f, Experience = 80, Coins = 12 },
+			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 120, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 100, Coins = 5 },
+			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 400, Damage = 60, Defence = 4, AttackSpeed = 1000, X = -4f, Z = 5f, Experience = 300, Coins = 12 },
 		};
 
 		/// <summary>The skills a character knows: id, the status effect it puts on its target, its level, seconds it lasts, damage a second; bonus damage; recharge seconds.</summary>
@@ -598,9 +599,10 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// The mob died by the player's hand: the player gets the experience and coins (WonCombat: template,
-		/// mob id, experience gained, coins gained, experience now, leaderboard, items, then the inventory with
-		/// its money); the mob disappears a little later and comes back after a while.
+		/// The mob died by the player's hand: the player gets the experience and coins (WonCombat, in the order
+		/// CDeathReport takes them: template, mob id, killer, experience gained, experience now, coins gained,
+		/// items, then the inventory with its money), and a level when its experience passes 100 (LevelUp);
+		/// the mob comes back after a while.
 		/// </summary>
 		private void KillMob(Mob mob, Session killer)
 		{
@@ -613,18 +615,34 @@ namespace StandInServer
 					f.Target = null;
 				}
 			}
-			c.Experience = Math.Min(99.9f, c.Experience + mob.Experience / (float)(c.Level * 2));
+			int levelBefore = c.Level;
+			int experience = mob.Experience / c.Level;
+			c.Experience += experience;
+			while (c.Experience >= 100f) {
+				c.Experience -= 100f;
+				++c.Level;
+			}
 			c.Coins += mob.Coins;
 			NetOutgoingMessage o = Reply(CommandType.WonCombat);
 			o.WriteVariableInt32(mob.Template);
 			o.WriteVariableInt32((int)mob.Id);
-			o.WriteVariableInt32(mob.Experience);
-			o.WriteVariableInt32(mob.Coins);
+			o.WriteVariableInt32((int)c.Id);	// the killer
+			o.WriteVariableInt32(experience);
 			o.Write(c.Experience);
-			o.WriteVariableInt32(-1);	// leaderboard
+			o.WriteVariableInt32(mob.Coins);
 			o.WriteVariableInt32(0);	// items gained
 			WriteInventoryWithMoney(o, c);
 			Send(killer, o);
+			if (c.Level > levelBefore) {
+				// LevelUp: the new level, then the quests now available and those not yet (none)
+				c.Health = c.MaxHealth;
+				NetOutgoingMessage up = Reply(CommandType.LevelUp);
+				up.WriteVariableInt32(c.Level);
+				up.WriteVariableInt32(0);
+				up.WriteVariableInt32(0);
+				Send(killer, up);
+				Log(c.Name + " reaches level " + c.Level);
+			}
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
 		}
 
