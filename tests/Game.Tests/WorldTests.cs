@@ -1,0 +1,223 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using StandInServer;
+using Xunit;
+
+/// <summary>
+/// In the world, after signing in and entering it with a warrior standing at the start point of zone 1,
+/// where the stand-in keeps a wolf (on screen at 783 311) and a boar (at 192 340): the zone with its
+/// characters, movement, targeting and combat, death and respawn, the HUD, chat, sound and music.
+/// </summary>
+public class WorldTests
+{
+	const string Hud = "Hud/Hud Camera/Anchor/pnlHud";
+	const string Mobs = "GameController/Game Objects/Mobs and Players";
+	const string Chat = "Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/pnlClippedChatWindow/txtClippedChat";
+
+	/// <summary>An account on the stand-in with a level 1 warrior on world 2 at the start point of zone 1.</summary>
+	static void NewPlayer(string account, string character)
+	{
+		lock (Accounts.Sync)
+		{
+			Account a = Accounts.Create(account, RegistrationType.Normal, Accounts.Hash("secret1"), null);
+			Character c = new Character { WorldId = 2, Owner = a, Name = character, Race = 1, Face = 1, Hair = 1, Scale = 1f, Gender = 1, Class = 1 };
+			c.SetUpNew(1, 0f, 0f, 0f);
+			Accounts.AddCharacter(c);
+		}
+	}
+
+	/// <summary>Sign in from the main menu, play the character the list shows, then the lines.</summary>
+	static string[] InTheWorld(string account, params string[] then)
+	{
+		string[] first =
+		{
+			"frames 90",
+			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
+			"frames 30",
+			"type UISignIn/UISignInPanel/inptUsername " + account,
+			"type UISignIn/UISignInPanel/inptPassword secret1",
+			"click UISignIn/UISignInPanel/btnSignIn",
+			"frames 180",
+			"click UICharacterSelect/Panel/btnPlay",
+			"frames 150",
+		};
+		string[] lines = new string[first.Length + then.Length];
+		first.CopyTo(lines, 0);
+		then.CopyTo(lines, first.Length);
+		return lines;
+	}
+
+	/// <summary>The part of the output after the n-th "show" of the lines (0 the first).</summary>
+	static string Shown(string output, int n)
+	{
+		string[] parts = output.Split("\n\n");
+		return n < parts.Length ? parts[n] : string.Empty;
+	}
+
+	[Fact]
+	public void ZoneStandsWithThePlayerAndTwoMobs()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			string screen = session.Run(InTheWorld("alice", "show"));
+			Assert.Contains(Mobs + "/Wolf (1)/floatyLabelTemplate(Clone)/lblName: label \"Wolf (1)\"", screen);
+			Assert.Contains(Mobs + "/Boar (2)/floatyLabelTemplate(Clone)/lblName: label \"Boar (5)\"", screen);
+			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", screen);
+			Assert.DoesNotContain("LoadingScreen", screen);
+		}
+	}
+
+	[Fact]
+	public void MovementReachesTheOtherPlayers()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			NewPlayer("maeve", "Maeve");
+			// Maeve stays at the start point while Bran walks 5 steps ahead; then she taps where he stands now.
+			Task<string> watcher = Task.Run(() => RunAnother(session, InTheWorld("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
+			session.Run(InTheWorld("alice", "key w 30", "frames 400"));
+			string watched = watcher.Result;
+			lock (Accounts.Sync)
+			{
+				Character bran = Accounts.CharactersOf(Accounts.Find("alice"), 2)[0];
+				Assert.InRange(bran.Z, 4f, 7f);
+			}
+			Assert.Contains(Mobs + "/Bran (1)/floatyLabelTemplate(Clone)/lblName: label \"Bran\"", watched);
+			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Bran (1)\"", watched);
+		}
+	}
+
+	[Fact]
+	public void SkillAndBlowsBringTheWolfDownAndItsBleedingRunsOut()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			string output = session.Run(InTheWorld("alice",
+				"point 783 311", "click clickableLayer", "frames 5", "show",
+				"click btnAttack", "frames 60", "click skill_rend/ImageObject", "frames 15", "show",
+				"frames 120", "show",
+				"frames 300", "show"));
+			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Wolf (1)\"", Shown(output, 0));
+			Assert.Contains(Hud + "/npcStatusRoot/pbNPCHealth: bar 1.00", Shown(output, 0));
+			Assert.Contains(Hud + "/objTargetStatusEffectGrid/status_icon_Bleeding/ImageObject: button", Shown(output, 1));
+			Assert.Matches("pbNPCHealth: bar 0\\.[0-8]", Shown(output, 1));
+			Assert.DoesNotContain("status_icon_Bleeding", Shown(output, 2));
+			Assert.DoesNotContain("Wolf (1)", Shown(output, 3));
+		}
+	}
+
+	[Fact]
+	public void TheBoarKillsThePlayerWhoRisesAtTheLeystone()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			string output = session.Run(InTheWorld("alice",
+				"point 192 340", "click clickableLayer", "frames 5", "click btnAttack", "frames 150", "show",
+				"click btnResWithLeystone", "frames 30", "show"));
+			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.00", Shown(output, 0));
+			Assert.Contains(Hud + "/objResPopup(Clone)/lblTitle: label \"You have died.\"", Shown(output, 0));
+			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.50", Shown(output, 1));
+			Assert.DoesNotContain("objResPopup", Shown(output, 1));
+		}
+	}
+
+	[Fact]
+	public void HudShowsHealthTheSkillOnTheHotBarAndTheLevelUp()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			string output = session.Run(InTheWorld("alice", "show",
+				"point 783 311", "click clickableLayer", "frames 5", "click skill_rend/ImageObject", "frames 420", "show"));
+			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", Shown(output, 0));
+			Assert.Contains(Hud + "/skill_rend/ImageObject: button", Shown(output, 0));
+			Assert.Contains(Hud + "/pnlLevel/objNotifyLevel/lblNotifyLevel: label \"Level up!\"", Shown(output, 1));
+			Assert.DoesNotContain("Wolf (1)", Shown(output, 1));
+		}
+	}
+
+	[Fact]
+	public void ChatLinesGoOutAndComeBackOnTheirChannel()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			string output = session.Run(InTheWorld("alice",
+				"click btnChat", "frames 3", "click btnChatSay", "frames 3",
+				"type chatInput Hello there", "frames 20",
+				"type chatInput \"\"", "frames 20",
+				"type chatInput s Is anyone about in the village tonight, or are all of you out hunting wolves", "frames 20",
+				"show"));
+			string line = Array.Find(output.Split('\n'), l => l.StartsWith(Chat));
+			Assert.NotNull(line);
+			// said on the local channel, then shouted to the zone, wrapped in the width of the chat box
+			Assert.Equal(Chat + ": label \"Bran says: Hello there\\nBran shouts: Is anyone about in the\\nvillage tonight, or are all of you out\\nhunting wolves\"", line);
+		}
+	}
+
+	[Fact]
+	public void MusicPlaysAndTheWolfDiesWithItsSound()
+	{
+		using (GameSession session = new GameSession())
+		{
+			NewPlayer("alice", "Bran");
+			string output = session.Run(InTheWorld("alice", "sounds",
+				"point 783 311", "click clickableLayer", "frames 5", "click btnAttack", "frames 400", "sounds"));
+			Assert.Contains("ControllerObject: sound \"music_village\" loop", Shown(output, 0));
+			Assert.Contains(Mobs + "/Wolf (1): sound \"die_beast\"", Shown(output, 1));
+		}
+	}
+
+	/// <summary>
+	/// A second client beside the session's, with its own data folder, against the session's stand-in;
+	/// gives what it printed.
+	/// </summary>
+	static string RunAnother(GameSession session, string[] lines)
+	{
+		int patchPort = (int)typeof(GameSession).GetField("m_patchPort", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+		string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+		};
+		info.Environment["GAME_DATA_DIR"] = dataDir;
+		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + patchPort + "/";
+		try
+		{
+			using (Process game = Process.Start(info))
+			{
+				game.ErrorDataReceived += delegate { };
+				game.BeginErrorReadLine();
+				StringBuilder output = new StringBuilder();
+				game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+				game.BeginOutputReadLine();
+				foreach (string line in lines)
+				{
+					game.StandardInput.WriteLine(line);
+				}
+				game.StandardInput.WriteLine("quit");
+				Assert.True(game.WaitForExit(120000), "the second client did not end");
+				game.WaitForExit();
+				lock (output) return output.ToString();
+			}
+		}
+		finally
+		{
+			if (Directory.Exists(dataDir))
+			{
+				Directory.Delete(dataDir, true);
+			}
+		}
+	}
+}
