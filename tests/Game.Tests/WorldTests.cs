@@ -121,11 +121,14 @@ public class WorldTests
 			NewPlayer("alice", "Bran");
 			string output = session.Run(InTheWorld("alice",
 				"point 192 340", "click clickableLayer", "frames 5", "click btnAttack", "frames 150", "show",
+				"click btnResWithItem", "frames 10", "show", "click CancelButton", "frames 10",
 				"click btnResWithLeystone", "frames 30", "show"));
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.00", Shown(output, 0));
 			Assert.Contains(Hud + "/objResPopup(Clone)/lblTitle: label \"You have died.\"", Shown(output, 0));
-			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.50", Shown(output, 1));
-			Assert.DoesNotContain("objResPopup", Shown(output, 1));
+			// no scroll to revive with: the HUD's confirm popup offers the item shop
+			Assert.Contains("pnlConfirmPopup(Clone)/Text: label \"You do not have a Ficus Scroll.\\nGo to the item shop?\"", Shown(output, 1));
+			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.50", Shown(output, 2));
+			Assert.DoesNotContain("objResPopup", Shown(output, 2));
 		}
 	}
 
