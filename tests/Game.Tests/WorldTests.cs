@@ -73,7 +73,7 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void MovementReachesTheOtherPlayers()
+	public async Task MovementReachesTheOtherPlayers()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -82,7 +82,7 @@ public class WorldTests
 			// Maeve stays at the start point while Bran walks 5 steps ahead; then she taps where he stands now.
 			Task<string> watcher = Task.Run(() => RunAnother(session, InTheWorld("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
 			session.Run(InTheWorld("alice", "key w 30", "frames 400"));
-			string watched = watcher.Result;
+			string watched = await watcher;
 			lock (Accounts.Sync)
 			{
 				Character bran = Accounts.CharactersOf(Accounts.Find("alice"), 2)[0];
