@@ -338,6 +338,7 @@ namespace StandInServer
 				SendMobEffects(mob);
 			}
 			HitMob(s, mob, damage, 2, skillId);
+			SendStats(s);
 			Log(c.Name + " uses skill " + skillId + " on " + mob.Name + ": " + damage);
 		}
 
@@ -641,9 +642,18 @@ namespace StandInServer
 				up.WriteVariableInt32(0);
 				up.WriteVariableInt32(0);
 				Send(killer, up);
+				SendStats(killer);
 				Log(c.Name + " reaches level " + c.Level);
 			}
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
+		}
+
+		/// <summary>StatsUpdate: the player's stats as they are now (its energy after a skill, its health after a level).</summary>
+		private void SendStats(Session s)
+		{
+			NetOutgoingMessage o = Reply(CommandType.StatsUpdate);
+			WriteStats(o, s.Character);
+			Send(s, o);
 		}
 
 		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (none kept here).</summary>

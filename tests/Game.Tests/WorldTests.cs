@@ -142,6 +142,8 @@ public class WorldTests
 				"point 783 311", "click clickableLayer", "frames 5", "click skill_rend/ImageObject", "frames 420", "show"));
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", Shown(output, 0));
 			Assert.Contains(Hud + "/skill_rend/ImageObject: button", Shown(output, 0));
+			// the skill cost 5 of the warrior's 70 energy
+			Assert.Contains(Hud + "/playerStatusRoot/pbEnergy: bar 0.93", Shown(output, 1));
 			Assert.Contains(Hud + "/pnlLevel/objNotifyLevel/lblNotifyLevel: label \"Level up!\"", Shown(output, 1));
 			Assert.DoesNotContain("Wolf (1)", Shown(output, 1));
 		}
