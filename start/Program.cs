@@ -4,14 +4,17 @@
 // device would act:
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
-//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
 //   drag PATH DX [DY] a drag on the widget at PATH by DX (and DY) pixels, then its release
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
 //                     OnPress false; no click)
+//   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
+//   point X Y         the pointer put at screen position X Y (pixels from the bottom left), where
+//                     the next tap falls
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   touch             a finger on the screen for one frame (Input.touches)
-//   key CAPTION       a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey);
+//   keyboard CAPTION  a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey);
 //                     with the device's own keyboard open instead, CAPTION becomes its text (Enter
 //                     or Done: its Return)
 //   pause, resume     the program goes to the background and comes back (OnApplicationPause)
@@ -20,7 +23,6 @@
 // Resources/levels/<name>.prefab when there is one: its top objects become the scene's roots.
 // Application.LoadLevel(0), the first scene again, makes what the first scene holds again.
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -141,8 +143,26 @@ public static class Program
 			Execute("frames " + words[2]);
 			UICamera.Notify(held, "OnPress", false);
 			return string.Empty;
+		case "key":
+			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
+			{
+				return "usage: key KEY FRAMES";
+			}
+			Input.SetKey(key, true);
+			Execute("frames " + words[2]);
+			Input.SetKey(key, false);
+			return Execute("frames 1");
+		case "point":
+			string[] xy = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (xy.Length < 3 || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ||
+				!float.TryParse(xy[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+			{
+				return "usage: point X Y";
+			}
+			Input.mousePosition = new Vector3(x, y, 0f);
+			return string.Empty;
 		case "type":
-			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2] == "\"\"" ? string.Empty : words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "drag":
 			return Widget(words, 3) is GameObject bar ? (UICamera.Drag(bar, Delta(words[2])) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
@@ -154,18 +174,17 @@ public static class Program
 			EngineLoop.Step();
 			Input.SetTouches();
 			return string.Empty;
-		case "key":
-			OnScreenKeyboard keyboard = CController.onScreenKeyboard.GetKeyboardObject() != null ? CController.onScreenKeyboard.GetKeyboard() : null;
+		case "keyboard":
 			if (words.Length < 2)
 			{
-				return "no key";
+				return "usage: keyboard CAPTION";
 			}
-			if (keyboard != null)
+			string caption = line.Trim().Substring(9);
+			if (CController.onScreenKeyboard.GetKeyboardObject() != null)
 			{
-				keyboard.PressKey(line.Trim().Substring(4));
+				CController.onScreenKeyboard.GetKeyboard().PressKey(caption);
 				return string.Empty;
 			}
-			string caption = line.Trim().Substring(4);
 			bool done = caption == "Enter" || caption == "Done";
 			return TouchScreenKeyboard.Feed(done ? null : caption, done) ? string.Empty : "no keyboard open";
 		case "pause":
@@ -200,7 +219,7 @@ public static class Program
 	static Vector2 Delta(string text)
 	{
 		string[] parts = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-		return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], CultureInfo.InvariantCulture) : 0f);
+		return new Vector2(float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), parts.Length > 1 ? float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 0f);
 	}
 
 	static GameObject Widget(string[] words, int needed)

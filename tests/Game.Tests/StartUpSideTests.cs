@@ -145,7 +145,7 @@ public class StartUpSideTests : IDisposable
 		using (GameSession session = new GameSession())
 		{
 			string screen = session.Run(EnterTheWorld("click btnChat", "frames 5", "click btnChatSay", "frames 5",
-				"key hello there", "frames 3", "show", "key Enter", "frames 5", "show"));
+				"keyboard hello there", "frames 3", "show", "keyboard Enter", "frames 5", "show"));
 			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"hello there\" selected", screen);
 			// sent: the entry opens again, empty, for the next line
 			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"\"", screen);
