@@ -3233,7 +3233,7 @@ public class NetworkManager  {
 	private void processAccountOptionsReplyConnected(NetIncomingMessage buffer) {
 		int action = buffer.ReadVariableInt32();
 		if (action == (int)AccountOptionsAction.AOA_Reply) {
-			buffer.ReadByte();
+			bool success = (buffer.ReadByte() == 1);
 			string serverReply = buffer.ReadString();
 			if (serverReply != null && serverReply.Length > 0) {
 				m_controller.CreateAlert(null, serverReply);
@@ -3241,6 +3241,7 @@ public class NetworkManager  {
 			m_accountAction = null;
 			m_waitingForServer = SERVER_ACKNOWLEDGEMENT.SERVER_ACKNOWLEDGEMENT_NO_REQUEST;
 			m_PostConnectAction = POST_CONNECT_ACTION.PCON_ACT_NO_ACTION;
+			m_currentCommandStatus = success ? NetworkCommandStatus.Accepted : NetworkCommandStatus.Rejected;
 		}
 	}
 	private void sendResetPassword(CAccountOptionsAction accountAction) {

@@ -124,9 +124,9 @@ namespace StandInServer
 		/// <summary>
 		/// AccountOptionsChangeConnected (after the session id): LinkEmail, user name, issue hash, base-64 e-mail,
 		/// base-64 name; or ChangePassword, user name, issue hash, Hash(new password), a byte, patch version. The
-		/// issue hash proves the current password. From the menu pages (no character in the game) the answer is
-		/// AccountOptionsChange, on which the client's page moves on and the client closes the connection; from
-		/// the game it is AccountOptionsChangeConnected, which the client only shows.
+		/// issue hash proves the current password. On a signed-in connection the answer is
+		/// AccountOptionsChangeConnected and the connection stays; on one that is not signed in it is
+		/// AccountOptionsChange, after which the client closes the connection.
 		/// </summary>
 		private void OnAccountOptionsChangeConnected(Session s, NetIncomingMessage m)
 		{
@@ -170,7 +170,7 @@ namespace StandInServer
 					Log("no handler for account action " + action);
 					return;
 			}
-			SendAccountReply(s, s.Character != null ? CommandType.AccountOptionsChangeConnected : CommandType.AccountOptionsChange, success, message);
+			SendAccountReply(s, s.Account != null ? CommandType.AccountOptionsChangeConnected : CommandType.AccountOptionsChange, success, message);
 			Log(action + " " + name + (success ? " done" : " refused"));
 		}
 

@@ -9,6 +9,7 @@ public class AccountTests
 	const string Alert = "ControllerObject/ControllerOverlaysCamera/ControllerOverlaysAnchor/pnlConfirmPopup(Clone)";
 	const string CreatePage = "UIAccountCreate/UIAccountCreatePanel";
 	const string ResetPage = "UIResetPassword/UIResetPasswordPanel";
+	const string CharacterCreateTitle = "UICharacterCreate/UICharacterCreatePanel/lblTitle: label \"Create Character\"";
 
 	/// <summary>From the main menu through the sign-in page to its options page.</summary>
 	static readonly string[] ToSignInOptions =
@@ -47,9 +48,21 @@ public class AccountTests
 		using (GameSession session = new GameSession())
 		{
 			string screen = session.Run(CreateAccount("alice", "secret1"));
-			Assert.NotNull(StandInServer.Accounts.Find("alice"));
+			Assert.Equal(StandInServer.RegistrationType.Normal, StandInServer.Accounts.Find("alice").Type);
 			Assert.DoesNotContain(CreatePage, screen);
 			Assert.DoesNotContain(Alert, screen);
+			Assert.Contains(CharacterCreateTitle, screen);
+		}
+	}
+
+	[Fact]
+	public void PlayAsAGuestMakesAGuestAccount()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run("frames 90", "click UIMainMenu/TouchPanel/btnTouch", "frames 90", "show");
+			Assert.Equal(StandInServer.RegistrationType.Guest, StandInServer.Accounts.Find("guest1").Type);
+			Assert.Contains(CharacterCreateTitle, screen);
 		}
 	}
 
