@@ -9,6 +9,9 @@ public class AccountTests
 	const string Alert = "ControllerObject/ControllerOverlaysCamera/ControllerOverlaysAnchor/pnlConfirmPopup(Clone)";
 	const string CreatePage = "UIAccountCreate/UIAccountCreatePanel";
 	const string ResetPage = "UIResetPassword/UIResetPasswordPanel";
+	const string ChangePage = "UIChangePassword/Panel";
+	const string EmailPage = "UIRegisterEmail/UIRegisterEmailPanel";
+	const string CharacterSelectTitle = "UICharacterSelect/Panel/labelHeadings/lblTitle: label \"Character Select\"";
 	const string CharacterCreateTitle = "UICharacterCreate/UICharacterCreatePanel/lblTitle: label \"Create Character\"";
 
 	/// <summary>From the main menu through the sign-in page to its options page.</summary>
@@ -29,6 +32,12 @@ public class AccountTests
 		return lines;
 	}
 
+	/// <summary>What the last "show" printed (each starts with the main menu's sign-in button).</summary>
+	static string LastShow(string screen)
+	{
+		return screen.Substring(screen.LastIndexOf("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button"));
+	}
+
 	static string[] CreateAccount(string name, string password)
 	{
 		return Lines(ToSignInOptions,
@@ -40,6 +49,23 @@ public class AccountTests
 			"click " + CreatePage + "/btnCreateAccount",
 			"frames 90",
 			"show");
+	}
+
+	/// <summary>A new account with a character (made and played once), then a new start of the client
+	/// that signs in with the saved account and opens the account options of character select.</summary>
+	static string[] ToAccountOptions(GameSession session, string name, string password)
+	{
+		session.Run(Lines(CreateAccount(name, password),
+			"click UICharacterCreate/UICharacterCreatePanel/SummaryPage/pnlRightSummary/btnEnterGame",
+			"frames 150"));
+		return new string[]
+		{
+			"frames 90",
+			"click UIMainMenu/TouchPanel/btnTouch",
+			"frames 120",
+			"click UICharacterSelect/Panel/btnOptions",
+			"frames 30",
+		};
 	}
 
 	[Fact]
@@ -79,21 +105,88 @@ public class AccountTests
 	}
 
 	[Fact]
-	public void ResetPasswordWithTheWrongEmailIsRefused()
+	public void ResetPasswordSendsANewOneToTheRegisteredEmail()
 	{
 		using (GameSession session = new GameSession())
 		{
 			session.Run(CreateAccount("alice", "secret1"));
+			lock (StandInServer.Accounts.Sync)
+			{
+				StandInServer.Accounts.Find("alice").Email = "alice@example.com";
+			}
 			string screen = session.Run(Lines(ToSignInOptions,
 				"click SignInOptions/UIOptionsPanel/Options/btnForgottenPassword",
 				"frames 20",
 				"type " + ResetPage + "/txtUsername alice",
+				"type " + ResetPage + "/txtEmail bob@example.com",
+				"click " + ResetPage + "/btn_password",
+				"frames 60",
+				"show",
+				"click " + Alert + "/OkButton",
 				"type " + ResetPage + "/txtEmail alice@example.com",
 				"click " + ResetPage + "/btn_password",
 				"frames 60",
 				"show"));
-			Assert.Contains(Alert + "/Text: label \"No e-mail address is registered with that account.\"", screen);
-			Assert.Contains(ResetPage + "/btn_password: button", screen);
+			Assert.Contains(Alert + "/Text: label \"That e-mail address is not the one registered with the\\naccount.\"", screen);
+			Assert.Contains(Alert + "/Text: label \"A new password has been sent to alice@example.com.\"", screen);
+			Assert.DoesNotContain(ResetPage, LastShow(screen));
+			Assert.NotEqual(StandInServer.Accounts.Hash("secret1"), StandInServer.Accounts.Find("alice").PasswordHash);
+		}
+	}
+
+	[Fact]
+	public void ChangePasswordNeedsTheCurrentOne()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run(Lines(ToAccountOptions(session, "carol", "secret1"),
+				"click AccountOptions/UIOptionsPanel/Options/btnChangePassword",
+				"frames 30",
+				"type " + ChangePage + "/txtCurrentPass wrong99",
+				"type " + ChangePage + "/txtNewPass newpass1",
+				"type " + ChangePage + "/txtConfirmPass newpass1",
+				"click " + ChangePage + "/btn_change",
+				"frames 60",
+				"show",
+				"click " + Alert + "/OkButton",
+				"type " + ChangePage + "/txtCurrentPass secret1",
+				"click " + ChangePage + "/btn_change",
+				"frames 90",
+				"show"));
+			Assert.Contains(Alert + "/Text: label \"Your current password is not correct.\"", screen);
+			Assert.Contains(Alert + "/Text: label \"Your password has been changed.\"", LastShow(screen));
+			Assert.Contains(CharacterSelectTitle, LastShow(screen));
+			Assert.Equal(StandInServer.Accounts.Hash("newpass1"), StandInServer.Accounts.Find("carol").PasswordHash);
+		}
+	}
+
+	[Fact]
+	public void RegisterEmailChecksTheAddress()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run(Lines(ToAccountOptions(session, "carol", "secret1"),
+				"click AccountOptions/UIOptionsPanel/Options/btnRegisterEmail",
+				"frames 30",
+				"type " + EmailPage + "/txtName Carol",
+				"type " + EmailPage + "/txtPassword secret1",
+				"type " + EmailPage + "/txtEmail carol@example",
+				"type " + EmailPage + "/txtConfirmEmail carol@example",
+				"click " + EmailPage + "/btn_register",
+				"frames 5",
+				"show",
+				"click " + Alert + "/OkButton",
+				"type " + EmailPage + "/txtEmail carol@example.com",
+				"type " + EmailPage + "/txtConfirmEmail carol@example.com",
+				"click " + EmailPage + "/btn_register",
+				"frames 90",
+				"click UICharacterSelect/Panel/btnOptions",
+				"frames 30",
+				"show"));
+			Assert.Contains(Alert + "/Title: label \"Invalid e-mail address\"", screen);
+			Assert.Contains(Alert + "/Text: label \"Your e-mail address carol@example.com is now\\nregistered.\"", screen);
+			Assert.Contains("AccountOptions/UIOptionsPanel/Options/btnChangeEmail: button", screen);
+			Assert.Equal("carol@example.com", StandInServer.Accounts.Find("carol").Email);
 		}
 	}
 
