@@ -82,12 +82,28 @@ public class AccountTests
 	}
 
 	[Fact]
-	public void PlayAsAGuestMakesAGuestAccount()
+	public void PlayAsAGuestThenRegister()
 	{
 		using (GameSession session = new GameSession())
 		{
 			string screen = session.Run("frames 90", "click UIMainMenu/TouchPanel/btnTouch", "frames 90", "show");
 			Assert.Equal(StandInServer.RegistrationType.Guest, StandInServer.Accounts.Find("guest1").Type);
+			Assert.Contains(CharacterCreateTitle, screen);
+			// with the guest pass kept, the main menu's button opens the options, where the guest registers
+			screen = session.Run(
+				"frames 90",
+				"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
+				"frames 20",
+				"click MainMenuOptions/UIOptionsPanel/Options/btnRegisterAccount",
+				"frames 20",
+				"type " + CreatePage + "/txtUsername bobby",
+				"type " + CreatePage + "/txtPassword secret1",
+				"type " + CreatePage + "/txtConfirmPassword secret1",
+				"click " + CreatePage + "/btnCreateAccount",
+				"frames 90",
+				"show");
+			Assert.Null(StandInServer.Accounts.Find("guest1"));
+			Assert.Equal(StandInServer.RegistrationType.Normal, StandInServer.Accounts.Find("bobby").Type);
 			Assert.Contains(CharacterCreateTitle, screen);
 		}
 	}
