@@ -91,7 +91,7 @@ class UIRegisterEmail : MonoBehaviour, UIMainMenuSubPage, IButtonHandler
 
 	/// <summary>
 	/// Checks the fields, each failure with its alert: the password is needed to prove the account,
-	/// the e-mail must be given, look like an address, and match its confirmation.
+	/// the e-mail must be given, have a name and a domain around its '@', and match its confirmation.
 	/// </summary>
 	private bool CheckFields( string password, string email, string confirmEmail )
 	{
@@ -108,7 +108,7 @@ class UIRegisterEmail : MonoBehaviour, UIMainMenuSubPage, IButtonHandler
 			title	= CAccountOptionsManager.STRING_IDS.STRING_ID_LINK_EMAIL_ALERT_NO_CHANGE_TITLE;
 			body	= CAccountOptionsManager.STRING_IDS.STRING_ID_LINK_EMAIL_ALERT_NO_CHANGE_BODY;
 		}
-		else if ( email.IndexOf( '@' ) <= 0 || email.IndexOf( '@' ) != email.LastIndexOf( '@' ) || email.IndexOf( '.', email.IndexOf( '@' ) ) < 0 || email.Contains( " " ) )
+		else if ( email.IndexOf( '@' ) <= 0 || email.IndexOf( '.', email.IndexOf( '@' ) ) < 0 )
 		{
 			title	= CAccountOptionsManager.STRING_IDS.STRING_ID_LINK_EMAIL_ALERT_INVALID_EMAIL_TITLE;
 			body	= CAccountOptionsManager.STRING_IDS.STRING_ID_LINK_EMAIL_ALERT_INVALID_EMAIL_BODY;
@@ -170,7 +170,7 @@ class UIRegisterEmail : MonoBehaviour, UIMainMenuSubPage, IButtonHandler
 		{
 			GoBack();
 		}
-		else if ( button == m_btnRegister && !m_awaitingApproval )
+		else if ( button == m_btnRegister )
 		{
 			RegisterEmail();
 		}
