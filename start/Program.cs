@@ -4,11 +4,15 @@
 // device would act:
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
-//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
 //   drag PATH DX [DY] a drag on the widget at PATH by DX (and DY) pixels, then its release
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
 //                     OnPress false; no click)
+//   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
+//   point X Y         the pointer put at screen position X Y (pixels from the bottom left), where
+//                     the next tap falls
 //   show              each active widget with its text: what the screen shows
+//   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
 // A level that the code loads (Application.LoadLevel and its kin) is filled from the view
 // Resources/levels/<name>.prefab when there is one: its top objects become the scene's roots.
@@ -133,17 +137,54 @@ public static class Program
 			Execute("frames " + words[2]);
 			UICamera.Notify(held, "OnPress", false);
 			return string.Empty;
+		case "key":
+			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
+			{
+				return "usage: key KEY FRAMES";
+			}
+			Input.SetKey(key, true);
+			Execute("frames " + words[2]);
+			Input.SetKey(key, false);
+			return Execute("frames 1");
+		case "point":
+			string[] xy = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (xy.Length < 3 || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ||
+				!float.TryParse(xy[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+			{
+				return "usage: point X Y";
+			}
+			Input.mousePosition = new Vector3(x, y, 0f);
+			return string.Empty;
 		case "type":
-			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2] == "\"\"" ? string.Empty : words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "drag":
 			return Widget(words, 3) is GameObject bar ? (UICamera.Drag(bar, Delta(words[2])) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
+		case "sounds":
+			return Sounds();
 		case "quit":
 			return null;
 		default:
 			return "unknown command: " + words[0];
 		}
+	}
+
+	/// <summary>
+	/// Each playing audio source: its object's path, its clip and whether it loops.
+	/// </summary>
+	static string Sounds()
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			AudioSource source = (AudioSource)o;
+			if (source.isPlaying && source.clip != null)
+			{
+				sb.Append(NGUITools.GetPath(source.transform)).Append(": sound \"").Append(source.clip.name).Append('"').Append(source.loop ? " loop" : "").Append('\n');
+			}
+		}
+		return sb.ToString();
 	}
 
 	static GameObject Widget(string[] words, int needed)
