@@ -147,7 +147,7 @@ namespace StandInServer
 			o.WriteVariableInt32(0);	// completed quests
 			o.WriteVariableInt32(0);	// current quests
 			o.WriteVariableInt32(0);	// teleport points found
-			o.WriteVariableInt32(-1);	// clan id: none
+			WriteClan(o, c);
 			o.WriteVariableInt32(0);	// blocked players
 			o.Write(0f);				// language category
 			Send(s, o);
@@ -172,8 +172,12 @@ namespace StandInServer
 			o.Write(c.Direction);
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
-			o.WriteVariableUInt32(0);	// other players in the zone
-			o.WriteVariableInt32(0);	// friends
+			List<Character> others = OtherPlayersInZone(c);
+			o.WriteVariableUInt32((uint)others.Count);
+			foreach (Character other in others) {
+				WriteOtherPlayer(o, other);
+			}
+			WriteFriendList(o, c);
 			Send(s, o);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			Log(c.Name + " entered zone " + c.Zone);

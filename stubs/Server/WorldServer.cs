@@ -182,6 +182,42 @@ namespace StandInServer
 						OnFinishedZoning(s);
 					}
 					break;
+				// friends, parties, clans and duels (Social.cs)
+				case CommandType.ClientFriendRequest:
+					if (ReadSession(s, m)) {
+						OnFriendRequest(s, m);
+					}
+					break;
+				case CommandType.ClientFriendReply:
+					if (ReadSession(s, m)) {
+						OnFriendReply(s, m);
+					}
+					break;
+				case CommandType.RemoveFriend:
+					if (ReadSession(s, m)) {
+						OnRemoveFriend(s, m);
+					}
+					break;
+				case CommandType.RequestSocialLists:
+					if (ReadSession(s, m)) {
+						OnRequestSocialLists(s);
+					}
+					break;
+				case CommandType.PartyMessage:
+					if (ReadSession(s, m)) {
+						OnPartyMessage(s, m);
+					}
+					break;
+				case CommandType.ClanMessage:
+					if (ReadSession(s, m)) {
+						OnClanMessage(s, m);
+					}
+					break;
+				case CommandType.PVPMessage:
+					if (ReadSession(s, m)) {
+						OnPVPMessage(s, m);
+					}
+					break;
 				default:
 					Log("no handler for " + type);
 					break;
