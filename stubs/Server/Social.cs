@@ -23,6 +23,7 @@ namespace StandInServer
 		public Character Target;
 		public double StartTime;
 		public double EndTime;
+		public Timer StartTimer;
 		public Timer EndTimer;
 	}
 
@@ -619,7 +620,34 @@ namespace StandInServer
 					Send(s, o);
 				}
 			}
+			duel.StartTimer = new Timer(_ => StartDuel(duel), null, TimeSpan.FromSeconds(DuelCountdown), Timeout.InfiniteTimeSpan);
 			duel.EndTimer = new Timer(_ => EndDuel(duel), null, TimeSpan.FromSeconds(DuelCountdown + DuelLength), Timeout.InfiniteTimeSpan);
+		}
+
+		/// <summary>The players' hate lists (PlayerHateList: count, ids): each duellist's opponent while the duel runs, else empty.</summary>
+		private void SendHateList(Character to, Character opponent)
+		{
+			Session s = SessionOf(to);
+			if (s != null) {
+				NetOutgoingMessage o = Reply(CommandType.PlayerHateList);
+				o.WriteVariableInt32(opponent != null ? 1 : 0);
+				if (opponent != null) {
+					o.WriteVariableUInt32(opponent.Id);
+				}
+				Send(s, o);
+			}
+		}
+
+		/// <summary>At the start time the duellists become each other's enemies.</summary>
+		private void StartDuel(Duel duel)
+		{
+			lock (Accounts.Sync) {
+				duel.StartTimer.Dispose();
+				if (m_duels.Contains(duel) && m_server != null) {
+					SendHateList(duel.Challenger, duel.Target);
+					SendHateList(duel.Target, duel.Challenger);
+				}
+			}
 		}
 
 		/// <summary>At its end the duel goes to the one with the larger share of health left, a draw when equal; both are healed.</summary>
@@ -636,6 +664,7 @@ namespace StandInServer
 					Session s = SessionOf(c);
 					bool first = c == duel.Challenger;
 					int condition = a == b ? DuelDraw : ((a > b) == first ? DuelVictory : DuelDefeat);
+					SendHateList(c, null);
 					if (s != null) {
 						NetOutgoingMessage o = Reply(CommandType.PVPMessage);
 						o.WriteVariableInt32(DuelEnd);
