@@ -180,6 +180,7 @@ namespace StandInServer
 			WriteFriendList(o, c);
 			Send(s, o);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
+			SendOtherPlayersPositions(s);
 			Log(c.Name + " entered zone " + c.Zone);
 		}
 

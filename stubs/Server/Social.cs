@@ -164,6 +164,27 @@ namespace StandInServer
 			o.Write(c.Direction);
 		}
 
+		/// <summary>
+		/// BatchZonePositionUpdate of the other players in the character's zone: server time, count, then each one's
+		/// id, position, direction and running (byte); the client shows those it is told of.
+		/// </summary>
+		private void SendOtherPlayersPositions(Session s)
+		{
+			List<Character> others = OtherPlayersInZone(s.Character);
+			NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
+			o.Write(NetTime.Now);
+			o.WriteVariableInt32(others.Count);
+			foreach (Character c in others) {
+				o.WriteVariableUInt32(c.Id);
+				o.Write(c.X);
+				o.Write(c.Y);
+				o.Write(c.Z);
+				o.Write(c.Direction);
+				o.Write((byte)0);
+			}
+			Send(s, o);
+		}
+
 		// ---------------------------------------------------------------- friends
 
 		private List<Character> FriendsOf(Character c)
