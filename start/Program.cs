@@ -4,9 +4,12 @@
 // device would act:
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
-//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
 //                     OnPress false; no click)
+//   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
+//   point X Y         the pointer put at screen position X Y (pixels from the bottom left), where
+//                     the next tap falls
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
@@ -132,8 +135,26 @@ public static class Program
 			Execute("frames " + words[2]);
 			UICamera.Notify(held, "OnPress", false);
 			return string.Empty;
+		case "key":
+			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
+			{
+				return "usage: key KEY FRAMES";
+			}
+			Input.SetKey(key, true);
+			Execute("frames " + words[2]);
+			Input.SetKey(key, false);
+			return Execute("frames 1");
+		case "point":
+			string[] xy = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (xy.Length < 3 || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ||
+				!float.TryParse(xy[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+			{
+				return "usage: point X Y";
+			}
+			Input.mousePosition = new Vector3(x, y, 0f);
+			return string.Empty;
 		case "type":
-			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2] == "\"\"" ? string.Empty : words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
 		case "sounds":

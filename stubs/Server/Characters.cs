@@ -172,15 +172,12 @@ namespace StandInServer
 			o.Write(c.Direction);
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
-			List<Character> others = OtherPlayersInZone(c);
-			o.WriteVariableUInt32((uint)others.Count);
-			foreach (Character other in others) {
-				WriteOtherPlayer(o, other);
-			}
+			WriteOtherPlayers(s, o);
 			WriteFriendList(o, c);
 			Send(s, o);
+			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
-			SendOtherPlayersPositions(s);
+			SendSecondPlayerPosition(s);
 			Log(c.Name + " entered zone " + c.Zone);
 		}
 
@@ -231,7 +228,13 @@ namespace StandInServer
 			o.Write(c.Experience);
 			o.WriteVariableInt32(0);	// PVP experience
 			o.WriteVariableInt32(0);	// abilities
-			o.WriteVariableInt32(0);	// skills
+			o.WriteVariableInt32(c.Skills.Count);
+			foreach (int skill in c.Skills) {
+				o.WriteVariableInt32(skill);
+				o.WriteVariableInt32(1);	// level
+				o.WriteVariableInt32(1);	// compiled level
+				o.Write(0f);				// seconds until it is ready
+			}
 			WriteStats(o, c);
 			o.WriteVariableInt32(c.Level);
 			o.WriteVariableInt32(c.Coins);

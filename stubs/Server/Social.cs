@@ -139,49 +139,25 @@ namespace StandInServer
 			return null;
 		}
 
-		/// <summary>The other players in the character's zone (the second player among them), as EnteringNewZoneUpdate lists them.</summary>
-		private List<Character> OtherPlayersInZone(Character c)
+		/// <summary>
+		/// Called from OnFinishedZoning: the second player stands still, so its position is sent once when a player
+		/// comes into its zone (BatchZonePositionUpdate: time, count, then id, x, y, z, facing, running).
+		/// </summary>
+		private void SendSecondPlayerPosition(Session s)
 		{
-			List<Character> others = new List<Character>();
-			if (SecondPlayer.Zone == c.Zone) {
-				others.Add(SecondPlayer);
+			Character c = SecondPlayer;
+			if (c.Zone != s.Character.Zone) {
+				return;
 			}
-			foreach (Session s in m_sessions.Values) {
-				if (s.Character != null && s.Character != c && s.Character.Zone == c.Zone) {
-					others.Add(s.Character);
-				}
-			}
-			return others;
-		}
-
-		/// <summary>The record that CBasicPC(buffer) reads: the short record, then position and direction.</summary>
-		private static void WriteOtherPlayer(NetOutgoingMessage o, Character c)
-		{
-			WriteShortCharacter(o, c);
+			NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
+			o.Write(NetTime.Now);
+			o.WriteVariableInt32(1);
+			o.WriteVariableUInt32(c.Id);
 			o.Write(c.X);
 			o.Write(c.Y);
 			o.Write(c.Z);
 			o.Write(c.Direction);
-		}
-
-		/// <summary>
-		/// BatchZonePositionUpdate of the other players in the character's zone: server time, count, then each one's
-		/// id, position, direction and running (byte); the client shows those it is told of.
-		/// </summary>
-		private void SendOtherPlayersPositions(Session s)
-		{
-			List<Character> others = OtherPlayersInZone(s.Character);
-			NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
-			o.Write(NetTime.Now);
-			o.WriteVariableInt32(others.Count);
-			foreach (Character c in others) {
-				o.WriteVariableUInt32(c.Id);
-				o.Write(c.X);
-				o.Write(c.Y);
-				o.Write(c.Z);
-				o.Write(c.Direction);
-				o.Write((byte)0);
-			}
+			o.Write((byte)0);
 			Send(s, o);
 		}
 
