@@ -144,9 +144,7 @@ namespace StandInServer
 			o.Write(c.Y);
 			o.Write(c.Z);
 			o.Write(c.Direction);
-			o.WriteVariableInt32(0);	// completed quests
-			o.WriteVariableInt32(0);	// current quests
-			o.WriteVariableInt32(0);	// teleport points found
+			WriteQuestsAndTeleportPoints(o, c);
 			o.WriteVariableInt32(-1);	// clan id: none
 			o.WriteVariableInt32(0);	// blocked players
 			o.Write(0f);				// language category
@@ -208,7 +206,7 @@ namespace StandInServer
 			o.Write((byte)(c.ShowHeadgear ? 1 : 0));
 			o.Write((byte)(c.ShowFashion ? 1 : 0));
 			for (int i = 0; i < EquipmentSlots; ++i) {
-				o.WriteVariableInt32(0);	// item template worn in the slot: none
+				o.WriteVariableInt32(WornTemplate(c, i));	// item template worn in the slot (0: none)
 			}
 			o.WriteVariableInt32(c.Zone);
 			o.WriteVariableInt32(c.Level);
@@ -225,19 +223,12 @@ namespace StandInServer
 			WriteShortCharacter(o, c);
 			o.Write(c.Experience);
 			o.WriteVariableInt32(0);	// PVP experience
-			o.WriteVariableInt32(0);	// abilities
-			o.WriteVariableInt32(0);	// skills
+			WriteAbilitiesAndSkills(o, c);
 			WriteStats(o, c);
 			o.WriteVariableInt32(c.Level);
 			o.WriteVariableInt32(c.Coins);
-			for (int i = 0; i < EquipmentSlots; ++i) {
-				o.WriteVariableInt32(0);	// inventory id
-				o.WriteVariableInt32(0);	// item template: none
-				o.WriteVariableInt32(0);	// quantity
-				o.Write((byte)0);			// bound
-				o.WriteVariableInt32(0);	// charges left
-			}
-			o.WriteVariableInt32(0);	// inventory items
+			WriteEquipment(o, BelongingsOf(c));
+			WriteInventory(o, BelongingsOf(c));
 			o.WriteVariableInt32(0);	// current hot-bar set
 			o.WriteVariableInt32(1);	// hot-bar sets
 			o.WriteVariableInt32(0);	// set id
@@ -270,8 +261,8 @@ namespace StandInServer
 			o.WriteVariableInt32(c.Focus);
 			o.WriteVariableInt32(c.Dexterity);
 			o.WriteVariableInt32(0);	// encumbrance
-			o.WriteVariableInt32(0);	// skill points
-			o.WriteVariableInt32(0);	// attribute points
+			o.WriteVariableInt32(BelongingsOf(c).SkillPoints);
+			o.WriteVariableInt32(BelongingsOf(c).AttributePoints);
 			o.WriteVariableInt32(0);	// bonuses
 			o.Write(Character.AttackRange);
 			o.WriteVariableInt32(0);	// fast travel item limit

@@ -182,6 +182,22 @@ namespace StandInServer
 						OnFinishedZoning(s);
 					}
 					break;
+				// the player's own pages (PlayerPages.cs)
+				case CommandType.EquipItem:
+				case CommandType.InventoryItemSwap:
+				case CommandType.DeleteItem:
+				case CommandType.UseItem:
+				case CommandType.AttributesUpdate:
+				case CommandType.LearnAbility:
+				case CommandType.BuySkill:
+				case CommandType.QuestStart:
+				case CommandType.QuestStageComplete:
+				case CommandType.TeleportRequest:
+				case CommandType.CharacterPlayingEmote:
+					if (ReadSession(s, m) && s.Character != null) {
+						DispatchPlayerPages(s, type, m);
+					}
+					break;
 				default:
 					Log("no handler for " + type);
 					break;
