@@ -971,6 +971,7 @@ class CUI_Map : MonoBehaviour
 
                 CBtnMapZoneLink zoneLink = new CBtnMapZoneLink(newButton, m_scrollingArea, point.m_destinationZoneID, pointPositionX, pointPositionZ, linkName, point.m_mappointOrientation);
                 m_mapLinks.Add(zoneLink);
+                UIEventListener.Get(zoneLink.m_rootObject).onClick += buttonPressed;
 
             }
             else if (point.m_type == POINT_TYPE.POINT_STONE && KnownPoint(point.m_spawnPointID))
@@ -1007,6 +1008,7 @@ class CUI_Map : MonoBehaviour
 
                 CBtnWaypoint waypoint = new CBtnWaypoint(newButton, m_scrollingArea, point.m_spawnPointID, pointPositionX, pointPositionZ, point.m_pointName, point.m_freeTravel, point.m_mappointOrientation);
                 m_mapWaypoints.Add(waypoint);
+                UIEventListener.Get(waypoint.m_rootObject).onClick += buttonPressed;
             }
 
         }

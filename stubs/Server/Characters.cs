@@ -265,7 +265,7 @@ namespace StandInServer
 			o.WriteVariableInt32(BelongingsOf(c).AttributePoints);
 			o.WriteVariableInt32(0);	// bonuses
 			o.Write(Character.AttackRange);
-			o.WriteVariableInt32(0);	// fast travel item limit
+			o.WriteVariableInt32(FastTravelItemLimit);
 			o.Write(Character.MaxSpeed);
 			o.Write(c.Scale);
 			o.WriteVariableInt32(0);	// compiled abilities

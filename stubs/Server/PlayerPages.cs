@@ -49,6 +49,9 @@ namespace StandInServer
 
 	public partial class WorldServer
 	{
+		/// <summary>Items a character may carry and still fast-travel without a Teleport Token.</summary>
+		public const int FastTravelItemLimit = 20;
+
 		/// <summary>The slot that a template is worn in (CInventory.EQUIP_SLOT; 20: cannot be worn), as TextFiles/item_list gives it.</summary>
 		private static readonly Dictionary<int, int> s_templateSlots = new Dictionary<int, int> {
 			{ 100, 0 }, { 101, 0 }, { 102, 0 }, { 103, 0 }, { 104, 5 },
@@ -412,7 +415,7 @@ namespace StandInServer
 
 		/// <summary>
 		/// AttributesUpdate: points added to strength, dexterity, focus, vitality, and the points left. Kept when the
-		/// added points are those the character has; answer StatsUpdate either way (the client shows what holds).
+		/// added points are those the character has (answer BaseStats); then StatsUpdate either way (what holds).
 		/// </summary>
 		private void OnAttributesUpdate(Session s, NetIncomingMessage m)
 		{
@@ -431,6 +434,12 @@ namespace StandInServer
 				c.Focus += foc;
 				c.Vitality += vit;
 				b.AttributePoints = left;
+				NetOutgoingMessage o = Reply(CommandType.BaseStats);
+				o.WriteVariableInt32(c.Vitality);
+				o.WriteVariableInt32(c.Strength);
+				o.WriteVariableInt32(c.Focus);
+				o.WriteVariableInt32(c.Dexterity);
+				Send(s, o);
 			}
 			SendStats(s);
 			Log("attributes +" + str + "/" + dex + "/" + foc + "/" + vit + (kept ? " kept, " + left + " left" : " refused"));

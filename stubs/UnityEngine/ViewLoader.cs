@@ -11,7 +11,8 @@
 // A value is set into the field, or else the settable property, of that name (private ones too):
 //     "text"            a string (\" \\ \n escapes); a bare word is a string too (btn_ok)
 //     12  0.5  true     numbers and bools; a bare word names an enum value (Center)
-//     @pnlMain/btnOk    another object of the view by path ("@." is the root); it gives the
+//     @pnlMain/btnOk    another object of the view by path ("@." is the root; @"a b/c" quotes a
+//                       path with spaces); it gives the
 //                       GameObject, its Transform, or its component of the field's type
 //     $Atlases/Main     an asset loaded with Resources.Load for the field's type
 //     [0 10 0]          the numbers of a Vector2/3/4, Quaternion, Color or Rect; for an array or a
@@ -192,6 +193,12 @@ namespace UnityEngine
 				if (pos >= line.Length) throw new FormatException("']' expected");
 				pos++;
 				return list;
+			}
+			if (pos + 1 < line.Length && (line[pos] == '@' || line[pos] == '$') && line[pos + 1] == '"')
+			{
+				// @"path with spaces": a reference whose path is quoted
+				char mark = line[pos++];
+				return new Value { text = mark + Quoted(line, ref pos) };
 			}
 			bool quoted = pos < line.Length && line[pos] == '"';
 			return new Value { text = Word(line, ref pos), quoted = quoted };
