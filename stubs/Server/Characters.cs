@@ -174,6 +174,7 @@ namespace StandInServer
 			o.WriteVariableInt32(0);	// friends
 			Send(s, o);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
+			OnPagesZoneEntered(s);
 			Log(c.Name + " entered zone " + c.Zone);
 		}
 

@@ -33,6 +33,7 @@ namespace StandInServer
 		public readonly SortedDictionary<int, bool[]> Quests = new SortedDictionary<int, bool[]>();
 		public readonly List<int> CompletedQuests = new List<int>();
 		public readonly List<int> TeleportPoints = new List<int>();
+		public readonly List<int> CompletedTutorials = new List<int>();
 
 		public PackItem Add(int templateId, int quantity)
 		{
@@ -111,6 +112,9 @@ namespace StandInServer
 					break;
 				case CommandType.CharacterPlayingEmote:
 					OnEmote(s, m);
+					break;
+				case CommandType.Tutorial:
+					OnTutorial(s, m);
 					break;
 			}
 		}
@@ -636,6 +640,39 @@ namespace StandInServer
 				}
 			}
 			Log(c.Name + " plays emote " + emoteId);
+		}
+
+		/// <summary>The tutorial of text.db that a character is taken through when it first stands in the world.</summary>
+		public const int FirstTutorial = 1;
+
+		/// <summary>Tutorial message types (the client's CPlayableCharacter.Tutorial_Message_type).</summary>
+		private const int TutorialStart = 1;
+		private const int TutorialComplete = 3;
+
+		/// <summary>After the zone's messages: a character that has not done the first tutorial is sent Tutorial, StartTutorial, its id.</summary>
+		private void OnPagesZoneEntered(Session s)
+		{
+			Belongings b = BelongingsOf(s.Character);
+			if (b.CompletedTutorials.Contains(FirstTutorial)) {
+				return;
+			}
+			NetOutgoingMessage o = Reply(CommandType.Tutorial);
+			o.WriteVariableInt32(TutorialStart);
+			o.WriteVariableInt32(FirstTutorial);
+			Send(s, o);
+			Log(s.Character.Name + " starts tutorial " + FirstTutorial);
+		}
+
+		/// <summary>Tutorial: message type, tutorial id. TutorialComplete records the tutorial as done.</summary>
+		private void OnTutorial(Session s, NetIncomingMessage m)
+		{
+			int type = m.ReadVariableInt32();
+			int tutorialId = m.ReadVariableInt32();
+			Belongings b = BelongingsOf(s.Character);
+			if (type == TutorialComplete && !b.CompletedTutorials.Contains(tutorialId)) {
+				b.CompletedTutorials.Add(tutorialId);
+			}
+			Log(s.Character.Name + " tutorial " + tutorialId + " message " + type);
 		}
 	}
 }

@@ -194,6 +194,7 @@ namespace StandInServer
 				case CommandType.QuestStageComplete:
 				case CommandType.TeleportRequest:
 				case CommandType.CharacterPlayingEmote:
+				case CommandType.Tutorial:
 					if (ReadSession(s, m) && s.Character != null) {
 						DispatchPlayerPages(s, type, m);
 					}
