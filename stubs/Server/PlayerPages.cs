@@ -134,6 +134,7 @@ namespace StandInServer
 				b.AttributePoints = 3;
 				b.SkillPoints = 1;
 				b.Abilities[1] = 1;
+				b.Skills[1] = 1;	// Rend (TextFiles/skills_list)
 				b.Quests[1] = new bool[s_questStages[1]];
 				b.TeleportPoints.Add(1);
 				b.TeleportPoints.Add(2);
