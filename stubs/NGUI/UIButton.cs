@@ -1,5 +1,5 @@
 // Replaces the UI kit (NGUI): the controls. Buttons (colour or sprite per state, onClick), toggles
-// (value, groups), progress bars, sliders and scroll bars (value 0..1 with steps), and text inputs
+// (value, groups; a change told by onChange and to an eventReceiver), progress bars, sliders and scroll bars (value 0..1 with steps), and text inputs
 // (value shown by their label, submit). They react to the messages that UICamera sends.
 using System.Collections.Generic;
 using UnityEngine;
@@ -157,6 +157,9 @@ public class UIToggle : MonoBehaviour
 	public bool startsActive = false;
 	public bool optionCanBeNone = false;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	/// The kit's older way of telling a change: functionName(bool state) sent to eventReceiver.
+	public GameObject eventReceiver;
+	public string functionName = "OnActivate";
 
 	[System.NonSerialized] bool mIsActive = true;
 	[System.NonSerialized] bool mStarted = false;
@@ -205,6 +208,8 @@ public class UIToggle : MonoBehaviour
 		UIToggle previous = current;
 		current = this;
 		EventDelegate.Execute(onChange);
+		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+			eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
 		current = previous;
 	}
 }

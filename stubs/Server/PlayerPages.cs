@@ -357,7 +357,7 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// DeleteItem: template, inventory id, quantity. The item (that many of a stack) is thrown away. Answer
+		/// DeleteItem: template, inventory id, quantity. The item, carried or worn (that many of a stack), is thrown away. Answer
 		/// DeleteItemReply: Accepted, or Rejected and the reason; then the equipment and the carried items.
 		/// </summary>
 		private void OnDeleteItem(Session s, NetIncomingMessage m)
@@ -367,13 +367,21 @@ namespace StandInServer
 			int quantity = m.ReadVariableInt32();
 			Belongings b = BelongingsOf(s.Character);
 			PackItem item = b.FindCarried(inventoryId);
+			int worn = Array.FindIndex(b.Equipment, i => i != null && i.InventoryId == inventoryId);
+			if (item == null && worn >= 0) {
+				item = b.Equipment[worn];
+			}
 			string refusal = null;
 			if (item == null || item.TemplateId != templateId) {
 				refusal = "You do not carry that item.";
 			} else if (quantity <= 0 || quantity > item.Quantity) {
 				refusal = "You do not have that many.";
 			} else if (quantity == item.Quantity) {
-				b.Inventory.Remove(item);
+				if (worn >= 0) {
+					b.Equipment[worn] = null;
+				} else {
+					b.Inventory.Remove(item);
+				}
 			} else {
 				item.Quantity -= quantity;
 			}
