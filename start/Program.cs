@@ -5,12 +5,18 @@
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
+//                     OnPress false; no click)
+//   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
+//   point X Y         the pointer put at screen position X Y (pixels from the bottom left), where
+//                     the next tap falls
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
-// A level that Application.LoadLevel* loads is made from the view Resources/levels/<level>.prefab
-// when there is one: each object under its root becomes a root object of the scene.
+// A level that the code loads (Application.LoadLevel and its kin) is filled from the view
+// Resources/levels/<name>.prefab when there is one: its top objects become the scene's roots.
 using System;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -20,7 +26,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		EngineLoop.LevelLoaded += CreateLevel;
+		EngineLoop.LevelLoaded += FillLevel;
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -41,7 +47,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The first scene: "ControllerObject" with CController and the audio source of the music, its overlay camera and anchor and the
+	/// The first scene: "ControllerObject" with CController and its audio source, its overlay camera and anchor and the
 	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
 	/// plug-in's object.
 	/// </summary>
@@ -60,29 +66,31 @@ public static class Program
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
 		downloadingScreen.name = "DownloadingScreenTemplate";
 		downloadingScreen.transform.parent = controller.transform;
+		// the music plays from the controller's audio source (CSoundManager.playMusic)
 		controller.AddComponent<AudioSource>();
 		controller.AddComponent<CController>();
 		return controller;
 	}
 
 	/// <summary>
-	/// What a level holds: the objects under the root of its view, each made a root of the scene.
+	/// What the level holds: the top objects of its view, made roots of the scene.
 	/// </summary>
-	static void CreateLevel(string level)
+	static void FillLevel(string level)
 	{
-		if (!System.IO.File.Exists(System.IO.Path.Combine(Application.dataPath, "Resources", "levels", level + ".prefab")))
+		GameObject view = Resources.Load("levels/" + level) as GameObject;
+		if (view == null)
 		{
 			return;
 		}
-		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("levels/" + level));
-		foreach (Transform child in new System.Collections.Generic.List<Transform>(root.GetComponentsInChildren<Transform>(true)))
+		// made asleep, so that each top object wakes as a root under its own name, in order
+		view.SetActive(false);
+		GameObject holder = (GameObject)UnityEngine.Object.Instantiate(view);
+		view.SetActive(true);
+		foreach (Transform root in holder.transform.Cast<Transform>().ToList())
 		{
-			if (child.parent == root.transform)
-			{
-				child.parent = null;
-			}
+			root.parent = null;
 		}
-		UnityEngine.Object.Destroy(root);
+		UnityEngine.Object.DestroyImmediate(holder);
 	}
 
 	static GameObject AddChild(GameObject parent, string name)
@@ -114,6 +122,37 @@ public static class Program
 			return string.Empty;
 		case "click":
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "hold":
+			if (!(Widget(words, 3) is GameObject held))
+			{
+				return "not found: " + Path(words);
+			}
+			if (!UICamera.IsTouchable(held))
+			{
+				return "not touchable: " + words[1];
+			}
+			UICamera.Notify(held, "OnPress", true);
+			Execute("frames " + words[2]);
+			UICamera.Notify(held, "OnPress", false);
+			return string.Empty;
+		case "key":
+			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
+			{
+				return "usage: key KEY FRAMES";
+			}
+			Input.SetKey(key, true);
+			Execute("frames " + words[2]);
+			Input.SetKey(key, false);
+			return Execute("frames 1");
+		case "point":
+			string[] xy = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (xy.Length < 3 || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ||
+				!float.TryParse(xy[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+			{
+				return "usage: point X Y";
+			}
+			Input.mousePosition = new Vector3(x, y, 0f);
+			return string.Empty;
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":

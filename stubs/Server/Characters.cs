@@ -170,9 +170,10 @@ namespace StandInServer
 			o.Write(c.Direction);
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
-			o.WriteVariableUInt32(0);	// other players in the zone
+			WriteOtherPlayers(s, o);
 			o.WriteVariableInt32(0);	// friends
 			Send(s, o);
+			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			OnPagesZoneEntered(s);
 			Log(c.Name + " entered zone " + c.Zone);
