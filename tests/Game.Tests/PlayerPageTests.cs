@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// The player's own pages, opened from the HUD of a guest's new character in the world: inventory, character,
+/// skills and abilities, quests, map and waypoints, emotes, game options, help and the tutorial.
+/// </summary>
+public class PlayerPageTests
+{
+	/// <summary>Plays as a guest, enters the world with the suggested new character, then types the lines; gives what the client printed.</summary>
+	static string InTheWorld(params string[] lines)
+	{
+		List<string> all = new List<string> {
+			"frames 90",
+			"click UIMainMenu/TouchPanel/btnTouch",
+			"frames 120",
+			"click UICharacterCreate/UICharacterCreatePanel/SummaryPage/pnlRightSummary/btnEnterGame",
+			"frames 300",
+		};
+		all.AddRange(lines);
+		using (GameSession session = new GameSession())
+		{
+			return session.Run(all.ToArray());
+		}
+	}
+
+	/// <summary>The part of the output after the n-th "show" (0 the first), up to the next.</summary>
+	static string Shown(string output, int n)
+	{
+		string[] parts = output.Split(new[] { "\n\n" }, System.StringSplitOptions.None);
+		return parts[n];
+	}
+
+	[Fact]
+	public void InventoryEquipsFiltersUnequipsAndDeletes()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "show",
+			"click btnWeapons", "frames 5", "show",
+			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "show",
+			"click btnUnequip", "frames 30", "click btnArmour", "frames 5", "show",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30",
+			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "click btnDrop", "frames 5",
+			"click btnYes", "frames 30", "show");
+		string equipped = Shown(output, 0), weapons = Shown(output, 1), popup = Shown(output, 2), unequipped = Shown(output, 3), deleted = Shown(output, 4);
+		Assert.Contains("InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject: button", equipped);
+		Assert.DoesNotContain("pnlInventory/icon_shirt_cloth", equipped);
+		Assert.Contains("InventoryPage/pnlInventory/icon_sword_rusty/ImageObject: button", weapons);
+		Assert.Contains("pnlPopup/lblTitle: label \"Cloth Shirt\"", popup);
+		Assert.Contains("pnlPopup/btnUnequip: button", popup);
+		Assert.Contains("InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject: button", unequipped);
+		Assert.DoesNotContain("icon_shirt_cloth", deleted);
+	}
+
+	[Fact]
+	public void CharacterPageSpendsAttributePointsAndKeepsTheNumberBoxInRange()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnStats", "frames 30", "show",
+			"click btnStrNum", "frames 2", "type pnlNumBox/pageContainer/txtNumItems 9", "frames 2", "show",
+			"click pnlNumBox/pageContainer/btnOK", "frames 2", "click btnCommit", "frames 30", "show",
+			"click btnStrPlus");
+		string before = Shown(output, 0), box = Shown(output, 1), after = Shown(output, 2);
+		Assert.Contains("lblAttributePoints: label \"3\"", before);
+		int strength = int.Parse(Regex.Match(before, "lblStrVal: label \"(\\d+)\"").Groups[1].Value);
+		Assert.Contains("pnlNumBox/pageContainer/txtNumItems: input \"3\"", box);
+		Assert.Contains("lblAttributePoints: label \"0\"", after);
+		Assert.Contains("lblStrVal: label \"" + (strength + 3) + "\"", after);
+		Assert.Contains("not found: btnStrPlus", output);
+	}
+
+	[Fact]
+	public void SkillGoesOnTheHotBarAndAnItemIsUsed()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnSkills", "frames 30",
+			"click SkillsPage/pnlMain/pnlScrolling/skill_Rend/skill_rend/ImageObject", "frames 5", "show",
+			"click btnEquip", "frames 10", "show",
+			"click SkillsPage/pnlMain/btnItems", "frames 10", "click icon_potion_healing/ImageObject", "frames 5",
+			"click btnUse", "frames 30", "click SkillsPage/pnlMain/btnBack", "frames 10",
+			"click btnOptions", "frames 10", "click btnInventory", "frames 30", "click btnOther", "frames 5", "show");
+		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 0));
+		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 1));
+		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 2));
+	}
+
+	[Fact]
+	public void AbilitiesAndQuestJournalShowTheCharactersOwn()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnAbilities", "frames 30", "show",
+			"click AbilityPage/btnBack", "frames 10", "click btnOptions", "frames 10", "click btnQuests", "frames 30", "show");
+		Assert.Contains("ability Swordsmanship/lblLeft: label \"Swordsmanship\"", Shown(output, 0));
+		string journal = Shown(output, 1);
+		Assert.Contains("QuestPage/pnlRight/lblTitle: label \"A Troubled Village\"", journal);
+		Assert.Contains("lblStage: label \"Kill 5 wolves\"", journal);
+	}
+
+	[Fact]
+	public void MapShowsTheStonesAndTravelsToOne()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnMap", "frames 30", "show",
+			"click btnWaypointTR(Clone)", "frames 5", "show",
+			"click pnlConfirmPopup(Clone)/OkButton", "frames 60", "show");
+		Assert.Contains("btnWaypointT(Clone)/Background/Label: label \"Village Square\"", Shown(output, 0));
+		Assert.Contains("btnWaypointTR(Clone)/Background/Label: label \"East Gate\"", Shown(output, 0));
+		Assert.Contains("label \"Do you want to fast-travel to East Gate?\"", Shown(output, 1));
+		Assert.DoesNotContain("MapScreen", Shown(output, 2));
+	}
+
+	[Fact]
+	public void GameOptionIsKept()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnGameOptions", "frames 30", "show",
+			"click cbShowNames", "frames 5", "click GameOptionsPanel/MainButtons/btnBack", "frames 10",
+			"click btnOptions", "frames 10", "click btnGameOptions", "frames 30", "show");
+		Assert.Contains("MenuGameplay/cbShowNames: toggle on", Shown(output, 0));
+		Assert.Contains("MenuGameplay/cbShowNames: toggle off", Shown(output, 1));
+	}
+
+	[Fact]
+	public void HelpShowsItsTopics()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnHelp", "frames 30", "show",
+			"click btnHelpTopic2", "frames 2", "show");
+		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Moving\"", Shown(output, 0));
+		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Fighting\"", Shown(output, 1));
+		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic2: toggle on", Shown(output, 1));
+	}
+}
