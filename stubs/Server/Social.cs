@@ -55,6 +55,8 @@ namespace StandInServer
 		private const int ClanInviteServerRequest = 8;
 		private const int ClanDisband = 10;
 		private const int ClanChangeMessage = 11;
+		/// <summary>The item template of the Clan Banner (TextFiles/item_list) that founding a clan uses up.</summary>
+		private const int ClanBanner = 6;
 		private const int RankRecruit = 0;
 		private const int RankGeneral = 3;
 		private const int RankLeader = 4;
@@ -472,7 +474,7 @@ namespace StandInServer
 		/// <summary>
 		/// ClanMessage: its type, then create: the name; invite: the character's id; reply: clan id, reply, sender id;
 		/// promote and demote: the character's id and its rank (a recruit demoted leaves the clan); change message:
-		/// the text. The second player accepts an invitation when it is in no clan.
+		/// the text. Founding a clan uses up a Clan Banner. The second player accepts an invitation when it is in no clan.
 		/// </summary>
 		private void OnClanMessage(Session s, NetIncomingMessage m)
 		{
@@ -490,7 +492,13 @@ namespace StandInServer
 					foreach (Clan other in m_clans.Values) {
 						taken |= string.Equals(other.Name, name, StringComparison.OrdinalIgnoreCase);
 					}
-					if (clan == null && name.Length > 0 && !taken) {
+					Belongings b = BelongingsOf(me);
+					PackItem banner = b.Inventory.Find(i => i.TemplateId == ClanBanner);
+					if (clan == null && name.Length > 0 && !taken && banner != null) {
+						if (--banner.Quantity <= 0) {
+							b.Inventory.Remove(banner);
+						}
+						SendInventoryWithMoney(s, b);
 						clan = new Clan { Id = m_nextClanId++, Name = name };
 						AddToClan(clan, me, RankLeader);
 						SendClan(me);

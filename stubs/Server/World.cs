@@ -650,11 +650,11 @@ namespace StandInServer
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
 		}
 
-		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (none kept here).</summary>
+		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (PlayerPages.cs keeps them).</summary>
 		private static void WriteInventoryWithMoney(NetOutgoingMessage o, Character c)
 		{
 			o.WriteVariableInt32(c.Coins);
-			o.WriteVariableInt32(0);
+			WriteInventory(o, BelongingsOf(c));
 		}
 
 		/// <summary>A dead mob comes back at its spawn point with full health (ZoneMonsterDisappeared, then ZoneMonsterAppeared).</summary>

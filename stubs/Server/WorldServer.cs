@@ -225,6 +225,23 @@ namespace StandInServer
 						OnChat(s, m);
 					}
 					break;
+				// the player's own pages (PlayerPages.cs)
+				case CommandType.EquipItem:
+				case CommandType.InventoryItemSwap:
+				case CommandType.DeleteItem:
+				case CommandType.UseItem:
+				case CommandType.AttributesUpdate:
+				case CommandType.LearnAbility:
+				case CommandType.BuySkill:
+				case CommandType.QuestStart:
+				case CommandType.QuestStageComplete:
+				case CommandType.TeleportRequest:
+				case CommandType.CharacterPlayingEmote:
+				case CommandType.Tutorial:
+					if (ReadSession(s, m) && s.Character != null) {
+						DispatchPlayerPages(s, type, m);
+					}
+					break;
 				// friends, parties, clans and duels (Social.cs)
 				case CommandType.ClientFriendRequest:
 					if (ReadSession(s, m)) {
