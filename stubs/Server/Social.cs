@@ -98,7 +98,7 @@ namespace StandInServer
 			get {
 				if (m_second == null) {
 					m_second = new Character { WorldId = WorldId, Name = SecondPlayerName, Race = 1, Class = 1, Gender = 1, Scale = 1f };
-					m_second.SetUpNew(StartZone, StartX + 3f, StartY, StartZ + 3f);
+					m_second.SetUpNew(StartZone, StartX, StartY, StartZ + 3f);
 					Accounts.AddCharacter(m_second);
 				}
 				return m_second;
