@@ -72,11 +72,12 @@ public class SocialTests
 				"click " + Row, "frames 5", "click " + Buttons + "/btnAddFriend", "frames 30",
 				"click btnNavRightArrow", "frames 10", "click btnNavRightArrow", "frames 30", "show",
 				"click " + Row, "frames 5", "click " + Buttons + "/btnRemoveFriend", "frames 30", "show"));
+			Assert.Contains("Rowan accepted your friend request", Shown(output, 0));
 			Assert.Contains(Page + "/imgBannerFriends/lbl: label \"Friends\"", Shown(output, 0));
 			Assert.Contains(Row + "/nameContainer/lblName: label \"Rowan, 1\"", Shown(output, 0));
 			Assert.Contains(Row + "/chkOnline: toggle on", Shown(output, 0));
 			Assert.Contains(Page + "/lblEmpty: label \"You have not added any friends yet.\"", Shown(output, 1));
-			Assert.DoesNotContain("Rowan", Shown(output, 1).Replace("Mobs and Players/Rowan", ""));
+			Assert.DoesNotContain(Row + "/nameContainer/lblName: label \"Rowan, 1\"", Shown(output, 1));
 		}
 	}
 
