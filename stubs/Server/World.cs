@@ -342,6 +342,7 @@ namespace StandInServer
 				SendMobEffects(mob);
 			}
 			HitMob(s, mob, damage, 2, skillId);
+			SendStats(s);
 			Log(c.Name + " uses skill " + skillId + " on " + mob.Name + ": " + damage);
 		}
 
@@ -645,6 +646,7 @@ namespace StandInServer
 				up.WriteVariableInt32(0);
 				up.WriteVariableInt32(0);
 				Send(killer, up);
+				SendStats(killer);
 				Log(c.Name + " reaches level " + c.Level);
 			}
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
