@@ -92,7 +92,7 @@ namespace StandInServer
 		/// <summary>Server time until which the second player rests after a duel.</summary>
 		private double m_secondRestsUntil;
 
-		/// <summary>The second player: a character of no account, always on line, standing beside the start point.</summary>
+		/// <summary>The second player: a character of no account, always on line, standing 3 ahead of the start point.</summary>
 		private Character SecondPlayer
 		{
 			get {
@@ -121,7 +121,7 @@ namespace StandInServer
 			return c == SecondPlayer || SessionOf(c) != null;
 		}
 
-		/// <summary>A character in this world by id: the second player or one of the accounts' characters.</summary>
+		/// <summary>A character in this world by id: the second player, a player in the world, or a friend of one.</summary>
 		private Character FindCharacter(int id)
 		{
 			if (id == (int)SecondPlayer.Id) {
