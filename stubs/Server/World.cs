@@ -169,7 +169,11 @@ namespace StandInServer
 		private void WriteOtherPlayers(Session s, NetOutgoingMessage o)
 		{
 			List<Session> others = PlayersIn(s.Character.Zone, s);
-			o.WriteVariableUInt32((uint)others.Count);
+			bool second = SecondPlayer.Zone == s.Character.Zone;
+			o.WriteVariableUInt32((uint)(others.Count + (second ? 1 : 0)));
+			if (second) {
+				WritePlayerInZone(o, SecondPlayer);
+			}
 			foreach (Session other in others) {
 				WritePlayerInZone(o, other.Character);
 			}
@@ -648,19 +652,11 @@ namespace StandInServer
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
 		}
 
-		/// <summary>StatsUpdate: the player's stats as they are now (its energy after a skill, its health after a level).</summary>
-		private void SendStats(Session s)
-		{
-			NetOutgoingMessage o = Reply(CommandType.StatsUpdate);
-			WriteStats(o, s.Character);
-			Send(s, o);
-		}
-
-		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (none kept here).</summary>
+		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (PlayerPages.cs keeps them).</summary>
 		private static void WriteInventoryWithMoney(NetOutgoingMessage o, Character c)
 		{
 			o.WriteVariableInt32(c.Coins);
-			o.WriteVariableInt32(0);
+			WriteInventory(o, BelongingsOf(c));
 		}
 
 		/// <summary>A dead mob comes back at its spawn point with full health (ZoneMonsterDisappeared, then ZoneMonsterAppeared).</summary>

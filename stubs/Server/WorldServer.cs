@@ -225,6 +225,59 @@ namespace StandInServer
 						OnChat(s, m);
 					}
 					break;
+				// the player's own pages (PlayerPages.cs)
+				case CommandType.EquipItem:
+				case CommandType.InventoryItemSwap:
+				case CommandType.DeleteItem:
+				case CommandType.UseItem:
+				case CommandType.AttributesUpdate:
+				case CommandType.LearnAbility:
+				case CommandType.BuySkill:
+				case CommandType.QuestStart:
+				case CommandType.QuestStageComplete:
+				case CommandType.TeleportRequest:
+				case CommandType.CharacterPlayingEmote:
+				case CommandType.Tutorial:
+					if (ReadSession(s, m) && s.Character != null) {
+						DispatchPlayerPages(s, type, m);
+					}
+					break;
+				// friends, parties, clans and duels (Social.cs)
+				case CommandType.ClientFriendRequest:
+					if (ReadSession(s, m)) {
+						OnFriendRequest(s, m);
+					}
+					break;
+				case CommandType.ClientFriendReply:
+					if (ReadSession(s, m)) {
+						OnFriendReply(s, m);
+					}
+					break;
+				case CommandType.RemoveFriend:
+					if (ReadSession(s, m)) {
+						OnRemoveFriend(s, m);
+					}
+					break;
+				case CommandType.RequestSocialLists:
+					if (ReadSession(s, m)) {
+						OnRequestSocialLists(s);
+					}
+					break;
+				case CommandType.PartyMessage:
+					if (ReadSession(s, m)) {
+						OnPartyMessage(s, m);
+					}
+					break;
+				case CommandType.ClanMessage:
+					if (ReadSession(s, m)) {
+						OnClanMessage(s, m);
+					}
+					break;
+				case CommandType.PVPMessage:
+					if (ReadSession(s, m)) {
+						OnPVPMessage(s, m);
+					}
+					break;
 				default:
 					Log("no handler for " + type);
 					break;
