@@ -1,5 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using StandInServer;
 using Xunit;
 
 /// <summary>
@@ -131,5 +138,99 @@ public class PlayerPageTests
 		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Moving\"", Shown(output, 0));
 		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Fighting\"", Shown(output, 1));
 		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic2: toggle on", Shown(output, 1));
+	}
+
+	[Fact]
+	public void ExamineShowsTheOtherPlayersEquipment()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character maeve;
+			lock (Accounts.Sync)
+			{
+				NewPlayer("alice", "Bran");
+				maeve = NewPlayer("maeve", "Maeve");
+				Belongings worn = WorldServer.BelongingsOf(maeve);
+				PackItem sword = worn.Inventory.Find(i => i.TemplateId == 100);
+				worn.Inventory.Remove(sword);
+				worn.Equipment[0] = sword;
+			}
+			// Maeve walks a few steps ahead of the start point and waits; Bran taps her, then inspects her.
+			Task<string> other = Task.Run(() => RunAnother(session, SignedIn("maeve", "key w 30", "frames 700")));
+			string output = session.Run(SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
+				"click btnInspect", "frames 30", "show"));
+			other.Wait();
+			Assert.Contains("ExamineHUD/pnlRight/lblLevel: label \"1\"", output);
+			Assert.Contains("ExamineHUD/pnlLeft/icon_sword_rusty/ImageObject: button", output);
+		}
+	}
+
+	/// <summary>An account on the stand-in with a level 1 warrior on world 2 at the start point of zone 1.</summary>
+	static Character NewPlayer(string account, string character)
+	{
+		Account a = Accounts.Create(account, RegistrationType.Normal, Accounts.Hash("secret1"), null);
+		Character c = new Character { WorldId = 2, Owner = a, Name = character, Race = 1, Face = 1, Hair = 1, Scale = 1f, Gender = 1, Class = 1 };
+		c.SetUpNew(1, 0f, 0f, 0f);
+		return Accounts.AddCharacter(c);
+	}
+
+	/// <summary>Sign in from the main menu, play the character the list shows, then the lines.</summary>
+	static string[] SignedIn(string account, params string[] then)
+	{
+		List<string> lines = new List<string> {
+			"frames 90",
+			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
+			"frames 30",
+			"type UISignIn/UISignInPanel/inptUsername " + account,
+			"type UISignIn/UISignInPanel/inptPassword secret1",
+			"click UISignIn/UISignInPanel/btnSignIn",
+			"frames 180",
+			"click UICharacterSelect/Panel/btnPlay",
+			"frames 150",
+		};
+		lines.AddRange(then);
+		return lines.ToArray();
+	}
+
+	/// <summary>A second client beside the session's, with its own data folder, against the session's stand-in.</summary>
+	static string RunAnother(GameSession session, string[] lines)
+	{
+		int patchPort = (int)typeof(GameSession).GetField("m_patchPort", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+		string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+		};
+		info.Environment["GAME_DATA_DIR"] = dataDir;
+		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + patchPort + "/";
+		try
+		{
+			using (Process game = Process.Start(info))
+			{
+				game.ErrorDataReceived += delegate { };
+				game.BeginErrorReadLine();
+				StringBuilder output = new StringBuilder();
+				game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+				game.BeginOutputReadLine();
+				foreach (string line in lines)
+				{
+					game.StandardInput.WriteLine(line);
+				}
+				game.StandardInput.WriteLine("quit");
+				Assert.True(game.WaitForExit(120000), "the second client did not end");
+				game.WaitForExit();
+				lock (output) return output.ToString();
+			}
+		}
+		finally
+		{
+			if (Directory.Exists(dataDir))
+			{
+				Directory.Delete(dataDir, true);
+			}
+		}
 	}
 }
