@@ -141,7 +141,7 @@ public class PlayerPageTests
 	}
 
 	[Fact]
-	public void ExamineShowsTheOtherPlayersEquipment()
+	public async Task ExamineShowsTheOtherPlayersEquipment()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -159,7 +159,7 @@ public class PlayerPageTests
 			Task<string> other = Task.Run(() => RunAnother(session, SignedIn("maeve", "key w 30", "frames 700")));
 			string output = session.Run(SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
 				"click btnInspect", "frames 30", "show"));
-			other.Wait();
+			await other;
 			Assert.Contains("ExamineHUD/pnlRight/lblLevel: label \"1\"", output);
 			Assert.Contains("ExamineHUD/pnlLeft/icon_sword_rusty/ImageObject: button", output);
 		}
