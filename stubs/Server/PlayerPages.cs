@@ -256,13 +256,6 @@ namespace StandInServer
 			}
 		}
 
-		private void SendStats(Session s)
-		{
-			NetOutgoingMessage o = Reply(CommandType.StatsUpdate);
-			WriteStats(o, s.Character);
-			Send(s, o);
-		}
-
 		private void SendInventoryWithMoney(Session s, Belongings b)
 		{
 			NetOutgoingMessage o = Reply(CommandType.InventoryUpdate);

@@ -73,7 +73,7 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void MovementReachesTheOtherPlayers()
+	public async Task MovementReachesTheOtherPlayers()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -82,7 +82,7 @@ public class WorldTests
 			// Maeve stays at the start point while Bran walks 5 steps ahead; then she taps where he stands now.
 			Task<string> watcher = Task.Run(() => RunAnother(session, InTheWorld("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
 			session.Run(InTheWorld("alice", "key w 30", "frames 400"));
-			string watched = watcher.Result;
+			string watched = await watcher;
 			lock (Accounts.Sync)
 			{
 				Character bran = Accounts.CharactersOf(Accounts.Find("alice"), 2)[0];
@@ -121,11 +121,14 @@ public class WorldTests
 			NewPlayer("alice", "Bran");
 			string output = session.Run(InTheWorld("alice",
 				"point 192 340", "click clickableLayer", "frames 5", "click btnAttack", "frames 150", "show",
+				"click btnResWithItem", "frames 10", "show", "click CancelButton", "frames 10",
 				"click btnResWithLeystone", "frames 30", "show"));
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.00", Shown(output, 0));
 			Assert.Contains(Hud + "/objResPopup(Clone)/lblTitle: label \"You have died.\"", Shown(output, 0));
-			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.50", Shown(output, 1));
-			Assert.DoesNotContain("objResPopup", Shown(output, 1));
+			// no scroll to revive with: the HUD's confirm popup offers the item shop
+			Assert.Contains("pnlConfirmPopup(Clone)/Text: label \"You do not have a Ficus Scroll.\\nGo to the item shop?\"", Shown(output, 1));
+			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.50", Shown(output, 2));
+			Assert.DoesNotContain("objResPopup", Shown(output, 2));
 		}
 	}
 
@@ -139,6 +142,8 @@ public class WorldTests
 				"point 783 311", "click clickableLayer", "frames 5", "click skill_rend/ImageObject", "frames 420", "show"));
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", Shown(output, 0));
 			Assert.Contains(Hud + "/skill_rend/ImageObject: button", Shown(output, 0));
+			// the skill cost 5 of the warrior's 70 energy
+			Assert.Contains(Hud + "/playerStatusRoot/pbEnergy: bar 0.93", Shown(output, 1));
 			Assert.Contains(Hud + "/pnlLevel/objNotifyLevel/lblNotifyLevel: label \"Level up!\"", Shown(output, 1));
 			Assert.DoesNotContain("Wolf (1)", Shown(output, 1));
 		}
