@@ -142,5 +142,17 @@ namespace StandInServer
 		{
 			s_characters.Remove(character);
 		}
+
+		/// <summary>The character of this id in the world; null for none.</summary>
+		public static Character FindCharacter(int worldId, uint id)
+		{
+			return s_characters.Find(c => c.WorldId == worldId && c.Id == id);
+		}
+
+		/// <summary>The character of this name (any case) in the world; null for none.</summary>
+		public static Character FindCharacter(int worldId, string name)
+		{
+			return s_characters.Find(c => c.WorldId == worldId && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+		}
 	}
 }

@@ -81,6 +81,7 @@ namespace StandInServer
 				o.Write(refusal);
 			} else {
 				c.SetUpNew(StartZone, StartX, StartY, StartZ);
+				GoodsOf(c);
 				Accounts.AddCharacter(c);
 				s.Account.LastCharacter[WorldId] = c.Id;
 				o.Write((byte)1);
@@ -237,7 +238,7 @@ namespace StandInServer
 				o.Write((byte)0);			// bound
 				o.WriteVariableInt32(0);	// charges left
 			}
-			o.WriteVariableInt32(0);	// inventory items
+			WriteItems(o, GoodsOf(c).Bag);
 			o.WriteVariableInt32(0);	// current hot-bar set
 			o.WriteVariableInt32(1);	// hot-bar sets
 			o.WriteVariableInt32(0);	// set id

@@ -115,6 +115,10 @@ namespace StandInServer
 							m_sessions[msg.SenderConnection] = new Session { Connection = msg.SenderConnection };
 							Log("connected " + msg.SenderConnection.RemoteEndPoint);
 						} else if (status == NetConnectionStatus.Disconnected) {
+							Session gone;
+							if (m_sessions.TryGetValue(msg.SenderConnection, out gone) && gone.Character != null) {
+								CancelTrade(gone.Character, false);
+							}
 							m_sessions.Remove(msg.SenderConnection);
 							Log("disconnected " + msg.SenderConnection.RemoteEndPoint + " " + reason);
 						}
@@ -180,6 +184,52 @@ namespace StandInServer
 				case CommandType.FinishedZoning:
 					if (ReadSession(s, m)) {
 						OnFinishedZoning(s);
+					}
+					break;
+				// shops, item shop, bank, trade, mail and support (Trading.cs)
+				case CommandType.RequestShop:
+					if (ReadSession(s, m)) {
+						OnRequestShop(s, m);
+					}
+					break;
+				case CommandType.PurchaseItem:
+					if (ReadSession(s, m)) {
+						OnPurchaseItem(s, m);
+					}
+					break;
+				case CommandType.SellItem:
+					if (ReadSession(s, m)) {
+						OnSellItem(s, m);
+					}
+					break;
+				case CommandType.ItemShop:
+					if (ReadSession(s, m)) {
+						OnItemShop(s, m);
+					}
+					break;
+				case CommandType.PlatinumReceiptGooglePlay:
+					if (ReadSession(s, m)) {
+						OnPlatinumReceipt(s, m);
+					}
+					break;
+				case CommandType.BankingMessage:
+					if (ReadSession(s, m)) {
+						OnBankingMessage(s, m);
+					}
+					break;
+				case CommandType.TradeMessage:
+					if (ReadSession(s, m)) {
+						OnTradeMessage(s, m);
+					}
+					break;
+				case CommandType.MailMessage:
+					if (ReadSession(s, m)) {
+						OnMailMessage(s, m);
+					}
+					break;
+				case CommandType.SupportRequest:
+					if (ReadSession(s, m)) {
+						OnSupportRequest(s, m);
 					}
 					break;
 				default:
