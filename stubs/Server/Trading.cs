@@ -7,16 +7,6 @@ using Lidgren.Network;
 
 namespace StandInServer
 {
-	/// <summary>One stack of an item a character owns: its inventory id (unique in the stand-in), template and quantity.</summary>
-	public class OwnedItem
-	{
-		public int InventoryId;
-		public int TemplateId;
-		public int Quantity;
-		public bool Bound;
-		public int Charges;
-	}
-
 	/// <summary>What the stand-in knows of an item template (a line of the client's TextFiles/item_list): name, worth in coins, whether it stacks and whether it may change hands.</summary>
 	public class ItemKind
 	{
@@ -27,11 +17,10 @@ namespace StandInServer
 		public bool NoTrade;
 	}
 
-	/// <summary>The bag and the bank of one character (its coins are Character.Coins).</summary>
+	/// <summary>What a character keeps in the bank (its bag is Belongings.Inventory, its coins Character.Coins).</summary>
 	public class Goods
 	{
-		public readonly List<OwnedItem> Bag = new List<OwnedItem>();
-		public readonly List<OwnedItem> Bank = new List<OwnedItem>();
+		public readonly List<PackItem> Bank = new List<PackItem>();
 	}
 
 	/// <summary>A letter in a character's mailbox.</summary>
@@ -43,7 +32,7 @@ namespace StandInServer
 		public string Subject;
 		public string Message;
 		public int Gold;
-		public readonly List<OwnedItem> Items = new List<OwnedItem>();
+		public readonly List<PackItem> Items = new List<PackItem>();
 		public bool Read;
 		public DateTime Expires;
 	}
@@ -54,14 +43,14 @@ namespace StandInServer
 		public Character A;
 		public Character B;
 		public bool Open;
-		public readonly List<OwnedItem> OfferA = new List<OwnedItem>();
-		public readonly List<OwnedItem> OfferB = new List<OwnedItem>();
+		public readonly List<PackItem> OfferA = new List<PackItem>();
+		public readonly List<PackItem> OfferB = new List<PackItem>();
 		public int CoinsA;
 		public int CoinsB;
 		public bool ReadyA;
 		public bool ReadyB;
 
-		public List<OwnedItem> OfferOf(Character c) { return c == A ? OfferA : OfferB; }
+		public List<PackItem> OfferOf(Character c) { return c == A ? OfferA : OfferB; }
 		public Character Other(Character c) { return c == A ? B : A; }
 	}
 
@@ -71,8 +60,6 @@ namespace StandInServer
 		public const int StartingCoins = 100;
 		private static readonly int[][] s_startingItems = {
 			new[] { TemplateMailStamp, 3 },
-			new[] { 140, 2 },		// Healing Draught
-			new[] { 120, 1 },		// Copper Ring
 		};
 
 		public const int TemplateMailStamp = 21948;
@@ -139,7 +126,7 @@ namespace StandInServer
 		private const int MailClosedMailBox = 12;
 
 		private static readonly ConditionalWeakTable<Character, Goods> s_goods = new ConditionalWeakTable<Character, Goods>();
-		private static int s_nextInventoryId = 1000;
+		private static int s_nextInventoryId = 100000;
 
 		private readonly Dictionary<Character, List<Mail>> m_mailboxes = new Dictionary<Character, List<Mail>>();
 		private int m_nextMailId = 1;
@@ -180,7 +167,7 @@ namespace StandInServer
 
 		// ---------------------------------------------------------------- coins and items
 
-		/// <summary>The bag and bank of a character; made, with the starting coins and items, the first time it is asked for.</summary>
+		/// <summary>The bank of a character; made the first time it is asked for, when the character is also given its starting coins and stamps.</summary>
 		public static Goods GoodsOf(Character c)
 		{
 			Goods goods;
@@ -189,40 +176,46 @@ namespace StandInServer
 				s_goods.Add(c, goods);
 				c.Coins += StartingCoins;
 				foreach (int[] start in s_startingItems) {
-					AddItem(goods.Bag, start[0], start[1]);
+					AddItem(BagOf(c), start[0], start[1]);
 				}
 			}
 			return goods;
 		}
 
+		/// <summary>The items a character carries.</summary>
+		private static List<PackItem> BagOf(Character c)
+		{
+			return BelongingsOf(c).Inventory;
+		}
+
 		/// <summary>Puts a quantity of the template into a list: onto the stack there if it stacks, else as new items.</summary>
-		private static void AddItem(List<OwnedItem> items, int templateId, int quantity)
+		private static void AddItem(List<PackItem> items, int templateId, int quantity)
 		{
 			ItemKind kind = KindOf(templateId);
 			if (kind == null || kind.Stackable) {
-				OwnedItem stack = items.Find(i => i.TemplateId == templateId);
+				PackItem stack = items.Find(i => i.TemplateId == templateId);
 				if (stack != null) {
 					stack.Quantity += quantity;
 				} else {
-					items.Add(new OwnedItem { InventoryId = s_nextInventoryId++, TemplateId = templateId, Quantity = quantity });
+					items.Add(new PackItem { InventoryId = s_nextInventoryId++, TemplateId = templateId, Quantity = quantity });
 				}
 				return;
 			}
 			for (int n = 0; n < quantity; ++n) {
-				items.Add(new OwnedItem { InventoryId = s_nextInventoryId++, TemplateId = templateId, Quantity = 1 });
+				items.Add(new PackItem { InventoryId = s_nextInventoryId++, TemplateId = templateId, Quantity = 1 });
 			}
 		}
 
 		/// <summary>Moves a quantity of the item with this inventory id from one list to another; false when it is not there in that quantity.</summary>
-		private static bool MoveItem(List<OwnedItem> from, List<OwnedItem> to, int inventoryId, int quantity)
+		private static bool MoveItem(List<PackItem> from, List<PackItem> to, int inventoryId, int quantity)
 		{
-			OwnedItem item = from.Find(i => i.InventoryId == inventoryId);
+			PackItem item = from.Find(i => i.InventoryId == inventoryId);
 			if (item == null || quantity <= 0 || quantity > item.Quantity) {
 				return false;
 			}
 			if (quantity == item.Quantity) {
 				from.Remove(item);
-				OwnedItem stack = to.Find(i => i.TemplateId == item.TemplateId && IsStackable(i.TemplateId));
+				PackItem stack = to.Find(i => i.TemplateId == item.TemplateId && IsStackable(i.TemplateId));
 				if (stack != null) {
 					stack.Quantity += quantity;
 				} else {
@@ -241,10 +234,10 @@ namespace StandInServer
 			return kind == null || kind.Stackable;
 		}
 
-		private static int CountOf(List<OwnedItem> items, int templateId)
+		private static int CountOf(List<PackItem> items, int templateId)
 		{
 			int count = 0;
-			foreach (OwnedItem i in items) {
+			foreach (PackItem i in items) {
 				if (i.TemplateId == templateId) {
 					count += i.Quantity;
 				}
@@ -253,13 +246,13 @@ namespace StandInServer
 		}
 
 		/// <summary>Takes a quantity of a template out of a list, from as many stacks as it needs; false (and nothing taken) when there are too few.</summary>
-		private static bool TakeTemplate(List<OwnedItem> items, int templateId, int quantity)
+		private static bool TakeTemplate(List<PackItem> items, int templateId, int quantity)
 		{
 			if (CountOf(items, templateId) < quantity) {
 				return false;
 			}
 			for (int n = items.Count - 1; n >= 0 && quantity > 0; --n) {
-				OwnedItem i = items[n];
+				PackItem i = items[n];
 				if (i.TemplateId != templateId) {
 					continue;
 				}
@@ -274,10 +267,10 @@ namespace StandInServer
 		}
 
 		/// <summary>The item list that NetworkManager.readInventory reads: count, then inventory id, template, quantity, bound, charges.</summary>
-		private static void WriteItems(NetOutgoingMessage o, List<OwnedItem> items)
+		private static void WriteItems(NetOutgoingMessage o, List<PackItem> items)
 		{
 			o.WriteVariableInt32(items.Count);
-			foreach (OwnedItem i in items) {
+			foreach (PackItem i in items) {
 				o.WriteVariableInt32(i.InventoryId);
 				o.WriteVariableInt32(i.TemplateId);
 				o.WriteVariableInt32(i.Quantity);
@@ -287,7 +280,7 @@ namespace StandInServer
 		}
 
 		/// <summary>Coins, then the item list (NetworkManager.readInventoryWithMoney).</summary>
-		private static void WriteItemsWithCoins(NetOutgoingMessage o, int coins, List<OwnedItem> items)
+		private static void WriteItemsWithCoins(NetOutgoingMessage o, int coins, List<PackItem> items)
 		{
 			o.WriteVariableInt32(coins);
 			WriteItems(o, items);
@@ -297,7 +290,7 @@ namespace StandInServer
 		private void SendInventory(Session s)
 		{
 			NetOutgoingMessage o = Reply(CommandType.InventoryUpdate);
-			WriteItemsWithCoins(o, s.Character.Coins, GoodsOf(s.Character).Bag);
+			WriteItemsWithCoins(o, s.Character.Coins, BagOf(s.Character));
 			Send(s, o);
 		}
 
@@ -383,7 +376,7 @@ namespace StandInServer
 				o.Write((byte)0);
 				o.Write(refusal);
 			}
-			WriteItemsWithCoins(o, c.Coins, goods.Bag);
+			WriteItemsWithCoins(o, c.Coins, BagOf(c));
 			o.WriteVariableInt32(stock.Length);
 			for (int n = 0; n < stock.Length; ++n) {
 				o.WriteVariableInt32(shopId * 100 + n);	// the shop's inventory id of the item
@@ -394,7 +387,7 @@ namespace StandInServer
 			foreach (int[] item in stock) {
 				priced.Add(item[0]);
 			}
-			foreach (OwnedItem i in goods.Bag) {
+			foreach (PackItem i in BagOf(c)) {
 				if (!templates.Contains(i.TemplateId)) {
 					templates.Add(i.TemplateId);
 				}
@@ -457,7 +450,7 @@ namespace StandInServer
 				refusal = "You do not have enough coins: " + ItemName(templateId) + (quantity > 1 ? " x" + quantity : string.Empty) + " costs " + price * quantity + ", you have " + c.Coins + ".";
 			} else {
 				c.Coins -= price * quantity;
-				AddItem(GoodsOf(c).Bag, templateId, quantity);
+				AddItem(BagOf(c), templateId, quantity);
 			}
 			SendShop(s, shopId, templates, refusal);
 			if (refusal != null) {
@@ -479,8 +472,8 @@ namespace StandInServer
 			if (c == null || !s_shops.ContainsKey(shopId)) {
 				return;
 			}
-			List<OwnedItem> bag = GoodsOf(c).Bag;
-			OwnedItem item = bag.Find(i => i.InventoryId == inventoryId && i.TemplateId == templateId);
+			List<PackItem> bag = BagOf(c);
+			PackItem item = bag.Find(i => i.InventoryId == inventoryId && i.TemplateId == templateId);
 			int price = SellBackPrice(templateId);
 			string refusal = null;
 			if (item == null || quantity <= 0 || quantity > item.Quantity) {
@@ -552,7 +545,7 @@ namespace StandInServer
 					text = "You need " + stock[3] * quantity + " platinum; you have " + s.Account.Platinum + ".";
 				} else {
 					s.Account.Platinum -= stock[3] * quantity;
-					AddItem(GoodsOf(c).Bag, stock[1], stock[2] * quantity);
+					AddItem(BagOf(c), stock[1], stock[2] * quantity);
 					text = "You bought " + ItemName(stock[1]) + ".";
 					done = true;
 				}
@@ -562,7 +555,7 @@ namespace StandInServer
 				o.Write(text);
 				o.WriteVariableInt32(s.Account.Platinum);
 				if (done) {
-					WriteItemsWithCoins(o, c.Coins, GoodsOf(c).Bag);
+					WriteItemsWithCoins(o, c.Coins, BagOf(c));
 				}
 				Send(s, o);
 				Log(c.Name + " item shop: " + text);
@@ -601,10 +594,10 @@ namespace StandInServer
 				int inventoryId = m.ReadVariableInt32();
 				int templateId = m.ReadVariableInt32();
 				int quantity = m.ReadVariableInt32();
-				List<OwnedItem> from = toBank ? goods.Bag : goods.Bank;
-				List<OwnedItem> to = toBank ? goods.Bank : goods.Bag;
+				List<PackItem> from = toBank ? BagOf(c) : goods.Bank;
+				List<PackItem> to = toBank ? goods.Bank : BagOf(c);
 				bool fits = !toBank || to.Count < BankItemLimit || (IsStackable(templateId) && CountOf(to, templateId) > 0);
-				OwnedItem item = from.Find(i => i.InventoryId == inventoryId);
+				PackItem item = from.Find(i => i.InventoryId == inventoryId);
 				if (item != null && item.TemplateId == templateId && fits) {
 					moved = MoveItem(from, to, inventoryId, quantity);
 				}
@@ -616,7 +609,7 @@ namespace StandInServer
 			NetOutgoingMessage o = Reply(CommandType.BankingMessageReply);
 			o.Write((byte)(transfer ? 1 : 0));
 			if (transfer) {
-				WriteItems(o, goods.Bag);
+				WriteItems(o, BagOf(c));
 			}
 			WriteItems(o, goods.Bank);
 			Send(s, o);
@@ -733,7 +726,7 @@ namespace StandInServer
 				} else {
 					o.Write((byte)1);
 				}
-				WriteItemsWithCoins(o, side.Coins - CoinsOffered(trade, side), GoodsOf(side).Bag);
+				WriteItemsWithCoins(o, side.Coins - CoinsOffered(trade, side), BagOf(side));
 				WriteItemsWithCoins(o, CoinsOffered(trade, side), trade.OfferOf(side));
 				WriteItemsWithCoins(o, CoinsOffered(trade, other), trade.OfferOf(other));
 				Send(sideSession, o);
@@ -770,8 +763,8 @@ namespace StandInServer
 				int quantity = m.ReadVariableInt32();
 				if (trade != null) {
 					ItemKind kind = KindOf(templateId);
-					List<OwnedItem> bag = GoodsOf(c).Bag;
-					List<OwnedItem> offer = trade.OfferOf(c);
+					List<PackItem> bag = BagOf(c);
+					List<PackItem> offer = trade.OfferOf(c);
 					if (intoOffer && kind != null && kind.NoTrade) {
 						refusal = "You cannot trade this item.";
 					} else if (!(intoOffer ? MoveItem(bag, offer, inventoryId, quantity) : MoveItem(offer, bag, inventoryId, quantity))) {
@@ -796,7 +789,7 @@ namespace StandInServer
 		{
 			Character second = trade.Other(offering);
 			int worth = 0;
-			foreach (OwnedItem i in trade.OfferOf(offering)) {
+			foreach (PackItem i in trade.OfferOf(offering)) {
 				ItemKind kind = KindOf(i.TemplateId);
 				worth += (kind != null ? kind.Value : 1) * i.Quantity;
 			}
@@ -846,12 +839,12 @@ namespace StandInServer
 		/// <summary>The offers change hands; TradeComplete to each side on a connection: its bag and coins, its (empty) offer, the other's (empty) offer.</summary>
 		private void CompleteTrade(Trade trade)
 		{
-			List<OwnedItem> bagA = GoodsOf(trade.A).Bag;
-			List<OwnedItem> bagB = GoodsOf(trade.B).Bag;
-			foreach (OwnedItem i in trade.OfferA) {
+			List<PackItem> bagA = BagOf(trade.A);
+			List<PackItem> bagB = BagOf(trade.B);
+			foreach (PackItem i in trade.OfferA) {
 				AddItem(bagB, i.TemplateId, i.Quantity);
 			}
-			foreach (OwnedItem i in trade.OfferB) {
+			foreach (PackItem i in trade.OfferB) {
 				AddItem(bagA, i.TemplateId, i.Quantity);
 			}
 			trade.A.Coins += trade.CoinsB - trade.CoinsA;
@@ -869,7 +862,7 @@ namespace StandInServer
 					continue;
 				}
 				NetOutgoingMessage o = TradeReply(TradeComplete);
-				WriteItemsWithCoins(o, side.Coins, GoodsOf(side).Bag);
+				WriteItemsWithCoins(o, side.Coins, BagOf(side));
 				WriteItemsWithCoins(o, 0, trade.OfferOf(side));
 				WriteItemsWithCoins(o, 0, trade.OfferOf(trade.Other(side)));
 				Send(sideSession, o);
@@ -886,9 +879,9 @@ namespace StandInServer
 			m_trades.Remove(trade);
 			trade.Open = false;
 			foreach (Character side in new[] { trade.A, trade.B }) {
-				List<OwnedItem> offer = trade.OfferOf(side);
-				foreach (OwnedItem i in offer) {
-					AddItem(GoodsOf(side).Bag, i.TemplateId, i.Quantity);
+				List<PackItem> offer = trade.OfferOf(side);
+				foreach (PackItem i in offer) {
+					AddItem(BagOf(side), i.TemplateId, i.Quantity);
 				}
 				offer.Clear();
 			}
@@ -998,8 +991,8 @@ namespace StandInServer
 				case MailTakeAttachments: {
 						Mail mail = box.Find(x => x.Id == m.ReadVariableInt32());
 						if (mail != null) {
-							foreach (OwnedItem i in mail.Items) {
-								AddItem(GoodsOf(c).Bag, i.TemplateId, i.Quantity);
+							foreach (PackItem i in mail.Items) {
+								AddItem(BagOf(c), i.TemplateId, i.Quantity);
 							}
 							c.Coins += mail.Gold;
 							Log(c.Name + " took " + mail.Items.Count + " items and " + mail.Gold + " coins from letter " + mail.Id);
@@ -1043,7 +1036,7 @@ namespace StandInServer
 			}
 		}
 
-		private Mail NewMail(Character sender, string subject, string message, int gold, List<OwnedItem> items)
+		private Mail NewMail(Character sender, string subject, string message, int gold, List<PackItem> items)
 		{
 			Mail mail = new Mail {
 				Id = m_nextMailId++,
@@ -1140,7 +1133,7 @@ namespace StandInServer
 			}
 			wanted.RemoveAll(w => w[0] < 0);
 			Character recipient = TradingCharacter(recipientId);
-			List<OwnedItem> bag = GoodsOf(c).Bag;
+			List<PackItem> bag = BagOf(c);
 			string refusal = null;
 			if (recipient == null) {
 				refusal = "There is no such player.";
@@ -1152,7 +1145,7 @@ namespace StandInServer
 				refusal = "You need " + Postage(wanted.Count) + " stamps to send this letter.";
 			} else {
 				foreach (int[] w in wanted) {
-					OwnedItem item = bag.Find(i => i.InventoryId == w[0]);
+					PackItem item = bag.Find(i => i.InventoryId == w[0]);
 					ItemKind kind = KindOf(w[1]);
 					if (item == null || item.TemplateId != w[1] || w[2] <= 0 || w[2] > item.Quantity) {
 						refusal = "You do not have the items to attach.";
@@ -1170,7 +1163,7 @@ namespace StandInServer
 				Log(c.Name + " could not send a letter: " + refusal);
 				return;
 			}
-			List<OwnedItem> attached = new List<OwnedItem>();
+			List<PackItem> attached = new List<PackItem>();
 			foreach (int[] w in wanted) {
 				MoveItem(bag, attached, w[0], w[2]);
 			}
@@ -1185,7 +1178,7 @@ namespace StandInServer
 		}
 
 		/// <summary>The stamps among the items to attach (they cannot pay the postage as well).</summary>
-		private static int StampsAttached(List<OwnedItem> bag, List<int[]> wanted)
+		private static int StampsAttached(List<PackItem> bag, List<int[]> wanted)
 		{
 			int stamps = 0;
 			foreach (int[] w in wanted) {

@@ -232,6 +232,23 @@ namespace StandInServer
 						OnSupportRequest(s, m);
 					}
 					break;
+				// the player's own pages (PlayerPages.cs)
+				case CommandType.EquipItem:
+				case CommandType.InventoryItemSwap:
+				case CommandType.DeleteItem:
+				case CommandType.UseItem:
+				case CommandType.AttributesUpdate:
+				case CommandType.LearnAbility:
+				case CommandType.BuySkill:
+				case CommandType.QuestStart:
+				case CommandType.QuestStageComplete:
+				case CommandType.TeleportRequest:
+				case CommandType.CharacterPlayingEmote:
+				case CommandType.Tutorial:
+					if (ReadSession(s, m) && s.Character != null) {
+						DispatchPlayerPages(s, type, m);
+					}
+					break;
 				default:
 					Log("no handler for " + type);
 					break;
