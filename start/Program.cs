@@ -4,6 +4,7 @@
 // device would act:
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
+//   drag PATH DX DY   a drag of the widget at PATH by DX, DY pixels (OnPress true, OnDrag, OnPress false)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   show              each active widget with its text: what the screen shows
 //   quit              ends the program
@@ -89,6 +90,8 @@ public static class Program
 			return string.Empty;
 		case "click":
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+		case "drag":
+			return Widget(words, 3) is GameObject dragged ? (Distance(words[2]) is Vector2 delta ? (UICamera.Drag(dragged, delta) ? string.Empty : "not touchable: " + words[1]) : "drag PATH DX DY: " + words[2]) : "not found: " + Path(words);
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
@@ -103,6 +106,19 @@ public static class Program
 	static GameObject Widget(string[] words, int needed)
 	{
 		return words.Length >= needed ? GameObject.Find(words[1]) : null;
+	}
+
+	/// "DX DY" in pixels, or null when it is not two numbers.
+	static Vector2? Distance(string text)
+	{
+		string[] parts = text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		float x, y;
+		if (parts.Length == 2 && float.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+			&& float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+		{
+			return new Vector2(x, y);
+		}
+		return null;
 	}
 
 	static string Path(string[] words)

@@ -1,7 +1,7 @@
 // Replaces the UI kit (NGUI): the event side. UICamera sends the events of a touch to an object as
 // messages (and a copy to genericEventHandler); UIEventListener turns those messages into delegates;
-// EventDelegate is the kit's callback list. UICamera.Click, UICamera.Type and UICamera.Describe are
-// what the start uses for a tap, typed text and the list of what the screen shows.
+// EventDelegate is the kit's callback list. UICamera.Click, UICamera.Drag, UICamera.Type and UICamera.Describe
+// are what the start uses for a tap, a drag, typed text and the list of what the screen shows.
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
@@ -83,6 +83,27 @@ public class UICamera : MonoBehaviour
 		selectedObject = go;
 		Notify(go, "OnPress", false);
 		Notify(go, "OnClick", null);
+		EndTouch();
+		return true;
+	}
+
+	/// A drag of the object by delta (pixels): OnPress(true), the focus moves to it, OnDrag in ten
+	/// equal steps (the touch's delta set for each), OnPress(false); no OnClick, as the touch moved.
+	/// Returns false (and sends nothing) when a touch cannot reach it.
+	public static bool Drag(GameObject go, Vector2 delta)
+	{
+		if (!IsTouchable(go)) return false;
+		BeginTouch(go);
+		Notify(go, "OnPress", true);
+		selectedObject = go;
+		const int steps = 10;
+		Vector2 step = new Vector2(delta.x / steps, delta.y / steps);
+		for (int i = 0; i < steps; i++)
+		{
+			currentTouch.delta = step;
+			Notify(go, "OnDrag", step);
+		}
+		Notify(go, "OnPress", false);
 		EndTouch();
 		return true;
 	}
