@@ -9,9 +9,10 @@
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
-// A level that Application.LoadLevel* loads is made from the view Resources/levels/<level>.prefab
-// when there is one: each object under its root becomes a root object of the scene.
+// A level that the code loads (Application.LoadLevel and its kin) is filled from the view
+// Resources/levels/<name>.prefab when there is one: its top objects become the scene's roots.
 using System;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -21,7 +22,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		EngineLoop.LevelLoaded += CreateLevel;
+		EngineLoop.LevelLoaded += FillLevel;
 		CreateFirstScene();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
@@ -42,7 +43,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The first scene: "ControllerObject" with CController and the audio source of the music, its overlay camera and anchor and the
+	/// The first scene: "ControllerObject" with CController and its audio source, its overlay camera and anchor and the
 	/// downloading screen that CController.Start finds under it, and "NativeXHandler", the ads
 	/// plug-in's object.
 	/// </summary>
@@ -61,29 +62,28 @@ public static class Program
 		GameObject downloadingScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/DownloadingScreenTemplate"));
 		downloadingScreen.name = "DownloadingScreenTemplate";
 		downloadingScreen.transform.parent = controller.transform;
+		// the music plays from the controller's audio source (CSoundManager.playMusic)
 		controller.AddComponent<AudioSource>();
 		controller.AddComponent<CController>();
 		return controller;
 	}
 
 	/// <summary>
-	/// What a level holds: the objects under the root of its view, each made a root of the scene.
+	/// What the level holds: the top objects of its view, made roots of the scene.
 	/// </summary>
-	static void CreateLevel(string level)
+	static void FillLevel(string level)
 	{
-		if (!System.IO.File.Exists(System.IO.Path.Combine(Application.dataPath, "Resources", "levels", level + ".prefab")))
+		GameObject view = Resources.Load("levels/" + level) as GameObject;
+		if (view == null)
 		{
 			return;
 		}
-		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("levels/" + level));
-		foreach (Transform child in new System.Collections.Generic.List<Transform>(root.GetComponentsInChildren<Transform>(true)))
+		GameObject holder = (GameObject)UnityEngine.Object.Instantiate(view);
+		foreach (Transform root in new System.Collections.Generic.List<Transform>(holder.transform.Cast<Transform>()))
 		{
-			if (child.parent == root.transform)
-			{
-				child.parent = null;
-			}
+			root.parent = null;
 		}
-		UnityEngine.Object.Destroy(root);
+		UnityEngine.Object.DestroyImmediate(holder);
 	}
 
 	static GameObject AddChild(GameObject parent, string name)

@@ -146,7 +146,7 @@ namespace StandInServer
 			o.Write(c.Z);
 			o.Write(c.Direction);
 			WriteQuestsAndTeleportPoints(o, c);
-			o.WriteVariableInt32(-1);	// clan id: none
+			WriteClan(o, c);
 			o.WriteVariableInt32(0);	// blocked players
 			o.Write(0f);				// language category
 			Send(s, o);
@@ -171,8 +171,12 @@ namespace StandInServer
 			o.Write(c.Direction);
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
-			o.WriteVariableUInt32(0);	// other players in the zone
-			o.WriteVariableInt32(0);	// friends
+			List<Character> others = OtherPlayersInZone(c);
+			o.WriteVariableUInt32((uint)others.Count);
+			foreach (Character other in others) {
+				WriteOtherPlayer(o, other);
+			}
+			WriteFriendList(o, c);
 			Send(s, o);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			OnPagesZoneEntered(s);
