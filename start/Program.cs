@@ -6,6 +6,11 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //   drag PATH DX DY   a drag of the widget at PATH by DX, DY pixels (OnPress true, OnDrag, OnPress false)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
+//                     OnPress false; no click)
+//   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
+//   point X Y         the pointer put at screen position X Y (pixels from the bottom left), where
+//                     the next tap falls
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   quit              ends the program
@@ -78,8 +83,11 @@ public static class Program
 		{
 			return;
 		}
+		// made asleep, so that each top object wakes as a root under its own name, in order
+		view.SetActive(false);
 		GameObject holder = (GameObject)UnityEngine.Object.Instantiate(view);
-		foreach (Transform root in new System.Collections.Generic.List<Transform>(holder.transform.Cast<Transform>()))
+		view.SetActive(true);
+		foreach (Transform root in holder.transform.Cast<Transform>().ToList())
 		{
 			root.parent = null;
 		}
@@ -117,6 +125,37 @@ public static class Program
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "drag":
 			return Widget(words, 3) is GameObject dragged ? (Distance(words[2]) is Vector2 delta ? (UICamera.Drag(dragged, delta) ? string.Empty : "not touchable: " + words[1]) : "drag PATH DX DY: " + words[2]) : "not found: " + Path(words);
+		case "hold":
+			if (!(Widget(words, 3) is GameObject held))
+			{
+				return "not found: " + Path(words);
+			}
+			if (!UICamera.IsTouchable(held))
+			{
+				return "not touchable: " + words[1];
+			}
+			UICamera.Notify(held, "OnPress", true);
+			Execute("frames " + words[2]);
+			UICamera.Notify(held, "OnPress", false);
+			return string.Empty;
+		case "key":
+			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
+			{
+				return "usage: key KEY FRAMES";
+			}
+			Input.SetKey(key, true);
+			Execute("frames " + words[2]);
+			Input.SetKey(key, false);
+			return Execute("frames 1");
+		case "point":
+			string[] xy = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (xy.Length < 3 || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) ||
+				!float.TryParse(xy[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float y))
+			{
+				return "usage: point X Y";
+			}
+			Input.mousePosition = new Vector3(x, y, 0f);
+			return string.Empty;
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":

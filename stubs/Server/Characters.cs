@@ -178,6 +178,7 @@ namespace StandInServer
 			}
 			WriteFriendList(o, c);
 			Send(s, o);
+			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			OnPagesZoneEntered(s);
 			Log(c.Name + " entered zone " + c.Zone);
