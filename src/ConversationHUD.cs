@@ -361,6 +361,7 @@ class ConversationHUD
 		for (int i = 0; i < currentLine.options.Count; i++)
 		{
 						GameObject convoOptionButton = (GameObject)GameObject.Instantiate(m_OptionTemplate);
+						convoOptionButton.name = "Option" + (i + 1);
 						convoOptionButton.transform.parent = m_pnlConversationObject.transform;
 			// Stacks buttons 27 units apart with the last option at y = -122, so with 3 options
 			// the first sits at -68.
@@ -465,6 +466,8 @@ class ConversationHUD
 			m_OptionButtons.Add(convoOptionButton);
 
 		}
+		// The HUD takes the new option buttons' clicks (CUI_Hud.ButtonPressed hands them to ClickHUD).
+		CUtilities.SetUpButtonManager(m_game.m_hud);
 	}
 	
 	/// <summary>

@@ -29,6 +29,10 @@ namespace StandInServer
 		public float SpawnZ;
 		public int Experience;
 		public int Coins;
+		/// <summary>How it sees the player: below 50 hostile, 50 and above friendly (the client's opinion).</summary>
+		public int Opinion;
+		/// <summary>Its line in the client's TextFiles/conversation_lookup.txt; -1 for none.</summary>
+		public int Conversation = -1;
 		/// <summary>The player it fights, or null.</summary>
 		public Session Target;
 		public double NextAttack;
@@ -82,12 +86,15 @@ namespace StandInServer
 			public float Z;
 			public int Experience;
 			public int Coins;
+			public int Opinion;
+			public int Conversation = -1;
 		}
 
-		/// <summary>The mobs of the zones: a weak wolf and a strong boar near the start point of zone 1.</summary>
+		/// <summary>The mobs of the zones: a weak wolf, a strong boar and a merchant to talk to near the start point of zone 1.</summary>
 		private static readonly MobSpawn[] s_spawns = {
 			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 30, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 20, Coins = 5 },
 			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 150, Damage = 45, Defence = 4, AttackSpeed = 1500, X = -4f, Z = 5f, Experience = 80, Coins = 12 },
+			new MobSpawn { Zone = 1, Template = 3, Name = "Merchant", Level = 10, Health = 500, Damage = 0, Defence = 50, AttackSpeed = 2000, X = 1.5f, Z = 1.5f, Opinion = 100, Conversation = 2 },
 		};
 
 		/// <summary>The skills a character knows: id, the status effect it puts on its target, its level, seconds it lasts, damage a second; bonus damage; recharge seconds.</summary>
@@ -140,7 +147,7 @@ namespace StandInServer
 							Id = m_nextMobId++, Template = spawn.Template, Name = spawn.Name, Zone = zone, Level = spawn.Level,
 							MaxHealth = spawn.Health, Health = spawn.Health, Damage = spawn.Damage, Defence = spawn.Defence,
 							AttackSpeed = spawn.AttackSpeed, X = spawn.X, Z = spawn.Z, SpawnX = spawn.X, SpawnZ = spawn.Z,
-							Experience = spawn.Experience, Coins = spawn.Coins,
+							Experience = spawn.Experience, Coins = spawn.Coins, Opinion = spawn.Opinion, Conversation = spawn.Conversation,
 						});
 					}
 				}
@@ -242,10 +249,10 @@ namespace StandInServer
 			o.Write(mob.Z);
 			o.Write(0f);
 			o.Write(1f);
-			o.WriteVariableInt32(0);	// opinion: hostile
+			o.WriteVariableInt32(mob.Opinion);
 			o.WriteVariableInt32(mob.MaxHealth);
 			o.WriteVariableInt32(0);	// energy
-			o.WriteVariableInt32(-1);	// no conversation
+			o.WriteVariableInt32(mob.Conversation);
 			o.WriteVariableInt32(mob.Level);
 			o.Write(0f);				// aggro range: it only fights back
 			o.Write(1f);				// scale
