@@ -4,6 +4,7 @@
 // device would act:
 //   frames N          run N frames (about 30 a second)
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
+//                     (PATH#N: the N-th of the objects that have that path, as show lists them)
 //   drag PATH DX DY   a drag of the widget at PATH by DX, DY pixels (OnPress true, OnDrag, OnPress false)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
@@ -186,9 +187,33 @@ public static class Program
 		return sb.ToString();
 	}
 
+	/// <summary>
+	/// The object at the path (GameObject.Find); PATH#N is the N-th shown object of that path, in the
+	/// order that show lists them, where several have the same path (the rows of a list).
+	/// </summary>
 	static GameObject Widget(string[] words, int needed)
 	{
-		return words.Length >= needed ? GameObject.Find(words[1]) : null;
+		if (words.Length < needed)
+		{
+			return null;
+		}
+		int mark = words[1].LastIndexOf('#');
+		int n;
+		if (mark < 0 || !int.TryParse(words[1].Substring(mark + 1), out n) || n < 1)
+		{
+			return GameObject.Find(words[1]);
+		}
+		string path = words[1].Substring(0, mark);
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+		{
+			Transform t = (Transform)o;
+			string full = NGUITools.GetPath(t);
+			if (t.gameObject.activeInHierarchy && (full == path || full.EndsWith("/" + path)) && --n == 0)
+			{
+				return t.gameObject;
+			}
+		}
+		return null;
 	}
 
 	/// "DX DY" in pixels, or null when it is not two numbers.

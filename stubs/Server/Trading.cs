@@ -294,13 +294,13 @@ namespace StandInServer
 			Send(s, o);
 		}
 
-		/// <summary>A line on the chat box's system channel (GeneralChat: channel, name, text, sender id).</summary>
+		/// <summary>A line on the chat box's system channel (GeneralChat: channel, name, text, sender id); on that channel the name is the message type, 0 (SYSTEM_MESSAGE_TYPE_NONE) for a plain line.</summary>
 		private void SendSystemLine(Session s, string text)
 		{
 			const int SystemChannel = 7;	// HW_CHAT_BOX_CHANNEL_SYSTEM
 			NetOutgoingMessage o = Reply(CommandType.GeneralChat);
 			o.WriteVariableInt32(SystemChannel);
-			o.Write(string.Empty);
+			o.Write("0");
 			o.Write(text);
 			o.WriteVariableInt32(-1);
 			Send(s, o);
