@@ -81,7 +81,6 @@ namespace StandInServer
 				o.Write(refusal);
 			} else {
 				c.SetUpNew(StartZone, StartX, StartY, StartZ);
-				GoodsOf(c);
 				Accounts.AddCharacter(c);
 				s.Account.LastCharacter[WorldId] = c.Id;
 				o.Write((byte)1);
@@ -138,6 +137,7 @@ namespace StandInServer
 			}
 			s.Character = c;
 			s.Account.LastCharacter[WorldId] = c.Id;
+			GoodsOf(c);
 			o.Write((byte)1);
 			o.WriteVariableInt32(s.Account.Platinum);
 			WriteFullCharacter(o, c);

@@ -167,7 +167,7 @@ namespace StandInServer
 
 		// ---------------------------------------------------------------- coins and items
 
-		/// <summary>The bank of a character; made the first time it is asked for, when the character is also given its starting coins and stamps.</summary>
+		/// <summary>The bank of a character; made the first time it is asked for (when the character first enters the world), when the character is also given its starting coins and stamps.</summary>
 		public static Goods GoodsOf(Character c)
 		{
 			Goods goods;
