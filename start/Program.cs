@@ -6,7 +6,7 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //                     (PATH#N: the N-th of the objects that have that path, as show lists them)
 //   drag PATH DX DY   a drag of the widget at PATH by DX, DY pixels (OnPress true, OnDrag, OnPress false)
-//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit
+//   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
 //                     OnPress false; no click)
 //   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
@@ -158,7 +158,7 @@ public static class Program
 			Input.mousePosition = new Vector3(x, y, 0f);
 			return string.Empty;
 		case "type":
-			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2] == "\"\"" ? string.Empty : words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
 		case "sounds":

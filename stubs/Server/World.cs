@@ -84,6 +84,7 @@ namespace StandInServer
 			public int AttackSpeed;
 			public float X;
 			public float Z;
+			/// <summary>Experience it is worth, in hundredths of a level at level 1 (less at higher levels).</summary>
 			public int Experience;
 			public int Coins;
 			public int Opinion;
@@ -92,8 +93,8 @@ namespace StandInServer
 
 		/// <summary>The mobs of the zones: a weak wolf, a strong boar and a merchant to talk to near the start point of zone 1.</summary>
 		private static readonly MobSpawn[] s_spawns = {
-			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 30, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 20, Coins = 5 },
-			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 150, Damage = 45, Defence = 4, AttackSpeed = 1500, X = -4f, Z = 5f, Experience = 80, Coins = 12 },
+			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 120, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 100, Coins = 5 },
+			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 400, Damage = 60, Defence = 4, AttackSpeed = 1000, X = -4f, Z = 5f, Experience = 300, Coins = 12 },
 			new MobSpawn { Zone = 1, Template = 3, Name = "Merchant", Level = 10, Health = 500, Damage = 0, Defence = 50, AttackSpeed = 2000, X = 1.5f, Z = 1.5f, Opinion = 100, Conversation = 2 },
 		};
 
@@ -111,7 +112,7 @@ namespace StandInServer
 
 		/// <summary>The skills, as TextFiles/skills_list.txt and status_effects_list.txt describe them to the client.</summary>
 		private static readonly SkillRule[] s_skills = {
-			new SkillRule { Id = 1, StatusEffect = 1, EffectSeconds = 6, EffectDamagePerSecond = 2, BonusDamage = 5, RechargeSeconds = 6, EnergyCost = 5 },
+			new SkillRule { Id = 1, StatusEffect = 1, EffectSeconds = 3, EffectDamagePerSecond = 2, BonusDamage = 5, RechargeSeconds = 6, EnergyCost = 5 },
 		};
 
 		private const float RespawnMobSeconds = 20f;
@@ -367,12 +368,13 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// RessurectionRequest: with an item (byte), item id. A dead player stands up again at the zone's
-		/// start point with half its health (RespawnPlayer to everyone in the zone).
+		/// RessurectionRequest: with an item (byte), the item's inventory id. A dead player stands up again:
+		/// with a scroll where it fell, with all its health; at the leystone (the zone's start point) with
+		/// half of it. RespawnPlayer goes to everyone in the zone: count, then id, position, health.
 		/// </summary>
 		private void OnResurrectionRequest(Session s, NetIncomingMessage m)
 		{
-			m.ReadByte();
+			bool withItem = m.ReadByte() == 1;
 			m.ReadVariableInt32();
 			Character c = s.Character;
 			Fighter f = FighterOf(s);
@@ -381,10 +383,14 @@ namespace StandInServer
 			}
 			f.Dead = false;
 			f.Target = null;
-			c.Health = c.MaxHealth / 2;
-			c.X = StartX;
-			c.Y = StartY;
-			c.Z = StartZ;
+			if (withItem) {
+				c.Health = c.MaxHealth;
+			} else {
+				c.Health = c.MaxHealth / 2;
+				c.X = StartX;
+				c.Y = StartY;
+				c.Z = StartZ;
+			}
 			List<Session> everyone = PlayersIn(c.Zone, s);
 			everyone.Add(s);
 			foreach (Session to in everyone) {
@@ -600,9 +606,10 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// The mob died by the player's hand: the player gets the experience and coins (WonCombat: template,
-		/// mob id, experience gained, coins gained, experience now, leaderboard, items, then the inventory with
-		/// its money); the mob disappears a little later and comes back after a while.
+		/// The mob died by the player's hand: the player gets the experience and coins (WonCombat, in the order
+		/// CDeathReport takes them: template, mob id, killer, experience gained, experience now, coins gained,
+		/// items, then the inventory with its money), and a level when its experience passes 100 (LevelUp);
+		/// the mob comes back after a while.
 		/// </summary>
 		private void KillMob(Mob mob, Session killer)
 		{
@@ -615,18 +622,34 @@ namespace StandInServer
 					f.Target = null;
 				}
 			}
-			c.Experience = Math.Min(99.9f, c.Experience + mob.Experience / (float)(c.Level * 2));
+			int levelBefore = c.Level;
+			int experience = mob.Experience / c.Level;
+			c.Experience += experience;
+			while (c.Experience >= 100f) {
+				c.Experience -= 100f;
+				++c.Level;
+			}
 			c.Coins += mob.Coins;
 			NetOutgoingMessage o = Reply(CommandType.WonCombat);
 			o.WriteVariableInt32(mob.Template);
 			o.WriteVariableInt32((int)mob.Id);
-			o.WriteVariableInt32(mob.Experience);
-			o.WriteVariableInt32(mob.Coins);
+			o.WriteVariableInt32((int)c.Id);	// the killer
+			o.WriteVariableInt32(experience);
 			o.Write(c.Experience);
-			o.WriteVariableInt32(-1);	// leaderboard
+			o.WriteVariableInt32(mob.Coins);
 			o.WriteVariableInt32(0);	// items gained
 			WriteInventoryWithMoney(o, c);
 			Send(killer, o);
+			if (c.Level > levelBefore) {
+				// LevelUp: the new level, then the quests now available and those not yet (none)
+				c.Health = c.MaxHealth;
+				NetOutgoingMessage up = Reply(CommandType.LevelUp);
+				up.WriteVariableInt32(c.Level);
+				up.WriteVariableInt32(0);
+				up.WriteVariableInt32(0);
+				Send(killer, up);
+				Log(c.Name + " reaches level " + c.Level);
+			}
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
 		}
 
