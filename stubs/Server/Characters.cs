@@ -171,16 +171,13 @@ namespace StandInServer
 			o.Write(c.Direction);
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
-			List<Character> others = OtherPlayersInZone(c);
-			o.WriteVariableUInt32((uint)others.Count);
-			foreach (Character other in others) {
-				WriteOtherPlayer(o, other);
-			}
+			WriteOtherPlayers(s, o);
 			WriteFriendList(o, c);
 			Send(s, o);
 			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			OnPagesZoneEntered(s);
+			SendSecondPlayerPosition(s);
 			Log(c.Name + " entered zone " + c.Zone);
 		}
 

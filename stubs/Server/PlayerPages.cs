@@ -27,8 +27,8 @@ namespace StandInServer
 		public int SkillPoints;
 		/// <summary>Ability id and its level.</summary>
 		public readonly SortedDictionary<int, int> Abilities = new SortedDictionary<int, int>();
-		/// <summary>Skill template id and its level.</summary>
-		public readonly SortedDictionary<int, int> Skills = new SortedDictionary<int, int>();
+		/// <summary>Level of a skill the character knows (Character.Skills) when above the first.</summary>
+		public readonly SortedDictionary<int, int> SkillLevels = new SortedDictionary<int, int>();
 		/// <summary>Quests on hand: quest id and, per stage, done.</summary>
 		public readonly SortedDictionary<int, bool[]> Quests = new SortedDictionary<int, bool[]>();
 		public readonly List<int> CompletedQuests = new List<int>();
@@ -134,7 +134,6 @@ namespace StandInServer
 				b.AttributePoints = 3;
 				b.SkillPoints = 1;
 				b.Abilities[1] = 1;
-				b.Skills[1] = 1;	// Rend (TextFiles/skills_list)
 				b.Quests[1] = new bool[s_questStages[1]];
 				b.TeleportPoints.Add(1);
 				b.TeleportPoints.Add(2);
@@ -167,16 +166,28 @@ namespace StandInServer
 				o.WriteVariableInt32(a.Key);
 				o.WriteVariableInt32(a.Value);
 			}
-			WriteSkills(o, b);
+			WriteSkills(o, c);
 		}
 
-		private static void WriteSkills(NetOutgoingMessage o, Belongings b)
+		/// <summary>The level of a skill the character knows (1 unless bought higher), 0 for one it does not know.</summary>
+		private static int SkillLevel(Character c, int skillId)
 		{
-			o.WriteVariableInt32(b.Skills.Count);
-			foreach (KeyValuePair<int, int> k in b.Skills) {
-				o.WriteVariableInt32(k.Key);
-				o.WriteVariableInt32(k.Value);
-				o.WriteVariableInt32(k.Value);
+			int level;
+			if (!c.Skills.Contains(skillId)) {
+				return 0;
+			}
+			return BelongingsOf(c).SkillLevels.TryGetValue(skillId, out level) ? level : 1;
+		}
+
+		/// <summary>The skills (id, level, compiled level, seconds until ready) as NetworkManager.readSkillList reads them.</summary>
+		private static void WriteSkills(NetOutgoingMessage o, Character c)
+		{
+			o.WriteVariableInt32(c.Skills.Count);
+			foreach (int skill in c.Skills) {
+				int level = SkillLevel(c, skill);
+				o.WriteVariableInt32(skill);
+				o.WriteVariableInt32(level);
+				o.WriteVariableInt32(level);
 				o.Write(0f);
 			}
 		}
@@ -357,7 +368,7 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// DeleteItem: template, inventory id, quantity. The item (that many of a stack) is thrown away. Answer
+		/// DeleteItem: template, inventory id, quantity. The item, carried or worn (that many of a stack), is thrown away. Answer
 		/// DeleteItemReply: Accepted, or Rejected and the reason; then the equipment and the carried items.
 		/// </summary>
 		private void OnDeleteItem(Session s, NetIncomingMessage m)
@@ -367,13 +378,21 @@ namespace StandInServer
 			int quantity = m.ReadVariableInt32();
 			Belongings b = BelongingsOf(s.Character);
 			PackItem item = b.FindCarried(inventoryId);
+			int worn = Array.FindIndex(b.Equipment, i => i != null && i.InventoryId == inventoryId);
+			if (item == null && worn >= 0) {
+				item = b.Equipment[worn];
+			}
 			string refusal = null;
 			if (item == null || item.TemplateId != templateId) {
 				refusal = "You do not carry that item.";
 			} else if (quantity <= 0 || quantity > item.Quantity) {
 				refusal = "You do not have that many.";
 			} else if (quantity == item.Quantity) {
-				b.Inventory.Remove(item);
+				if (worn >= 0) {
+					b.Equipment[worn] = null;
+				} else {
+					b.Inventory.Remove(item);
+				}
 			} else {
 				item.Quantity -= quantity;
 			}
@@ -511,18 +530,20 @@ namespace StandInServer
 		{
 			int skillId = m.ReadVariableInt32();
 			int level = m.ReadVariableInt32();
-			Belongings b = BelongingsOf(s.Character);
-			int have;
-			b.Skills.TryGetValue(skillId, out have);
-			bool bought = b.SkillPoints > 0 && level == have + 1;
+			Character c = s.Character;
+			Belongings b = BelongingsOf(c);
+			bool bought = b.SkillPoints > 0 && level == SkillLevel(c, skillId) + 1;
 			if (bought) {
 				b.SkillPoints--;
-				b.Skills[skillId] = level;
+				if (!c.Skills.Contains(skillId)) {
+					c.Skills.Add(skillId);
+				}
+				b.SkillLevels[skillId] = level;
 			}
 			NetOutgoingMessage o = Reply(CommandType.BuySkillReply);
 			o.WriteVariableInt32(b.SkillPoints);
 			o.WriteVariableInt32(bought ? skillId : -1);
-			WriteSkills(o, b);
+			WriteSkills(o, c);
 			Send(s, o);
 			Log("buy skill " + skillId + " level " + level + (bought ? "" : " refused"));
 		}

@@ -55,6 +55,8 @@ namespace StandInServer
 		private const int ClanInviteServerRequest = 8;
 		private const int ClanDisband = 10;
 		private const int ClanChangeMessage = 11;
+		/// <summary>The item template of the Clan Banner (TextFiles/item_list) that founding a clan uses up.</summary>
+		private const int ClanBanner = 6;
 		private const int RankRecruit = 0;
 		private const int RankGeneral = 3;
 		private const int RankLeader = 4;
@@ -96,7 +98,7 @@ namespace StandInServer
 			get {
 				if (m_second == null) {
 					m_second = new Character { WorldId = WorldId, Name = SecondPlayerName, Race = 1, Class = 1, Gender = 1, Scale = 1f };
-					m_second.SetUpNew(StartZone, StartX + 3f, StartY, StartZ + 3f);
+					m_second.SetUpNew(StartZone, StartX, StartY, StartZ + 3f);
 					Accounts.AddCharacter(m_second);
 				}
 				return m_second;
@@ -139,29 +141,26 @@ namespace StandInServer
 			return null;
 		}
 
-		/// <summary>The other players in the character's zone (the second player among them), as EnteringNewZoneUpdate lists them.</summary>
-		private List<Character> OtherPlayersInZone(Character c)
+		/// <summary>
+		/// Called from OnFinishedZoning: the second player stands still, so its position is sent once when a player
+		/// comes into its zone (BatchZonePositionUpdate: time, count, then id, x, y, z, facing, running).
+		/// </summary>
+		private void SendSecondPlayerPosition(Session s)
 		{
-			List<Character> others = new List<Character>();
-			if (SecondPlayer.Zone == c.Zone) {
-				others.Add(SecondPlayer);
+			Character c = SecondPlayer;
+			if (c.Zone != s.Character.Zone) {
+				return;
 			}
-			foreach (Session s in m_sessions.Values) {
-				if (s.Character != null && s.Character != c && s.Character.Zone == c.Zone) {
-					others.Add(s.Character);
-				}
-			}
-			return others;
-		}
-
-		/// <summary>The record that CBasicPC(buffer) reads: the short record, then position and direction.</summary>
-		private static void WriteOtherPlayer(NetOutgoingMessage o, Character c)
-		{
-			WriteShortCharacter(o, c);
+			NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
+			o.Write(NetTime.Now);
+			o.WriteVariableInt32(1);
+			o.WriteVariableUInt32(c.Id);
 			o.Write(c.X);
 			o.Write(c.Y);
 			o.Write(c.Z);
 			o.Write(c.Direction);
+			o.Write((byte)0);
+			Send(s, o);
 		}
 
 		// ---------------------------------------------------------------- friends
@@ -475,7 +474,7 @@ namespace StandInServer
 		/// <summary>
 		/// ClanMessage: its type, then create: the name; invite: the character's id; reply: clan id, reply, sender id;
 		/// promote and demote: the character's id and its rank (a recruit demoted leaves the clan); change message:
-		/// the text. The second player accepts an invitation when it is in no clan.
+		/// the text. Founding a clan uses up a Clan Banner. The second player accepts an invitation when it is in no clan.
 		/// </summary>
 		private void OnClanMessage(Session s, NetIncomingMessage m)
 		{
@@ -493,7 +492,13 @@ namespace StandInServer
 					foreach (Clan other in m_clans.Values) {
 						taken |= string.Equals(other.Name, name, StringComparison.OrdinalIgnoreCase);
 					}
-					if (clan == null && name.Length > 0 && !taken) {
+					Belongings b = BelongingsOf(me);
+					PackItem banner = b.Inventory.Find(i => i.TemplateId == ClanBanner);
+					if (clan == null && name.Length > 0 && !taken && banner != null) {
+						if (--banner.Quantity <= 0) {
+							b.Inventory.Remove(banner);
+						}
+						SendInventoryWithMoney(s, b);
 						clan = new Clan { Id = m_nextClanId++, Name = name };
 						AddToClan(clan, me, RankLeader);
 						SendClan(me);

@@ -176,7 +176,11 @@ namespace StandInServer
 		private void WriteOtherPlayers(Session s, NetOutgoingMessage o)
 		{
 			List<Session> others = PlayersIn(s.Character.Zone, s);
-			o.WriteVariableUInt32((uint)others.Count);
+			bool second = SecondPlayer.Zone == s.Character.Zone;
+			o.WriteVariableUInt32((uint)(others.Count + (second ? 1 : 0)));
+			if (second) {
+				WritePlayerInZone(o, SecondPlayer);
+			}
 			foreach (Session other in others) {
 				WritePlayerInZone(o, other.Character);
 			}
@@ -653,11 +657,11 @@ namespace StandInServer
 			Log(mob.Name + " " + mob.Id + " killed by " + c.Name);
 		}
 
-		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (none kept here).</summary>
+		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (PlayerPages.cs keeps them).</summary>
 		private static void WriteInventoryWithMoney(NetOutgoingMessage o, Character c)
 		{
 			o.WriteVariableInt32(c.Coins);
-			o.WriteVariableInt32(0);
+			WriteInventory(o, BelongingsOf(c));
 		}
 
 		/// <summary>A dead mob comes back at its spawn point with full health (ZoneMonsterDisappeared, then ZoneMonsterAppeared).</summary>
