@@ -667,7 +667,7 @@ namespace StandInServer
 			Send(s, o);
 		}
 
-		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (none kept here).</summary>
+		/// <summary>What NetworkManager.readInventoryWithMoney reads: the coins and the inventory's items (PlayerPages.cs keeps them).</summary>
 		private static void WriteInventoryWithMoney(NetOutgoingMessage o, Character c)
 		{
 			o.WriteVariableInt32(c.Coins);
