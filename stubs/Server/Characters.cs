@@ -137,6 +137,7 @@ namespace StandInServer
 			}
 			s.Character = c;
 			s.Account.LastCharacter[WorldId] = c.Id;
+			GoodsOf(c);
 			o.Write((byte)1);
 			o.WriteVariableInt32(s.Account.Platinum);
 			WriteFullCharacter(o, c);

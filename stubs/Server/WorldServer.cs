@@ -120,6 +120,9 @@ namespace StandInServer
 						} else if (status == NetConnectionStatus.Disconnected) {
 							Session gone;
 							if (m_sessions.TryGetValue(msg.SenderConnection, out gone)) {
+								if (gone.Character != null) {
+									CancelTrade(gone.Character, false);
+								}
 								LeaveWorld(gone);
 							}
 							m_sessions.Remove(msg.SenderConnection);
@@ -189,40 +192,50 @@ namespace StandInServer
 						OnFinishedZoning(s);
 					}
 					break;
-				// the zone (World.cs)
-				case CommandType.PlayerMove:
+				// shops, item shop, bank, trade, mail and support (Trading.cs)
+				case CommandType.RequestShop:
 					if (ReadSession(s, m)) {
-						OnPlayerMove(s, m);
+						OnRequestShop(s, m);
 					}
 					break;
-				case CommandType.StartAttackingNPC:
+				case CommandType.PurchaseItem:
 					if (ReadSession(s, m)) {
-						OnStartAttacking(s, m);
+						OnPurchaseItem(s, m);
 					}
 					break;
-				case CommandType.StopAttackingNPC:
+				case CommandType.SellItem:
 					if (ReadSession(s, m)) {
-						OnStopAttacking(s, m);
+						OnSellItem(s, m);
 					}
 					break;
-				case CommandType.UseSkillOnNPC:
+				case CommandType.ItemShop:
 					if (ReadSession(s, m)) {
-						OnUseSkill(s, m);
+						OnItemShop(s, m);
 					}
 					break;
-				case CommandType.SkillBarUpdate:
+				case CommandType.PlatinumReceiptGooglePlay:
 					if (ReadSession(s, m)) {
-						OnSkillBarUpdate(s, m);
+						OnPlatinumReceipt(s, m);
 					}
 					break;
-				case CommandType.RessurectionRequest:
+				case CommandType.BankingMessage:
 					if (ReadSession(s, m)) {
-						OnResurrectionRequest(s, m);
+						OnBankingMessage(s, m);
 					}
 					break;
-				case CommandType.GeneralChat:
+				case CommandType.TradeMessage:
 					if (ReadSession(s, m)) {
-						OnChat(s, m);
+						OnTradeMessage(s, m);
+					}
+					break;
+				case CommandType.MailMessage:
+					if (ReadSession(s, m)) {
+						OnMailMessage(s, m);
+					}
+					break;
+				case CommandType.SupportRequest:
+					if (ReadSession(s, m)) {
+						OnSupportRequest(s, m);
 					}
 					break;
 				// the player's own pages (PlayerPages.cs)
@@ -276,6 +289,42 @@ namespace StandInServer
 				case CommandType.PVPMessage:
 					if (ReadSession(s, m)) {
 						OnPVPMessage(s, m);
+					}
+					break;
+				// the zone (World.cs)
+				case CommandType.PlayerMove:
+					if (ReadSession(s, m)) {
+						OnPlayerMove(s, m);
+					}
+					break;
+				case CommandType.StartAttackingNPC:
+					if (ReadSession(s, m)) {
+						OnStartAttacking(s, m);
+					}
+					break;
+				case CommandType.StopAttackingNPC:
+					if (ReadSession(s, m)) {
+						OnStopAttacking(s, m);
+					}
+					break;
+				case CommandType.UseSkillOnNPC:
+					if (ReadSession(s, m)) {
+						OnUseSkill(s, m);
+					}
+					break;
+				case CommandType.SkillBarUpdate:
+					if (ReadSession(s, m)) {
+						OnSkillBarUpdate(s, m);
+					}
+					break;
+				case CommandType.RessurectionRequest:
+					if (ReadSession(s, m)) {
+						OnResurrectionRequest(s, m);
+					}
+					break;
+				case CommandType.GeneralChat:
+					if (ReadSession(s, m)) {
+						OnChat(s, m);
 					}
 					break;
 				default:
