@@ -137,6 +137,7 @@ namespace StandInServer
 			}
 			s.Character = c;
 			s.Account.LastCharacter[WorldId] = c.Id;
+			GoodsOf(c);
 			o.Write((byte)1);
 			o.WriteVariableInt32(s.Account.Platinum);
 			WriteFullCharacter(o, c);
@@ -144,10 +145,8 @@ namespace StandInServer
 			o.Write(c.Y);
 			o.Write(c.Z);
 			o.Write(c.Direction);
-			o.WriteVariableInt32(0);	// completed quests
-			o.WriteVariableInt32(0);	// current quests
-			o.WriteVariableInt32(0);	// teleport points found
-			o.WriteVariableInt32(-1);	// clan id: none
+			WriteQuestsAndTeleportPoints(o, c);
+			WriteClan(o, c);
 			o.WriteVariableInt32(0);	// blocked players
 			o.Write(0f);				// language category
 			Send(s, o);
@@ -173,10 +172,12 @@ namespace StandInServer
 			o.WriteVariableInt32(0);	// available quests
 			o.WriteVariableInt32(0);	// quests not yet available
 			WriteOtherPlayers(s, o);
-			o.WriteVariableInt32(0);	// friends
+			WriteFriendList(o, c);
 			Send(s, o);
 			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
+			OnPagesZoneEntered(s);
+			SendSecondPlayerPosition(s);
 			Log(c.Name + " entered zone " + c.Zone);
 		}
 
@@ -209,7 +210,7 @@ namespace StandInServer
 			o.Write((byte)(c.ShowHeadgear ? 1 : 0));
 			o.Write((byte)(c.ShowFashion ? 1 : 0));
 			for (int i = 0; i < EquipmentSlots; ++i) {
-				o.WriteVariableInt32(0);	// item template worn in the slot: none
+				o.WriteVariableInt32(WornTemplate(c, i));	// item template worn in the slot (0: none)
 			}
 			o.WriteVariableInt32(c.Zone);
 			o.WriteVariableInt32(c.Level);
@@ -226,25 +227,12 @@ namespace StandInServer
 			WriteShortCharacter(o, c);
 			o.Write(c.Experience);
 			o.WriteVariableInt32(0);	// PVP experience
-			o.WriteVariableInt32(0);	// abilities
-			o.WriteVariableInt32(c.Skills.Count);
-			foreach (int skill in c.Skills) {
-				o.WriteVariableInt32(skill);
-				o.WriteVariableInt32(1);	// level
-				o.WriteVariableInt32(1);	// compiled level
-				o.Write(0f);				// seconds until it is ready
-			}
+			WriteAbilitiesAndSkills(o, c);
 			WriteStats(o, c);
 			o.WriteVariableInt32(c.Level);
 			o.WriteVariableInt32(c.Coins);
-			for (int i = 0; i < EquipmentSlots; ++i) {
-				o.WriteVariableInt32(0);	// inventory id
-				o.WriteVariableInt32(0);	// item template: none
-				o.WriteVariableInt32(0);	// quantity
-				o.Write((byte)0);			// bound
-				o.WriteVariableInt32(0);	// charges left
-			}
-			o.WriteVariableInt32(0);	// inventory items
+			WriteEquipment(o, BelongingsOf(c));
+			WriteInventory(o, BelongingsOf(c));
 			o.WriteVariableInt32(0);	// current hot-bar set
 			o.WriteVariableInt32(1);	// hot-bar sets
 			o.WriteVariableInt32(0);	// set id
@@ -277,11 +265,11 @@ namespace StandInServer
 			o.WriteVariableInt32(c.Focus);
 			o.WriteVariableInt32(c.Dexterity);
 			o.WriteVariableInt32(0);	// encumbrance
-			o.WriteVariableInt32(0);	// skill points
-			o.WriteVariableInt32(0);	// attribute points
+			o.WriteVariableInt32(BelongingsOf(c).SkillPoints);
+			o.WriteVariableInt32(BelongingsOf(c).AttributePoints);
 			o.WriteVariableInt32(0);	// bonuses
 			o.Write(Character.AttackRange);
-			o.WriteVariableInt32(0);	// fast travel item limit
+			o.WriteVariableInt32(FastTravelItemLimit);
 			o.Write(Character.MaxSpeed);
 			o.Write(c.Scale);
 			o.WriteVariableInt32(0);	// compiled abilities

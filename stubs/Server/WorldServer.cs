@@ -120,6 +120,9 @@ namespace StandInServer
 						} else if (status == NetConnectionStatus.Disconnected) {
 							Session gone;
 							if (m_sessions.TryGetValue(msg.SenderConnection, out gone)) {
+								if (gone.Character != null) {
+									CancelTrade(gone.Character, false);
+								}
 								LeaveWorld(gone);
 							}
 							m_sessions.Remove(msg.SenderConnection);
@@ -187,6 +190,105 @@ namespace StandInServer
 				case CommandType.FinishedZoning:
 					if (ReadSession(s, m)) {
 						OnFinishedZoning(s);
+					}
+					break;
+				// shops, item shop, bank, trade, mail and support (Trading.cs)
+				case CommandType.RequestShop:
+					if (ReadSession(s, m)) {
+						OnRequestShop(s, m);
+					}
+					break;
+				case CommandType.PurchaseItem:
+					if (ReadSession(s, m)) {
+						OnPurchaseItem(s, m);
+					}
+					break;
+				case CommandType.SellItem:
+					if (ReadSession(s, m)) {
+						OnSellItem(s, m);
+					}
+					break;
+				case CommandType.ItemShop:
+					if (ReadSession(s, m)) {
+						OnItemShop(s, m);
+					}
+					break;
+				case CommandType.PlatinumReceiptGooglePlay:
+					if (ReadSession(s, m)) {
+						OnPlatinumReceipt(s, m);
+					}
+					break;
+				case CommandType.BankingMessage:
+					if (ReadSession(s, m)) {
+						OnBankingMessage(s, m);
+					}
+					break;
+				case CommandType.TradeMessage:
+					if (ReadSession(s, m)) {
+						OnTradeMessage(s, m);
+					}
+					break;
+				case CommandType.MailMessage:
+					if (ReadSession(s, m)) {
+						OnMailMessage(s, m);
+					}
+					break;
+				case CommandType.SupportRequest:
+					if (ReadSession(s, m)) {
+						OnSupportRequest(s, m);
+					}
+					break;
+				// the player's own pages (PlayerPages.cs)
+				case CommandType.EquipItem:
+				case CommandType.InventoryItemSwap:
+				case CommandType.DeleteItem:
+				case CommandType.UseItem:
+				case CommandType.AttributesUpdate:
+				case CommandType.LearnAbility:
+				case CommandType.BuySkill:
+				case CommandType.QuestStart:
+				case CommandType.QuestStageComplete:
+				case CommandType.TeleportRequest:
+				case CommandType.CharacterPlayingEmote:
+				case CommandType.Tutorial:
+					if (ReadSession(s, m) && s.Character != null) {
+						DispatchPlayerPages(s, type, m);
+					}
+					break;
+				// friends, parties, clans and duels (Social.cs)
+				case CommandType.ClientFriendRequest:
+					if (ReadSession(s, m)) {
+						OnFriendRequest(s, m);
+					}
+					break;
+				case CommandType.ClientFriendReply:
+					if (ReadSession(s, m)) {
+						OnFriendReply(s, m);
+					}
+					break;
+				case CommandType.RemoveFriend:
+					if (ReadSession(s, m)) {
+						OnRemoveFriend(s, m);
+					}
+					break;
+				case CommandType.RequestSocialLists:
+					if (ReadSession(s, m)) {
+						OnRequestSocialLists(s);
+					}
+					break;
+				case CommandType.PartyMessage:
+					if (ReadSession(s, m)) {
+						OnPartyMessage(s, m);
+					}
+					break;
+				case CommandType.ClanMessage:
+					if (ReadSession(s, m)) {
+						OnClanMessage(s, m);
+					}
+					break;
+				case CommandType.PVPMessage:
+					if (ReadSession(s, m)) {
+						OnPVPMessage(s, m);
 					}
 					break;
 				// the zone (World.cs)

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using StandInServer;
+using Xunit;
+
+/// <summary>
+/// The player's own pages, opened from the HUD of a guest's new character in the world: inventory, character,
+/// skills and abilities, quests, map and waypoints, emotes, game options, help and the tutorial.
+/// </summary>
+public class PlayerPageTests
+{
+	/// <summary>Plays as a guest, enters the world with the suggested new character, then types the lines; gives what the client printed.</summary>
+	static string InTheWorld(params string[] lines)
+	{
+		List<string> all = new List<string> {
+			"frames 90",
+			"click UIMainMenu/TouchPanel/btnTouch",
+			"frames 120",
+			"click UICharacterCreate/UICharacterCreatePanel/SummaryPage/pnlRightSummary/btnEnterGame",
+			"frames 300",
+		};
+		all.AddRange(lines);
+		using (GameSession session = new GameSession())
+		{
+			return session.Run(all.ToArray());
+		}
+	}
+
+	/// <summary>The part of the output after the n-th "show" (0 the first), up to the next.</summary>
+	static string Shown(string output, int n)
+	{
+		string[] parts = output.Split(new[] { "\n\n" }, System.StringSplitOptions.None);
+		return parts[n];
+	}
+
+	[Fact]
+	public void InventoryEquipsFiltersUnequipsAndDeletes()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "show",
+			"click btnWeapons", "frames 5", "show",
+			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "show",
+			"click btnUnequip", "frames 30", "click btnArmour", "frames 5", "show",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30",
+			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "click btnDrop", "frames 5",
+			"click btnYes", "frames 30", "show");
+		string equipped = Shown(output, 0), weapons = Shown(output, 1), popup = Shown(output, 2), unequipped = Shown(output, 3), deleted = Shown(output, 4);
+		Assert.Contains("InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject: button", equipped);
+		Assert.DoesNotContain("pnlInventory/icon_shirt_cloth", equipped);
+		Assert.Contains("InventoryPage/pnlInventory/icon_sword_rusty/ImageObject: button", weapons);
+		Assert.Contains("pnlPopup/lblTitle: label \"Cloth Shirt\"", popup);
+		Assert.Contains("pnlPopup/btnUnequip: button", popup);
+		Assert.Contains("InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject: button", unequipped);
+		Assert.DoesNotContain("icon_shirt_cloth", deleted);
+	}
+
+	[Fact]
+	public void CharacterPageSpendsAttributePointsAndKeepsTheNumberBoxInRange()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnStats", "frames 30", "show",
+			"click btnStrNum", "frames 2", "type pnlNumBox/pageContainer/txtNumItems 9", "frames 2", "show",
+			"click pnlNumBox/pageContainer/btnOK", "frames 2", "click btnCommit", "frames 30", "show",
+			"click btnStrPlus");
+		string before = Shown(output, 0), box = Shown(output, 1), after = Shown(output, 2);
+		Assert.Contains("lblAttributePoints: label \"3\"", before);
+		int strength = int.Parse(Regex.Match(before, "lblStrVal: label \"(\\d+)\"").Groups[1].Value);
+		Assert.Contains("pnlNumBox/pageContainer/txtNumItems: input \"3\"", box);
+		Assert.Contains("lblAttributePoints: label \"0\"", after);
+		Assert.Contains("lblStrVal: label \"" + (strength + 3) + "\"", after);
+		Assert.Contains("not found: btnStrPlus", output);
+	}
+
+	[Fact]
+	public void SkillGoesOnTheHotBarAndAnItemIsUsed()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnSkills", "frames 30",
+			"click SkillsPage/pnlMain/pnlScrolling/skill_Rend/skill_rend/ImageObject", "frames 5", "show",
+			"click btnEquip", "frames 10", "show",
+			"click SkillsPage/pnlMain/btnItems", "frames 10", "click icon_potion_healing/ImageObject", "frames 5",
+			"click btnUse", "frames 30", "click SkillsPage/pnlMain/btnBack", "frames 10",
+			"click btnOptions", "frames 10", "click btnInventory", "frames 30", "click btnOther", "frames 5", "show");
+		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 0));
+		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 1));
+		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 2));
+	}
+
+	[Fact]
+	public void AbilitiesAndQuestJournalShowTheCharactersOwn()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnAbilities", "frames 30", "show",
+			"click AbilityPage/btnBack", "frames 10", "click btnOptions", "frames 10", "click btnQuests", "frames 30", "show");
+		Assert.Contains("ability Swordsmanship/lblLeft: label \"Swordsmanship\"", Shown(output, 0));
+		string journal = Shown(output, 1);
+		Assert.Contains("QuestPage/pnlRight/lblTitle: label \"A Troubled Village\"", journal);
+		Assert.Contains("lblStage: label \"Kill 5 wolves\"", journal);
+	}
+
+	[Fact]
+	public void MapShowsTheStonesAndTravelsToOne()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnMap", "frames 30", "show",
+			"click btnWaypointTR(Clone)", "frames 5", "show",
+			"click pnlConfirmPopup(Clone)/OkButton", "frames 60", "show");
+		Assert.Contains("btnWaypointT(Clone)/Background/Label: label \"Village Square\"", Shown(output, 0));
+		Assert.Contains("btnWaypointTR(Clone)/Background/Label: label \"East Gate\"", Shown(output, 0));
+		Assert.Contains("label \"Do you want to fast-travel to East Gate?\"", Shown(output, 1));
+		Assert.DoesNotContain("MapScreen", Shown(output, 2));
+	}
+
+	[Fact]
+	public void GameOptionIsKept()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnGameOptions", "frames 30", "show",
+			"click cbShowNames", "frames 5", "click GameOptionsPanel/MainButtons/btnBack", "frames 10",
+			"click btnOptions", "frames 10", "click btnGameOptions", "frames 30", "show");
+		Assert.Contains("MenuGameplay/cbShowNames: toggle on", Shown(output, 0));
+		Assert.Contains("MenuGameplay/cbShowNames: toggle off", Shown(output, 1));
+	}
+
+	[Fact]
+	public void HelpShowsItsTopics()
+	{
+		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnHelp", "frames 30", "show",
+			"click btnHelpTopic2", "frames 2", "show");
+		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Moving\"", Shown(output, 0));
+		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Fighting\"", Shown(output, 1));
+		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic2: toggle on", Shown(output, 1));
+	}
+
+	[Fact]
+	public async Task ExamineShowsTheOtherPlayersEquipment()
+	{
+		using (GameSession session = new GameSession())
+		{
+			Character maeve;
+			lock (Accounts.Sync)
+			{
+				NewPlayer("alice", "Bran");
+				maeve = NewPlayer("maeve", "Maeve");
+				Belongings worn = WorldServer.BelongingsOf(maeve);
+				PackItem sword = worn.Inventory.Find(i => i.TemplateId == 100);
+				worn.Inventory.Remove(sword);
+				worn.Equipment[0] = sword;
+			}
+			// Maeve walks a few steps ahead of the start point and waits; Bran taps her, then inspects her.
+			Task<string> other = Task.Run(() => RunAnother(session, SignedIn("maeve", "key w 30", "frames 700")));
+			string output = session.Run(SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
+				"click btnInspect", "frames 30", "show"));
+			await other;
+			Assert.Contains("ExamineHUD/pnlRight/lblLevel: label \"1\"", output);
+			Assert.Contains("ExamineHUD/pnlLeft/icon_sword_rusty/ImageObject: button", output);
+		}
+	}
+
+	/// <summary>An account on the stand-in with a level 1 warrior on world 2 at the start point of zone 1.</summary>
+	static Character NewPlayer(string account, string character)
+	{
+		Account a = Accounts.Create(account, RegistrationType.Normal, Accounts.Hash("secret1"), null);
+		Character c = new Character { WorldId = 2, Owner = a, Name = character, Race = 1, Face = 1, Hair = 1, Scale = 1f, Gender = 1, Class = 1 };
+		c.SetUpNew(1, 0f, 0f, 0f);
+		return Accounts.AddCharacter(c);
+	}
+
+	/// <summary>Sign in from the main menu, play the character the list shows, then the lines.</summary>
+	static string[] SignedIn(string account, params string[] then)
+	{
+		List<string> lines = new List<string> {
+			"frames 90",
+			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
+			"frames 30",
+			"type UISignIn/UISignInPanel/inptUsername " + account,
+			"type UISignIn/UISignInPanel/inptPassword secret1",
+			"click UISignIn/UISignInPanel/btnSignIn",
+			"frames 180",
+			"click UICharacterSelect/Panel/btnPlay",
+			"frames 150",
+		};
+		lines.AddRange(then);
+		return lines.ToArray();
+	}
+
+	/// <summary>A second client beside the session's, with its own data folder, against the session's stand-in.</summary>
+	static string RunAnother(GameSession session, string[] lines)
+	{
+		int patchPort = (int)typeof(GameSession).GetField("m_patchPort", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+		string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
+		{
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+		};
+		info.Environment["GAME_DATA_DIR"] = dataDir;
+		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + patchPort + "/";
+		try
+		{
+			using (Process game = Process.Start(info))
+			{
+				game.ErrorDataReceived += delegate { };
+				game.BeginErrorReadLine();
+				StringBuilder output = new StringBuilder();
+				game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+				game.BeginOutputReadLine();
+				foreach (string line in lines)
+				{
+					game.StandardInput.WriteLine(line);
+				}
+				game.StandardInput.WriteLine("quit");
+				Assert.True(game.WaitForExit(120000), "the second client did not end");
+				game.WaitForExit();
+				lock (output) return output.ToString();
+			}
+		}
+		finally
+		{
+			if (Directory.Exists(dataDir))
+			{
+				Directory.Delete(dataDir, true);
+			}
+		}
+	}
+}
