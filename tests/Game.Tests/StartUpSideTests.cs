@@ -153,6 +153,21 @@ public class StartUpSideTests : IDisposable
 	}
 
 	[Fact]
+	public void ChatTypedOnTheOnScreenKeyboardGoesIntoTheEntryAndEnterSendsIt()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string screen = session.Run(EnterTheWorld("click btnOptions", "frames 5", "click btnGameOptions", "frames 30",
+				"click GameOptionsPage/GameOptionsPanel/MenuGameplay/cbUseNativeKeyboard", "frames 5", "show",
+				"click GameOptionsPage/GameOptionsPanel/MainButtons/btnBack", "frames 10", "click btnChat", "frames 5", "click btnChatSay", "frames 5",
+				"keyboard h", "frames 2", "keyboard i", "frames 2", "show", "keyboard Enter", "frames 5", "show"));
+			Assert.Contains("GameOptionsPage/GameOptionsPanel/MenuGameplay/cbUseNativeKeyboard: toggle off", screen);
+			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \" hi\" selected", screen);
+			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatHistory/chatRoot/chatInput: input \"\" selected", screen);
+		}
+	}
+
+	[Fact]
 	public void GoingToTheBackgroundInTheWorldLeavesTheGameAndResumingOpensTheMainMenu()
 	{
 		using (GameSession session = new GameSession())
