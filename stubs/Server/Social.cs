@@ -92,13 +92,13 @@ namespace StandInServer
 		/// <summary>Server time until which the second player rests after a duel.</summary>
 		private double m_secondRestsUntil;
 
-		/// <summary>The second player: a character of no account, always on line, standing 3 ahead of the start point.</summary>
+		/// <summary>The second player: a character of no account, always on line, standing 3 ahead of the start point and to its left, clear of the way ahead.</summary>
 		private Character SecondPlayer
 		{
 			get {
 				if (m_second == null) {
 					m_second = new Character { WorldId = WorldId, Name = SecondPlayerName, Race = 1, Class = 1, Gender = 1, Scale = 1f };
-					m_second.SetUpNew(StartZone, StartX, StartY, StartZ + 3f);
+					m_second.SetUpNew(StartZone, StartX - 1.5f, StartY, StartZ + 3f);
 					Accounts.AddCharacter(m_second);
 				}
 				return m_second;

@@ -95,7 +95,7 @@ namespace StandInServer
 		private static readonly MobSpawn[] s_spawns = {
 			new MobSpawn { Zone = 1, Template = 1, Name = "Wolf", Level = 1, Health = 120, Damage = 3, Defence = 2, AttackSpeed = 2000, X = 3f, Z = 4f, Experience = 100, Coins = 5 },
 			new MobSpawn { Zone = 1, Template = 2, Name = "Boar", Level = 5, Health = 400, Damage = 60, Defence = 4, AttackSpeed = 1000, X = -4f, Z = 5f, Experience = 300, Coins = 12 },
-			new MobSpawn { Zone = 1, Template = 3, Name = "Merchant", Level = 10, Health = 500, Damage = 0, Defence = 50, AttackSpeed = 2000, X = -1.2f, Z = 2f, Opinion = 100, Conversation = 2 },
+			new MobSpawn { Zone = 1, Template = 3, Name = "Merchant", Level = 10, Health = 500, Damage = 0, Defence = 50, AttackSpeed = 2000, X = -2.6f, Z = 1f, Opinion = 100, Conversation = 2 },
 		};
 
 		/// <summary>The skills a character knows: id, the status effect it puts on its target, its level, seconds it lasts, damage a second; bonus damage; recharge seconds.</summary>

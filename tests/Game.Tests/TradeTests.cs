@@ -48,7 +48,7 @@ public class TradeTests
 	/// <summary>Tapping the merchant (standing beside the start point, to the left), then Talk, then one of his options.</summary>
 	static string[] Merchant(string option, params string[] then)
 	{
-		string[] first = { "point 366 222", "click clickableLayer", "frames 5", "click btnTalk", "frames 30", "click " + option, "frames 30" };
+		string[] first = { "point 81 186", "click clickableLayer", "frames 5", "click btnTalk", "frames 30", "click " + option, "frames 30" };
 		string[] lines = new string[first.Length + then.Length];
 		first.CopyTo(lines, 0);
 		then.CopyTo(lines, first.Length);
@@ -68,7 +68,7 @@ public class TradeTests
 		using (GameSession session = new GameSession())
 		{
 			string output = session.Run(InWorld(
-				"point 366 222", "click clickableLayer", "frames 5", "click btnTalk", "frames 30", "show",
+				"point 81 186", "click clickableLayer", "frames 5", "click btnTalk", "frames 30", "show",
 				"click Option4", "frames 5", "show",
 				"click Option2", "frames 10", "show"));
 			string talk = Shown(output, 1), about = Shown(output, 2), ended = Shown(output, 3);
