@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// Friends, party, clan, the social page, the social networking page and duels, in the world with a
 /// warrior at the start point of zone 1, where the stand-in's second player, Rowan, stands 3 ahead and 1.5 to the left
-/// (on screen at 286 321).
+/// (on screen at 335 330).
 /// </summary>
 public class SocialTests
 {
@@ -176,9 +176,9 @@ public class SocialTests
 		{
 			NewPlayer();
 			string output = session.Run(OnSocialPage("click " + Page + "/btnBack", "frames 30",
-				"point 286 321", "click clickableLayer", "frames 10", "click btnInspect", "frames 60",
+				"point 335 330", "click clickableLayer", "frames 10", "click btnInspect", "frames 60",
 				"click ExamineHUD/pnlRight/btnDuel", "frames 30", "show", "frames 150", "show", "frames 240", "show",
-				"point 286 321", "click clickableLayer", "frames 10", "click btnInspect", "frames 60",
+				"point 335 330", "click clickableLayer", "frames 10", "click btnInspect", "frames 60",
 				"click ExamineHUD/pnlRight/btnDuel", "frames 30", "show"));
 			Assert.Contains(Said + "\"Rowan duel succeded\"", Shown(output, 0));
 			Assert.Matches(Hud + "/pnlDuel/lblTimer: label \"0:0[1-9]\"", Shown(output, 1));
