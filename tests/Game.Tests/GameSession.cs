@@ -24,8 +24,36 @@ sealed class GameSession : IDisposable
 		StandInServer.Server.Start(m_patchPort, worldPort, TextWriter.Null);
 	}
 
+	/// <summary>The client's data folder (PlayerPrefs live there).</summary>
+	internal string DataDir
+	{
+		get { return m_dataDir; }
+	}
+
 	/// <summary>Types the lines into the client, then "quit"; gives what it printed.</summary>
 	internal string Run(params string[] lines)
+	{
+		return Run(m_dataDir, lines);
+	}
+
+	/// <summary>A second client beside this one, with its own data folder, against the same stand-in.</summary>
+	internal string RunAnother(params string[] lines)
+	{
+		string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		try
+		{
+			return Run(dataDir, lines);
+		}
+		finally
+		{
+			if (Directory.Exists(dataDir))
+			{
+				Directory.Delete(dataDir, true);
+			}
+		}
+	}
+
+	string Run(string dataDir, string[] lines)
 	{
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
 		{
@@ -34,7 +62,7 @@ sealed class GameSession : IDisposable
 			RedirectStandardOutput = true,
 			RedirectStandardError = true,
 		};
-		info.Environment["GAME_DATA_DIR"] = m_dataDir;
+		info.Environment["GAME_DATA_DIR"] = dataDir;
 		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + m_patchPort + "/";
 		using (Process game = Process.Start(info))
 		{

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using StandInServer;
@@ -156,7 +153,7 @@ public class PlayerPageTests
 				worn.Equipment[0] = sword;
 			}
 			// Maeve walks a few steps ahead of the start point and waits; Bran taps her, then inspects her.
-			Task<string> other = Task.Run(() => RunAnother(session, SignedIn("maeve", "key w 30", "frames 700")));
+			Task<string> other = Task.Run(() => session.RunAnother(SignedIn("maeve", "key w 30", "frames 700")));
 			string output = session.Run(SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
 				"click btnInspect", "frames 30", "show"));
 			await other;
@@ -190,47 +187,5 @@ public class PlayerPageTests
 		};
 		lines.AddRange(then);
 		return lines.ToArray();
-	}
-
-	/// <summary>A second client beside the session's, with its own data folder, against the session's stand-in.</summary>
-	static string RunAnother(GameSession session, string[] lines)
-	{
-		int patchPort = (int)typeof(GameSession).GetField("m_patchPort", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
-		string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true,
-			RedirectStandardError = true,
-		};
-		info.Environment["GAME_DATA_DIR"] = dataDir;
-		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + patchPort + "/";
-		try
-		{
-			using (Process game = Process.Start(info))
-			{
-				game.ErrorDataReceived += delegate { };
-				game.BeginErrorReadLine();
-				StringBuilder output = new StringBuilder();
-				game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-				game.BeginOutputReadLine();
-				foreach (string line in lines)
-				{
-					game.StandardInput.WriteLine(line);
-				}
-				game.StandardInput.WriteLine("quit");
-				Assert.True(game.WaitForExit(120000), "the second client did not end");
-				game.WaitForExit();
-				lock (output) return output.ToString();
-			}
 		}
-		finally
-		{
-			if (Directory.Exists(dataDir))
-			{
-				Directory.Delete(dataDir, true);
-			}
-		}
-	}
 }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using StandInServer;
 using Xunit;
 
@@ -154,7 +153,7 @@ public class SocialTests
 		{
 			NewPlayer();
 			// a device on which tweeting level-ups was turned on earlier: the level-up offers the page
-			string dataDir = (string)typeof(GameSession).GetField("m_dataDir", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
+			string dataDir = session.DataDir;
 			Directory.CreateDirectory(dataDir);
 			File.WriteAllText(Path.Combine(dataDir, "playerprefs.txt"), "i\tTWITTER_TWEET_LEVEL\t1\n");
 			string net = "SocialNetworkPage/pnlMain";

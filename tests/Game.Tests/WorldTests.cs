@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using StandInServer;
 using Xunit;
@@ -80,7 +77,7 @@ public class WorldTests
 			NewPlayer("alice", "Bran");
 			NewPlayer("maeve", "Maeve");
 			// Maeve stays at the start point while Bran walks 5 steps ahead; then she taps where he stands now.
-			Task<string> watcher = Task.Run(() => RunAnother(session, InTheWorld("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
+			Task<string> watcher = Task.Run(() => session.RunAnother(InTheWorld("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
 			session.Run(InTheWorld("alice", "key w 30", "frames 400"));
 			string watched = await watcher;
 			lock (Accounts.Sync)
@@ -179,50 +176,5 @@ public class WorldTests
 			Assert.Contains("ControllerObject: sound \"music_village\" loop", Shown(output, 0));
 			Assert.Contains(Mobs + "/Wolf (1): sound \"die_beast\"", Shown(output, 1));
 		}
-	}
-
-	/// <summary>
-	/// A second client beside the session's, with its own data folder, against the session's stand-in;
-	/// gives what it printed.
-	/// </summary>
-	static string RunAnother(GameSession session, string[] lines)
-	{
-		int patchPort = (int)typeof(GameSession).GetField("m_patchPort", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(session);
-		string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Game.dll")
-		{
-			WorkingDirectory = AppContext.BaseDirectory,
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true,
-			RedirectStandardError = true,
-		};
-		info.Environment["GAME_DATA_DIR"] = dataDir;
-		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + patchPort + "/";
-		try
-		{
-			using (Process game = Process.Start(info))
-			{
-				game.ErrorDataReceived += delegate { };
-				game.BeginErrorReadLine();
-				StringBuilder output = new StringBuilder();
-				game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
-				game.BeginOutputReadLine();
-				foreach (string line in lines)
-				{
-					game.StandardInput.WriteLine(line);
-				}
-				game.StandardInput.WriteLine("quit");
-				Assert.True(game.WaitForExit(120000), "the second client did not end");
-				game.WaitForExit();
-				lock (output) return output.ToString();
-			}
 		}
-		finally
-		{
-			if (Directory.Exists(dataDir))
-			{
-				Directory.Delete(dataDir, true);
-			}
-		}
-	}
 }
