@@ -147,7 +147,8 @@ public class UICamera : MonoBehaviour
 				line = "input \"" + shown + "\"" + (input.isSelected ? " selected" : "");
 			}
 			else if (mb is UIToggle) line = "toggle " + (((UIToggle)mb).value ? "on" : "off");
-			else if (mb is UIProgressBar && !(mb is UIScrollBar)) line = "bar " + ((UIProgressBar)mb).value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+			// a scroll bar read when its drag ends is a setting's slider; those of scroll views are left out
+			else if (mb is UIProgressBar && (!(mb is UIScrollBar) || ((UIScrollBar)mb).onDragFinished != null)) line = "bar " + ((UIProgressBar)mb).value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 			if (line != null) sb.Append(NGUITools.GetPath(mb.transform)).Append(": ").Append(line).Append('\n');
 		}
 		return sb.ToString();
