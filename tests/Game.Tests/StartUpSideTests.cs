@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The start-up side through the start: the Android expansion file and its patch, pausing and resuming,
-/// the restart after a graphics change, the inactivity time-out, keyboards and ads in the world.
+/// the restart after a graphics change, options kept over a restart, the inactivity time-out, keyboards and ads in the world.
 /// </summary>
 public class StartUpSideTests : IDisposable
 {
@@ -134,6 +134,12 @@ public class StartUpSideTests : IDisposable
 			c.SetUpNew(1, 0f, 0f, 0f);
 			Accounts.AddCharacter(c);
 		}
+		return SignInAndPlay(then);
+	}
+
+	/// <summary>Lines that sign in as that player and enter the world with his character.</summary>
+	static string[] SignInAndPlay(params string[] then)
+	{
 		return new[] { "frames 90", "click UIMainMenu/UIMainMenuPanel/container/btnSignIn", "frames 30",
 			"type UISignIn/UISignInPanel/inptUsername alice", "type UISignIn/UISignInPanel/inptPassword secret1",
 			"click UISignIn/UISignInPanel/btnSignIn", "frames 180", "click UICharacterSelect/Panel/btnPlay", "frames 150" }.Concat(then).ToArray();
@@ -188,6 +194,40 @@ public class StartUpSideTests : IDisposable
 			string screen = session.Run(EnterTheWorld("click btnOptions", "frames 5", "click btnOffers", "frames 30", "show"));
 			Assert.Contains("pnlConfirmPopup(Clone)/Title: label \"Offers\"", screen);
 			Assert.Contains("pnlConfirmPopup(Clone)/Text: label \"Offers are not available at the moment.\"", screen);
+		}
+	}
+
+	[Fact]
+	public void OptionsChangedInTheWorldAreKeptAfterTheRestartAndApplied()
+	{
+		const string Page = "GameOptionsPage/GameOptionsPanel/";
+		using (GameSession session = new GameSession())
+		{
+			// music off, its volume down, the on-screen keyboard, then quality Good: applying it closes the program
+			string screen = session.Run(EnterTheWorld("sounds", "click btnOptions", "frames 5", "click btnGameOptions", "frames 30",
+				"click " + Page + "MainButtons/cbAudio", "frames 5", "click " + Page + "MenuAudio/cbMusicOn", "frames 5",
+				"drag " + Page + "MenuAudio/sbMusicVolume/bg -60", "frames 5",
+				"click " + Page + "MainButtons/cbGameplay", "frames 5", "click " + Page + "MenuGameplay/cbUseNativeKeyboard", "frames 5",
+				"click " + Page + "MainButtons/cbGraphics", "frames 5", "drag " + Page + "MenuGraphics/sbQualitySettings/bg -100", "frames 5",
+				"click " + Page + "MenuGraphics/btnApply", "frames 10", "show", "click pnlConfirmPopup(Clone)/OkButton", "frames 5", "show"));
+			Assert.Contains("ControllerObject: sound \"music_village\" loop", screen);
+			Assert.Contains(Page + "MenuGraphics/lblSelectedQuality: label \"Selected Quality : Good\"", screen);
+			Assert.Contains(Page + "MenuGraphics/sbDrawDistance: bar 1.00", screen);
+			// the sounds, then the popup: the program closed on its Yes, the last show printed nothing
+			Assert.Equal(2, screen.Split("\n\n", StringSplitOptions.RemoveEmptyEntries).Length);
+
+			screen = session.Run(SignInAndPlay("sounds", "click btnOptions", "frames 5", "click btnGameOptions", "frames 30", "show",
+				"click " + Page + "MainButtons/cbAudio", "frames 5", "show", "click " + Page + "MainButtons/cbGraphics", "frames 5", "show",
+				"click " + Page + "MainButtons/btnBack", "frames 10", "click btnChat", "frames 5", "click btnChatSay", "frames 5",
+				"keyboard h", "frames 2", "keyboard i", "frames 2", "show"));
+			Assert.DoesNotContain("ControllerObject: sound", screen);
+			Assert.Contains(Page + "MenuAudio/cbMusicOn: toggle off", screen);
+			Assert.Contains(Page + "MenuAudio/sbMusicVolume: bar 0.45", screen);
+			Assert.Contains(Page + "MenuGameplay/cbUseNativeKeyboard: toggle off", screen);
+			Assert.Contains("chatRoot/chatInput: input \" hi\" selected", screen);
+			// the Good profile's draw distance took the place of the Best profile's
+			Assert.Contains(Page + "MenuGraphics/lblSelectedQuality: label \"Selected Quality : Good\"", screen);
+			Assert.Contains(Page + "MenuGraphics/sbDrawDistance: bar 0.50", screen);
 		}
 	}
 
