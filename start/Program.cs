@@ -131,6 +131,7 @@ public static class Program
 			}
 			return string.Empty;
 		case "click":
+			words = new string[] { words[0], line.Trim().Substring(words[0].Length).Trim() };	// a name may hold spaces
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "hold":
 			if (!(Widget(words, 3) is GameObject held))

@@ -169,8 +169,7 @@ namespace StandInServer
 			o.Write(c.Y);
 			o.Write(c.Z);
 			o.Write(c.Direction);
-			o.WriteVariableInt32(0);	// available quests
-			o.WriteVariableInt32(0);	// quests not yet available
+			WriteAvailableQuests(o, BelongingsOf(c));
 			WriteOtherPlayers(s, o);
 			WriteFriendList(o, c);
 			Send(s, o);

@@ -646,12 +646,11 @@ namespace StandInServer
 			WriteInventoryWithMoney(o, c);
 			Send(killer, o);
 			if (c.Level > levelBefore) {
-				// LevelUp: the new level, then the quests now available and those not yet (none)
+				// LevelUp: the new level, then the quests now available and those not yet
 				c.Health = c.MaxHealth;
 				NetOutgoingMessage up = Reply(CommandType.LevelUp);
 				up.WriteVariableInt32(c.Level);
-				up.WriteVariableInt32(0);
-				up.WriteVariableInt32(0);
+				WriteAvailableQuests(up, BelongingsOf(c));
 				Send(killer, up);
 				SendStats(killer);
 				Log(c.Name + " reaches level " + c.Level);

@@ -102,6 +102,31 @@ public class PlayerPageTests
 		Assert.Contains("lblStage: label \"Kill 5 wolves\"", journal);
 	}
 
+	/// <summary>Taps the merchant standing to the left of the start point and talks to him.</summary>
+	static readonly string[] TalkToTheMerchant = { "point 81 186", "click clickableLayer", "frames 5", "click btnTalk", "frames 30" };
+
+	[Fact]
+	public void MerchantsQuestIsTakenAndItsFirstStageDone()
+	{
+		List<string> lines = new List<string>(TalkToTheMerchant) { "click Option5", "frames 5", "click Option1", "frames 30", "click btnTalk", "frames 30", "show" };
+		lines.AddRange(new[] { "click Option5", "frames 30", "click btnOptions", "frames 10", "click btnQuests", "frames 30",
+			"click QuestPage/pnlLeft/Lost Supplies", "frames 5", "show" });
+		string output = InTheWorld(lines.ToArray());
+		Assert.Contains("pnlConversation/Option5/lbl: label \"I found your crate.\"", Shown(output, 0));
+		string journal = Shown(output, 1);
+		Assert.Contains("QuestPage/pnlRight/lblTitle: label \"Lost Supplies\"", journal);
+		Assert.Contains("stageTemplate(Clone): toggle on\nQuestPage/pnlRight/stageTemplate(Clone)/lblStage: label \"Find the lost crate\"", journal);
+		Assert.Contains("stageTemplate(Clone): toggle off\nQuestPage/pnlRight/stageTemplate(Clone)/lblStage: label \"Bring the crate to the merchant\"", journal);
+	}
+
+	[Fact]
+	public void MerchantTeachesAnAbility()
+	{
+		List<string> lines = new List<string>(TalkToTheMerchant) { "click Option6", "frames 5", "click Option1", "frames 30",
+			"click btnOptions", "frames 10", "click btnAbilities", "frames 30", "show" };
+		Assert.Contains("AbilityPage/pnlScrolling/ability Herbalism/lblRight: label \"1/10\"", InTheWorld(lines.ToArray()));
+	}
+
 	[Fact]
 	public void MapShowsTheStonesAndTravelsToOne()
 	{
