@@ -14,6 +14,7 @@
 //                     the next tap falls
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
+//   images            each shown texture widget with its texture: the pictures the screen shows
 //   touch             a finger on the screen for one frame (Input.touches)
 //   keyboard CAPTION  a tap on the on-screen keyboard's key with that caption (OnScreenKeyboard.PressKey);
 //                     with the device's own keyboard open instead, CAPTION becomes its text (Enter
@@ -171,6 +172,8 @@ public static class Program
 			return UICamera.Describe();
 		case "sounds":
 			return Sounds();
+		case "images":
+			return Images();
 		case "touch":
 			Input.SetTouches(new Touch { phase = TouchPhase.Began });
 			EngineLoop.Step();
@@ -198,6 +201,23 @@ public static class Program
 		default:
 			return "unknown command: " + words[0];
 		}
+	}
+
+	/// <summary>
+	/// Each shown texture widget (UITexture) with a texture: its object's path and its texture's name.
+	/// </summary>
+	static string Images()
+	{
+		System.Text.StringBuilder sb = new System.Text.StringBuilder();
+		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UITexture)))
+		{
+			UITexture image = (UITexture)o;
+			if (image.isVisible && image.mainTexture != null)
+			{
+				sb.Append(NGUITools.GetPath(image.transform)).Append(": image \"").Append(image.mainTexture.name).Append("\"\n");
+			}
+		}
+		return sb.ToString();
 	}
 
 	/// <summary>
