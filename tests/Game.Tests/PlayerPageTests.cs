@@ -162,6 +162,39 @@ public class PlayerPageTests
 		}
 	}
 
+	[Fact]
+	public void StackIsSplitWithTheNumberBox()
+	{
+		// The split of the first commit is the letter's attachment box (ItemTransferBox): a stack dragged to the letter asks how many.
+		string output = InTheWorld(
+			"point 81 186", "click clickableLayer", "frames 5", "click btnTalk", "frames 30", "click Option3", "frames 30",
+			"click btnWriteMail", "frames 30", "click chkItemsAttached", "frames 10", "click chkOther", "frames 5",
+			"drag ItemTransferBox/pnlInventory/icon_potion_healing/ImageObject -440 0", "frames 5", "show",
+			"type pnlNumBoxItem/pageContainer/txtNumItems 2", "click pnlNumBoxItem/pageContainer/btnOK", "frames 5", "show");
+		Assert.Contains("pnlNumBoxItem/pageContainer/lblDescription: label \"Select number of items\"", Shown(output, 0));
+		Assert.Contains("ItemTransferBox/pnlInventory/icon_potion_healing/NumberObject: label \"3\"", Shown(output, 1));
+		Assert.Contains("ItemTransferBox/pnlMailInventory/icon_potion_healing/NumberObject: label \"2\"", Shown(output, 1));
+	}
+
+	[Fact]
+	public void EmotePageSendsAnEmoteAndCloses()
+	{
+		// The emote itself is the model's animation, which nothing lists; the page opens and closes.
+		string output = InTheWorld("click btnEmotes", "frames 10", "show", "click btnWave", "frames 30", "show");
+		Assert.Contains("pnlEmotes/btnWave/lbl: label \"Wave\"", Shown(output, 0));
+		Assert.Contains("pnlEmotes/btnTapDance/lbl: label \"Tap Dance\"", Shown(output, 0));
+		Assert.DoesNotContain("pnlEmotes", Shown(output, 1));
+		Assert.Contains("pnlLeftMenu/btnEmotes: toggle off", Shown(output, 1));
+	}
+
+	[Fact]
+	public void TutorialsFirstStagePointsTheWay()
+	{
+		// A new character is taken through tutorial 1 of text.db: its first stage (level above 0) shows a pointing hand on the HUD.
+		string output = InTheWorld("images");
+		Assert.Contains("Hud/Tutorial_Textures/popups/tutorial_hand_right_down: image \"tutorial_hand_right_down\"", output);
+	}
+
 	/// <summary>An account on the stand-in with a level 1 warrior on world 2 at the start point of zone 1.</summary>
 	static Character NewPlayer(string account, string character)
 	{
