@@ -17,11 +17,20 @@ sealed class GameSession : IDisposable
 {
 	readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 	readonly int m_patchPort = FreePort(SocketType.Stream, ProtocolType.Tcp);
+	readonly StringWriter m_serverLog = new StringWriter();
+	readonly TextWriter m_serverLogWriter;
 
 	internal GameSession()
 	{
 		int worldPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
-		StandInServer.Server.Start(m_patchPort, worldPort, TextWriter.Null);
+		m_serverLogWriter = TextWriter.Synchronized(m_serverLog);
+		StandInServer.Server.Start(m_patchPort, worldPort, m_serverLogWriter);
+	}
+
+	/// <summary>What the stand-in has logged so far: the requests it has carried out.</summary>
+	internal string ServerLog
+	{
+		get { lock (m_serverLogWriter) return m_serverLog.ToString(); }
 	}
 
 	/// <summary>The client's data folder (PlayerPrefs live there).</summary>

@@ -15,6 +15,12 @@ public class PlayerPageTests
 	/// <summary>Plays as a guest, enters the world with the suggested new character, then types the lines; gives what the client printed.</summary>
 	static string InTheWorld(params string[] lines)
 	{
+		return InTheWorld(session => { }, lines);
+	}
+
+	/// <summary>The same, then checks the stand-in's side before it stops.</summary>
+	static string InTheWorld(Action<GameSession> check, params string[] lines)
+	{
 		List<string> all = new List<string> {
 			"frames 90",
 			"click UIMainMenu/TouchPanel/btnTouch",
@@ -25,7 +31,9 @@ public class PlayerPageTests
 		all.AddRange(lines);
 		using (GameSession session = new GameSession())
 		{
-			return session.Run(all.ToArray());
+			string output = session.Run(all.ToArray());
+			check(session);
+			return output;
 		}
 	}
 
@@ -204,8 +212,9 @@ public class PlayerPageTests
 	[Fact]
 	public void EmotePageSendsAnEmoteAndCloses()
 	{
-		// The emote itself is the model's animation, which nothing lists; the page opens and closes.
-		string output = InTheWorld("click btnEmotes", "frames 10", "show", "click btnWave", "frames 30", "show");
+		// The emote itself is the model's animation, which nothing lists: the stand-in plays it to the zone; the page closes.
+		string output = InTheWorld(session => Assert.Contains(" plays emote 10", session.ServerLog),
+			"click btnEmotes", "frames 10", "show", "click btnWave", "frames 30", "show");
 		Assert.Contains("pnlEmotes/btnWave/lbl: label \"Wave\"", Shown(output, 0));
 		Assert.Contains("pnlEmotes/btnTapDance/lbl: label \"Tap Dance\"", Shown(output, 0));
 		Assert.DoesNotContain("pnlEmotes", Shown(output, 1));
