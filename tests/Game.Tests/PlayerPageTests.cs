@@ -15,6 +15,12 @@ public class PlayerPageTests
 	/// <summary>Plays as a guest, enters the world with the suggested new character, then types the lines; gives what the client printed.</summary>
 	static string InTheWorld(params string[] lines)
 	{
+		return InTheWorld(session => { }, lines);
+	}
+
+	/// <summary>The same, then checks the stand-in's side before it stops.</summary>
+	static string InTheWorld(Action<GameSession> check, params string[] lines)
+	{
 		List<string> all = new List<string> {
 			"frames 90",
 			"click UIMainMenu/TouchPanel/btnTouch",
@@ -25,7 +31,9 @@ public class PlayerPageTests
 		all.AddRange(lines);
 		using (GameSession session = new GameSession())
 		{
-			return session.Run(all.ToArray());
+			string output = session.Run(all.ToArray());
+			check(session);
+			return output;
 		}
 	}
 
@@ -102,6 +110,31 @@ public class PlayerPageTests
 		Assert.Contains("lblStage: label \"Kill 5 wolves\"", journal);
 	}
 
+	/// <summary>Taps the merchant standing to the left of the start point and talks to him.</summary>
+	static readonly string[] TalkToTheMerchant = { "point 81 186", "click clickableLayer", "frames 5", "click btnTalk", "frames 30" };
+
+	[Fact]
+	public void MerchantsQuestIsTakenAndItsFirstStageDone()
+	{
+		List<string> lines = new List<string>(TalkToTheMerchant) { "click Option5", "frames 5", "click Option1", "frames 30", "click btnTalk", "frames 30", "show" };
+		lines.AddRange(new[] { "click Option5", "frames 30", "click btnOptions", "frames 10", "click btnQuests", "frames 30",
+			"click QuestPage/pnlLeft/Lost Supplies", "frames 5", "show" });
+		string output = InTheWorld(lines.ToArray());
+		Assert.Contains("pnlConversation/Option5/lbl: label \"I found your crate.\"", Shown(output, 0));
+		string journal = Shown(output, 1);
+		Assert.Contains("QuestPage/pnlRight/lblTitle: label \"Lost Supplies\"", journal);
+		Assert.Contains("stageTemplate(Clone): toggle on\nQuestPage/pnlRight/stageTemplate(Clone)/lblStage: label \"Find the lost crate\"", journal);
+		Assert.Contains("stageTemplate(Clone): toggle off\nQuestPage/pnlRight/stageTemplate(Clone)/lblStage: label \"Bring the crate to the merchant\"", journal);
+	}
+
+	[Fact]
+	public void MerchantTeachesAnAbility()
+	{
+		List<string> lines = new List<string>(TalkToTheMerchant) { "click Option6", "frames 5", "click Option1", "frames 30",
+			"click btnOptions", "frames 10", "click btnAbilities", "frames 30", "show" };
+		Assert.Contains("AbilityPage/pnlScrolling/ability Herbalism/lblRight: label \"1/10\"", InTheWorld(lines.ToArray()));
+	}
+
 	[Fact]
 	public void MapShowsTheStonesAndTravelsToOne()
 	{
@@ -160,6 +193,40 @@ public class PlayerPageTests
 			Assert.Contains("ExamineHUD/pnlRight/lblLevel: label \"1\"", output);
 			Assert.Contains("ExamineHUD/pnlLeft/icon_sword_rusty/ImageObject: button", output);
 		}
+	}
+
+	[Fact]
+	public void StackIsSplitWithTheNumberBox()
+	{
+		// The split of the first commit is the letter's attachment box (ItemTransferBox): a stack dragged to the letter asks how many.
+		string output = InTheWorld(
+			"point 81 186", "click clickableLayer", "frames 5", "click btnTalk", "frames 30", "click Option3", "frames 30",
+			"click btnWriteMail", "frames 30", "click chkItemsAttached", "frames 10", "click chkOther", "frames 5",
+			"drag ItemTransferBox/pnlInventory/icon_potion_healing/ImageObject -440 0", "frames 5", "show",
+			"type pnlNumBoxItem/pageContainer/txtNumItems 2", "click pnlNumBoxItem/pageContainer/btnOK", "frames 5", "show");
+		Assert.Contains("pnlNumBoxItem/pageContainer/lblDescription: label \"Select number of items\"", Shown(output, 0));
+		Assert.Contains("ItemTransferBox/pnlInventory/icon_potion_healing/NumberObject: label \"3\"", Shown(output, 1));
+		Assert.Contains("ItemTransferBox/pnlMailInventory/icon_potion_healing/NumberObject: label \"2\"", Shown(output, 1));
+	}
+
+	[Fact]
+	public void EmotePageSendsAnEmoteAndCloses()
+	{
+		// The emote itself is the model's animation, which nothing lists: the stand-in plays it to the zone; the page closes.
+		string output = InTheWorld(session => Assert.Contains(" plays emote 10", session.ServerLog),
+			"click btnEmotes", "frames 10", "show", "click btnWave", "frames 30", "show");
+		Assert.Contains("pnlEmotes/btnWave/lbl: label \"Wave\"", Shown(output, 0));
+		Assert.Contains("pnlEmotes/btnTapDance/lbl: label \"Tap Dance\"", Shown(output, 0));
+		Assert.DoesNotContain("pnlEmotes", Shown(output, 1));
+		Assert.Contains("pnlLeftMenu/btnEmotes: toggle off", Shown(output, 1));
+	}
+
+	[Fact]
+	public void TutorialsFirstStagePointsTheWay()
+	{
+		// A new character is taken through tutorial 1 of text.db: its first stage (level above 0) shows a pointing hand on the HUD.
+		string output = InTheWorld("images");
+		Assert.Contains("Hud/Tutorial_Textures/popups/tutorial_hand_right_down: image \"tutorial_hand_right_down\"", output);
 	}
 
 	/// <summary>An account on the stand-in with a level 1 warrior on world 2 at the start point of zone 1.</summary>
