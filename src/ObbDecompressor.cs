@@ -82,8 +82,8 @@ class ObbDecompressor
 
 			m_decompressStage = 2;
 		} else if (m_decompressStage == 2) {
-			ThreadPool.QueueUserWorkItem(new WaitCallback(BackgroundDecompress));
 			m_decompressStage = 3;
+			ThreadPool.QueueUserWorkItem(new WaitCallback(BackgroundDecompress));
 		} else if (m_decompressStage == 4) {
 			// Unhooked so later patch extraction does not also count into this handler.
 			m_obbZipFile.ExtractProgress -= ExtractProgress;
@@ -192,8 +192,8 @@ class ObbDecompressor
 		} else if (m_decompressStage == 1) {
 			m_decompressStage = 2;
 		} else if (m_decompressStage == 2) {
-			ThreadPool.QueueUserWorkItem(new WaitCallback(PatchDecompress));
 			m_decompressStage = 3;
+			ThreadPool.QueueUserWorkItem(new WaitCallback(PatchDecompress));
 		} else if (m_decompressStage == 4) {
 			m_obbPatchFile.ExtractProgress -= ExtractProgress;
 			Debug.Log("Patching Complete!");
