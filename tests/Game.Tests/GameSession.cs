@@ -33,6 +33,18 @@ sealed class GameSession : IDisposable
 		get { lock (m_serverLogWriter) return m_serverLog.ToString(); }
 	}
 
+	/// <summary>Lines that sign in from the main menu as the account (password secret1), play the character the list shows, then the lines given.</summary>
+	internal static string[] SignedIn(string account, params string[] then)
+	{
+		string[] first = { "frames 90", "click UIMainMenu/UIMainMenuPanel/container/btnSignIn", "frames 30",
+			"type UISignIn/UISignInPanel/inptUsername " + account, "type UISignIn/UISignInPanel/inptPassword secret1",
+			"click UISignIn/UISignInPanel/btnSignIn", "frames 180", "click UICharacterSelect/Panel/btnPlay", "frames 150" };
+		string[] lines = new string[first.Length + then.Length];
+		first.CopyTo(lines, 0);
+		then.CopyTo(lines, first.Length);
+		return lines;
+	}
+
 	/// <summary>The client's data folder (PlayerPrefs live there).</summary>
 	internal string DataDir
 	{

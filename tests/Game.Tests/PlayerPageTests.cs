@@ -186,8 +186,8 @@ public class PlayerPageTests
 				worn.Equipment[0] = sword;
 			}
 			// Maeve walks a few steps ahead of the start point and waits; Bran taps her, then inspects her.
-			Task<string> other = Task.Run(() => session.RunAnother(SignedIn("maeve", "key w 30", "frames 700")));
-			string output = session.Run(SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
+			Task<string> other = Task.Run(() => session.RunAnother(GameSession.SignedIn("maeve", "key w 30", "frames 700")));
+			string output = session.Run(GameSession.SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
 				"click btnInspect", "frames 30", "show"));
 			await other;
 			Assert.Contains("ExamineHUD/pnlRight/lblLevel: label \"1\"", output);
@@ -237,22 +237,4 @@ public class PlayerPageTests
 		c.SetUpNew(1, 0f, 0f, 0f);
 		return Accounts.AddCharacter(c);
 	}
-
-	/// <summary>Sign in from the main menu, play the character the list shows, then the lines.</summary>
-	static string[] SignedIn(string account, params string[] then)
-	{
-		List<string> lines = new List<string> {
-			"frames 90",
-			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
-			"frames 30",
-			"type UISignIn/UISignInPanel/inptUsername " + account,
-			"type UISignIn/UISignInPanel/inptPassword secret1",
-			"click UISignIn/UISignInPanel/btnSignIn",
-			"frames 180",
-			"click UICharacterSelect/Panel/btnPlay",
-			"frames 150",
-		};
-		lines.AddRange(then);
-		return lines.ToArray();
-		}
 }

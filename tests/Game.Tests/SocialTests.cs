@@ -32,26 +32,11 @@ public class SocialTests
 	/// <summary>Sign in, play the character, open the social page on the area list, then the lines.</summary>
 	static string[] OnSocialPage(params string[] then)
 	{
-		string[] first =
-		{
-			"frames 90",
-			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
-			"frames 30",
-			"type UISignIn/UISignInPanel/inptUsername alice",
-			"type UISignIn/UISignInPanel/inptPassword secret1",
-			"click UISignIn/UISignInPanel/btnSignIn",
-			"frames 180",
-			"click UICharacterSelect/Panel/btnPlay",
-			"frames 200",
-			"click btnSocial",
-			"frames 5",
-			"click btnArea",
-			"frames 60",
-		};
+		string[] first = { "frames 50", "click btnSocial", "frames 5", "click btnArea", "frames 60" };
 		string[] lines = new string[first.Length + then.Length];
 		first.CopyTo(lines, 0);
 		then.CopyTo(lines, first.Length);
-		return lines;
+		return GameSession.SignedIn("alice", lines);
 	}
 
 	/// <summary>The part of the output after the n-th "show" of the lines (0 the first).</summary>

@@ -134,15 +134,7 @@ public class StartUpSideTests : IDisposable
 			c.SetUpNew(1, 0f, 0f, 0f);
 			Accounts.AddCharacter(c);
 		}
-		return SignInAndPlay(then);
-	}
-
-	/// <summary>Lines that sign in as that player and enter the world with his character.</summary>
-	static string[] SignInAndPlay(params string[] then)
-	{
-		return new[] { "frames 90", "click UIMainMenu/UIMainMenuPanel/container/btnSignIn", "frames 30",
-			"type UISignIn/UISignInPanel/inptUsername alice", "type UISignIn/UISignInPanel/inptPassword secret1",
-			"click UISignIn/UISignInPanel/btnSignIn", "frames 180", "click UICharacterSelect/Panel/btnPlay", "frames 150" }.Concat(then).ToArray();
+		return GameSession.SignedIn("alice", then);
 	}
 
 	[Fact]
@@ -216,7 +208,7 @@ public class StartUpSideTests : IDisposable
 			// the sounds, then the popup: the program closed on its Yes, the last show printed nothing
 			Assert.Equal(2, screen.Split("\n\n", StringSplitOptions.RemoveEmptyEntries).Length);
 
-			screen = session.Run(SignInAndPlay("sounds", "click btnOptions", "frames 5", "click btnGameOptions", "frames 30", "show",
+			screen = session.Run(GameSession.SignedIn("alice", "sounds", "click btnOptions", "frames 5", "click btnGameOptions", "frames 30", "show",
 				"click " + Page + "MainButtons/cbAudio", "frames 5", "show", "click " + Page + "MainButtons/cbGraphics", "frames 5", "show",
 				"click " + Page + "MainButtons/btnBack", "frames 10", "click btnChat", "frames 5", "click btnChatSay", "frames 5",
 				"keyboard h", "frames 2", "keyboard i", "frames 2", "show"));

@@ -27,22 +27,7 @@ public class TradeTests
 			c.SetUpNew(1, 0f, 0f, 0f);
 			Accounts.AddCharacter(c);
 		}
-		string[] first =
-		{
-			"frames 90",
-			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
-			"frames 30",
-			"type UISignIn/UISignInPanel/inptUsername alice",
-			"type UISignIn/UISignInPanel/inptPassword secret1",
-			"click UISignIn/UISignInPanel/btnSignIn",
-			"frames 180",
-			"click UICharacterSelect/Panel/btnPlay",
-			"frames 150",
-		};
-		string[] lines = new string[first.Length + then.Length];
-		first.CopyTo(lines, 0);
-		then.CopyTo(lines, first.Length);
-		return lines;
+		return GameSession.SignedIn("alice", then);
 	}
 
 	/// <summary>Tapping the merchant (standing beside the start point, to the left), then Talk, then one of his options.</summary>

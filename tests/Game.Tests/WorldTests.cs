@@ -27,27 +27,6 @@ public class WorldTests
 		}
 	}
 
-	/// <summary>Sign in from the main menu, play the character the list shows, then the lines.</summary>
-	static string[] InTheWorld(string account, params string[] then)
-	{
-		string[] first =
-		{
-			"frames 90",
-			"click UIMainMenu/UIMainMenuPanel/container/btnSignIn",
-			"frames 30",
-			"type UISignIn/UISignInPanel/inptUsername " + account,
-			"type UISignIn/UISignInPanel/inptPassword secret1",
-			"click UISignIn/UISignInPanel/btnSignIn",
-			"frames 180",
-			"click UICharacterSelect/Panel/btnPlay",
-			"frames 150",
-		};
-		string[] lines = new string[first.Length + then.Length];
-		first.CopyTo(lines, 0);
-		then.CopyTo(lines, first.Length);
-		return lines;
-	}
-
 	/// <summary>The part of the output after the n-th "show" of the lines (0 the first).</summary>
 	static string Shown(string output, int n)
 	{
@@ -61,7 +40,7 @@ public class WorldTests
 		using (GameSession session = new GameSession())
 		{
 			NewPlayer("alice", "Bran");
-			string screen = session.Run(InTheWorld("alice", "show"));
+			string screen = session.Run(GameSession.SignedIn("alice", "show"));
 			Assert.Contains(Mobs + "/Wolf (1)/floatyLabelTemplate(Clone)/lblName: label \"Wolf (1)\"", screen);
 			Assert.Contains(Mobs + "/Boar (2)/floatyLabelTemplate(Clone)/lblName: label \"Boar (5)\"", screen);
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", screen);
@@ -77,8 +56,8 @@ public class WorldTests
 			NewPlayer("alice", "Bran");
 			NewPlayer("maeve", "Maeve");
 			// Maeve stays at the start point while Bran walks 5 steps ahead; then she taps where he stands now.
-			Task<string> watcher = Task.Run(() => session.RunAnother(InTheWorld("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
-			session.Run(InTheWorld("alice", "key w 30", "frames 400"));
+			Task<string> watcher = Task.Run(() => session.RunAnother(GameSession.SignedIn("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
+			session.Run(GameSession.SignedIn("alice", "key w 30", "frames 400"));
 			string watched = await watcher;
 			lock (Accounts.Sync)
 			{
@@ -96,7 +75,7 @@ public class WorldTests
 		using (GameSession session = new GameSession())
 		{
 			NewPlayer("alice", "Bran");
-			string output = session.Run(InTheWorld("alice",
+			string output = session.Run(GameSession.SignedIn("alice",
 				"point 783 311", "click clickableLayer", "frames 5", "show",
 				"click btnAttack", "frames 60", "click skill_rend/ImageObject", "frames 15", "show",
 				"frames 120", "show",
@@ -116,7 +95,7 @@ public class WorldTests
 		using (GameSession session = new GameSession())
 		{
 			NewPlayer("alice", "Bran");
-			string output = session.Run(InTheWorld("alice",
+			string output = session.Run(GameSession.SignedIn("alice",
 				"point 192 340", "click clickableLayer", "frames 5", "click btnAttack", "frames 150", "show",
 				"click btnResWithItem", "frames 10", "show", "click CancelButton", "frames 10",
 				"click btnResWithLeystone", "frames 30", "show"));
@@ -135,7 +114,7 @@ public class WorldTests
 		using (GameSession session = new GameSession())
 		{
 			NewPlayer("alice", "Bran");
-			string output = session.Run(InTheWorld("alice", "show",
+			string output = session.Run(GameSession.SignedIn("alice", "show",
 				"point 783 311", "click clickableLayer", "frames 5", "click skill_rend/ImageObject", "frames 420", "show"));
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", Shown(output, 0));
 			Assert.Contains(Hud + "/skill_rend/ImageObject: button", Shown(output, 0));
@@ -152,7 +131,7 @@ public class WorldTests
 		using (GameSession session = new GameSession())
 		{
 			NewPlayer("alice", "Bran");
-			string output = session.Run(InTheWorld("alice",
+			string output = session.Run(GameSession.SignedIn("alice",
 				"click btnChat", "frames 3", "click btnChatSay", "frames 3",
 				"type chatInput Hello there", "frames 20",
 				"type chatInput \"\"", "frames 20",
@@ -171,7 +150,7 @@ public class WorldTests
 		using (GameSession session = new GameSession())
 		{
 			NewPlayer("alice", "Bran");
-			string output = session.Run(InTheWorld("alice", "sounds",
+			string output = session.Run(GameSession.SignedIn("alice", "sounds",
 				"point 783 311", "click clickableLayer", "frames 5", "click btnAttack", "frames 400", "sounds"));
 			Assert.Contains("ControllerObject: sound \"music_village\" loop", Shown(output, 0));
 			Assert.Contains(Mobs + "/Wolf (1): sound \"die_beast\"", Shown(output, 1));
