@@ -86,6 +86,7 @@ namespace StandInServer
 			new[] { 3, 5, 5, 20, 1 },			// Teleport Token x5
 			new[] { 4, 21949, 1, 15, 2 },		// Scroll of Returning Life, potions and scrolls
 			new[] { 5, 21950, 1, 10, 2 },		// Ficus Scroll
+			new[] { 6, 6, 1, 100, 1 },			// Clan Banner, items and upgrades
 		};
 
 		/// <summary>The platinum bundles sold for real money: bundle id (the item shop's button index) and store product id.</summary>
@@ -136,6 +137,8 @@ namespace StandInServer
 		static WorldServer()
 		{
 			AddItemKind(5, "Teleport Token", 20, true, false);
+			AddItemKind(6, "Clan Banner", 50, false, true);
+			AddItemKind(100, "Rusty Sword", 20, false, false);
 			AddItemKind(104, "Wooden Shield", 300, false, false);
 			AddItemKind(110, "Cloth Shirt", 15, false, false);
 			AddItemKind(111, "Cloth Trousers", 15, false, false);
@@ -443,11 +446,14 @@ namespace StandInServer
 				return;
 			}
 			int price = ShopPrice(shopId, templateId);
+			int cost = price * Math.Max(1, quantity);
 			string refusal = null;
-			if (price <= 0 || quantity <= 0) {
+			if (price <= 0) {
 				refusal = "This shop does not sell that.";
-			} else if (c.Coins < price * quantity) {
-				refusal = "You do not have enough coins: " + ItemName(templateId) + (quantity > 1 ? " x" + quantity : string.Empty) + " costs " + price * quantity + ", you have " + c.Coins + ".";
+			} else if (c.Coins < cost) {
+				refusal = "You do not have enough coins: " + ItemName(templateId) + (quantity > 1 ? " x" + quantity : string.Empty) + " costs " + cost + ", you have " + c.Coins + ".";
+			} else if (quantity <= 0) {
+				refusal = "Choose how many to buy.";
 			} else {
 				c.Coins -= price * quantity;
 				AddItem(BagOf(c), templateId, quantity);

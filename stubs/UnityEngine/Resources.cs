@@ -7,6 +7,7 @@
 //                           placeholder of the asked type named after the path (a model: a
 //                           GameObject whose Animation holds a blank clip of that name; a component
 //                           type: a GameObject with that component); a TextAsset is null.
+//   a folder ("audio/new/") names no asset: null.
 // Without a type, a missing asset's kind is taken from its folder: Icons/, Textures/ and Maps/ hold
 // textures, audio/ sounds, anything else models (GameObjects).
 using System;
@@ -31,6 +32,7 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string key = path.Replace('\\', '/').Trim('/').ToLowerInvariant();
+			if (path.Replace('\\', '/').EndsWith("/")) return null;
 			Object asset;
 			if (s_loaded.TryGetValue((key, systemTypeInstance), out asset) && asset) return asset;
 			asset = Resolve(path, key, systemTypeInstance);

@@ -76,6 +76,7 @@ public class PlayerPageTests
 			"click btnStrPlus");
 		string before = Shown(output, 0), box = Shown(output, 1), after = Shown(output, 2);
 		Assert.Contains("lblAttributePoints: label \"3\"", before);
+		Assert.Matches("StatsPage/pnlMain/LeftPanel/lblName: label \"\\w+\"", before);
 		int strength = int.Parse(Regex.Match(before, "lblStrVal: label \"(\\d+)\"").Groups[1].Value);
 		Assert.Contains("pnlNumBox/pageContainer/txtNumItems: input \"3\"", box);
 		Assert.Contains("lblAttributePoints: label \"0\"", after);
@@ -190,6 +191,7 @@ public class PlayerPageTests
 			string output = session.Run(GameSession.SignedIn("alice", "frames 330", "point 512 352", "click clickableLayer", "frames 5",
 				"click btnInspect", "frames 30", "show"));
 			await other;
+			Assert.Contains("ExamineHUD/pnlRight/lblName: label \"Maeve\"", output);
 			Assert.Contains("ExamineHUD/pnlRight/lblLevel: label \"1\"", output);
 			Assert.Contains("ExamineHUD/pnlLeft/icon_sword_rusty/ImageObject: button", output);
 		}

@@ -171,7 +171,7 @@ public class TradeTests
 	}
 
 	[Fact]
-	public void MailWithAnItemArrivesOpensAndGivesTheItem()
+	public void MailWithTwoItemsListsThemArrivesOpensAndGivesThem()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -181,17 +181,21 @@ public class TradeTests
 				"type inptSendTo Alda", "type inptSubject A shirt for you", "type inptBody Keep it safe.",
 				"click chkItemsAttached", "frames 10",
 				"drag ItemTransferBox/pnlInventory/icon_shirt_cloth/ImageObject -440 0", "frames 5",
+				"click ItemTransferBox/chkOther", "frames 5", "drag ItemTransferBox/pnlInventory/icon_ring_copper/ImageObject -440 0", "frames 5",
 				"click ItemTransferBox/btnOk", "frames 5",
 				"click btnSendMessage", "frames 30", "show",
+				"click UI_MailConfirmPanel/chkItemsAttached", "frames 10", "click ConfirmItemBox/pnlMailInventory/icon_ring_copper/ImageObject", "frames 10", "show",
 				"click UI_MailConfirmPanel/btnOk", "frames 60", "show",
 				"click mailStubID1/chkItemBack", "frames 5", "click mailStubID1/btnOpen", "frames 30", "show",
 				"click btnTake", "frames 30", "show"));
-			string noRecipient = Shown(output, 1), confirm = Shown(output, 2), inbox = Shown(output, 3), opened = Shown(output, 4), taken = Shown(output, 5);
+			string noRecipient = Shown(output, 1), confirm = Shown(output, 2), attached = Shown(output, 3), inbox = Shown(output, 4), opened = Shown(output, 5), taken = Shown(output, 6);
 			Assert.Contains(FloatingText + ": label \"Please enter the name of the player to send the letter to.\"", noRecipient);
 			Assert.DoesNotContain("UI_MailConfirm", noRecipient);
 			Assert.Contains("UI_MailConfirm/UI_MailConfirmPanel/lblName: label \"Alda\"", confirm);
-			Assert.Contains("UI_MailConfirm/UI_MailConfirmPanel/lblPostageCost: label \"2\"", confirm);
+			Assert.Contains("UI_MailConfirm/UI_MailConfirmPanel/lblPostageCost: label \"3\"", confirm);
 			Assert.Contains("UI_MailConfirm/UI_MailConfirmPanel/chkItemsAttached: toggle on", confirm);
+			Assert.Contains("UI_MailConfirm/UI_MailConfirmPanel/ConfirmItemBox/pnlMailInventory/icon_shirt_cloth/ImageObject: button", attached);
+			Assert.Contains("UI_MailConfirm/UI_MailConfirmPanel/ConfirmItemBox/pnlPopup/lblTitle: label \"Copper Ring\"", attached);
 			Assert.Contains("UI_MailInbox/pnlInbox/pnlInboxItems/objInboxContents/mailStubID1/lblSubject: label \"A shirt for you\"", inbox);
 			Assert.Contains("UI_MailOpen/pnlOpenMail/pnlMessage/lblMessage: label \"Keep it safe.\"", opened);
 			Assert.Contains("UI_MailOpen/pnlOpenMail/pnlAttachedInvent/icon_shirt_cloth/ImageObject: button", opened);

@@ -41,8 +41,8 @@ public class WorldTests
 		{
 			NewPlayer("alice", "Bran");
 			string screen = session.Run(GameSession.SignedIn("alice", "show"));
-			Assert.Contains(Mobs + "/Wolf (1)/floatyLabelTemplate(Clone)/lblName: label \"Wolf (1)\"", screen);
-			Assert.Contains(Mobs + "/Boar (2)/floatyLabelTemplate(Clone)/lblName: label \"Boar (5)\"", screen);
+			Assert.Contains(Mobs + "/Wolf (1)/floatyLabelTemplate(Clone)/lblOverhead: label \"Wolf (1)\"", screen);
+			Assert.Contains(Mobs + "/Boar (2)/floatyLabelTemplate(Clone)/lblOverhead: label \"Boar (5)\"", screen);
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 1.00", screen);
 			Assert.DoesNotContain("LoadingScreen", screen);
 		}
@@ -64,7 +64,7 @@ public class WorldTests
 				Character bran = Accounts.CharactersOf(Accounts.Find("alice"), 2)[0];
 				Assert.InRange(bran.Z, 4f, 7f);
 			}
-			Assert.Contains(Mobs + "/Bran (1)/floatyLabelTemplate(Clone)/lblName: label \"Bran\"", watched);
+			Assert.Contains(Mobs + "/Bran (1)/floatyLabelTemplate(Clone)/lblOverhead: label \"Bran\"", watched);
 			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Bran (1)\"", watched);
 		}
 	}
@@ -154,6 +154,7 @@ public class WorldTests
 				"point 783 311", "click clickableLayer", "frames 5", "click btnAttack", "frames 400", "sounds"));
 			Assert.Contains("ControllerObject: sound \"music_village\" loop", Shown(output, 0));
 			Assert.Contains(Mobs + "/Wolf (1): sound \"die_beast\"", Shown(output, 1));
+			Assert.DoesNotContain("sound \"new\"", Shown(output, 1));
 		}
 		}
 }
