@@ -258,12 +258,12 @@ namespace StandInServer
 			o.WriteVariableInt32(c.Defence);
 			o.WriteVariableInt32(Character.AttackSpeed);
 			o.WriteVariableInt32(c.WeaponDamage);
-			o.WriteVariableInt32(0);	// armour
+			o.WriteVariableInt32(WornTotal(c, 0));	// armour
 			o.WriteVariableInt32(c.Vitality);
 			o.WriteVariableInt32(c.Strength);
 			o.WriteVariableInt32(c.Focus);
 			o.WriteVariableInt32(c.Dexterity);
-			o.WriteVariableInt32(0);	// encumbrance
+			o.WriteVariableInt32(WornTotal(c, 1));	// encumbrance: the weight worn
 			o.WriteVariableInt32(BelongingsOf(c).SkillPoints);
 			o.WriteVariableInt32(BelongingsOf(c).AttributePoints);
 			o.WriteVariableInt32(0);	// bonuses

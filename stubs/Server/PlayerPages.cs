@@ -61,6 +61,12 @@ namespace StandInServer
 			{ 140, 20 }, { 15038, 20 }, { 21948, 20 }, { 21949, 20 }, { 21950, 20 },
 		};
 
+		/// <summary>Armour and weight of the templates that have some, as TextFiles/item_list gives them.</summary>
+		private static readonly Dictionary<int, int[]> s_templateArmourAndWeight = new Dictionary<int, int[]> {
+			{ 100, new[] { 0, 4 } }, { 101, new[] { 0, 3 } }, { 102, new[] { 0, 2 } }, { 103, new[] { 0, 1 } }, { 104, new[] { 4, 5 } },
+			{ 110, new[] { 2, 1 } }, { 111, new[] { 1, 1 } }, { 112, new[] { 1, 1 } }, { 113, new[] { 1, 1 } }, { 114, new[] { 1, 1 } },
+		};
+
 		/// <summary>Items that do something when used: the health they give back (the Healing Draught).</summary>
 		private static readonly Dictionary<int, int> s_healingItems = new Dictionary<int, int> { { 140, 25 } };
 
@@ -69,6 +75,9 @@ namespace StandInServer
 
 		/// <summary>The abilities of TextFiles/ability_list that can be learned, and their price in coins.</summary>
 		private static readonly Dictionary<int, int> s_abilityPrices = new Dictionary<int, int> { { 1, 0 }, { 2, 10 }, { 3, 10 } };
+
+		/// <summary>The skills of TextFiles/skills_list and their highest level.</summary>
+		private static readonly Dictionary<int, int> s_skillMaxLevels = new Dictionary<int, int> { { 1, 2 }, { 200, 1 } };
 
 		/// <summary>Fast-travel stones (TextFiles/map_list): spawn point id, its zone and where it stands.</summary>
 		private static readonly Dictionary<int, float[]> s_teleportPoints = new Dictionary<int, float[]> {
@@ -157,7 +166,20 @@ namespace StandInServer
 			return item != null ? item.TemplateId : 0;
 		}
 
-		/// <summary>The abilities (id, level) and skills (id, level, compiled level, recharge left) of the full character record.</summary>
+		/// <summary>The worn items' armour (column 0) or weight (column 1), added up.</summary>
+		private static int WornTotal(Character c, int column)
+		{
+			int total = 0;
+			int[] values;
+			foreach (PackItem item in BelongingsOf(c).Equipment) {
+				if (item != null && s_templateArmourAndWeight.TryGetValue(item.TemplateId, out values)) {
+					total += values[column];
+				}
+			}
+			return total;
+		}
+
+		/// <summary>The abilities (id, level) and skills (id, level, highest level, recharge left) of the full character record.</summary>
 		private static void WriteAbilitiesAndSkills(NetOutgoingMessage o, Character c)
 		{
 			Belongings b = BelongingsOf(c);
@@ -179,15 +201,14 @@ namespace StandInServer
 			return BelongingsOf(c).SkillLevels.TryGetValue(skillId, out level) ? level : 1;
 		}
 
-		/// <summary>The skills (id, level, compiled level, seconds until ready) as NetworkManager.readSkillList reads them.</summary>
+		/// <summary>The skills (id, level, highest level, seconds until ready) as NetworkManager.readSkillList reads them.</summary>
 		private static void WriteSkills(NetOutgoingMessage o, Character c)
 		{
 			o.WriteVariableInt32(c.Skills.Count);
 			foreach (int skill in c.Skills) {
-				int level = SkillLevel(c, skill);
 				o.WriteVariableInt32(skill);
-				o.WriteVariableInt32(level);
-				o.WriteVariableInt32(level);
+				o.WriteVariableInt32(SkillLevel(c, skill));
+				o.WriteVariableInt32(s_skillMaxLevels[skill]);
 				o.Write(0f);
 			}
 		}
@@ -280,8 +301,9 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// EquipItem: wear (byte 1) or take off (0), template, inventory id, quantity, slot. Answer EquipItemReply:
-		/// Accepted, or Rejected and the reason; then the equipment and the carried items as they are now.
+		/// EquipItem: wear (byte 1) or take off (0), template, inventory id, quantity, slot; a worn item worn again moves
+		/// to that slot, trading places with what is there. Answer EquipItemReply: Accepted, or Rejected and the reason;
+		/// then the equipment and the carried items as they are now; then StatsUpdate (armour and weight).
 		/// </summary>
 		private void OnEquipItem(Session s, NetIncomingMessage m)
 		{
@@ -296,11 +318,18 @@ namespace StandInServer
 				refusal = "There is no such equipment slot.";
 			} else if (wear) {
 				PackItem item = b.FindCarried(inventoryId);
+				int worn = Array.FindIndex(b.Equipment, i => i != null && i.InventoryId == inventoryId);
 				int templateSlot;
+				if (item == null && worn >= 0) {
+					item = b.Equipment[worn];
+				}
 				if (item == null || item.TemplateId != templateId) {
 					refusal = "You do not carry that item.";
 				} else if (!s_templateSlots.TryGetValue(templateId, out templateSlot) || !SlotFits(templateSlot, slot)) {
 					refusal = "That item cannot be worn there.";
+				} else if (worn >= 0) {
+					b.Equipment[worn] = b.Equipment[slot];
+					b.Equipment[slot] = item;
 				} else {
 					int index = b.Inventory.IndexOf(item);
 					b.Inventory.RemoveAt(index);
@@ -326,6 +355,7 @@ namespace StandInServer
 			WriteEquipment(o, b);
 			WriteInventory(o, b);
 			Send(s, o);
+			SendStats(s);
 			Log((wear ? "equip " : "unequip ") + inventoryId + " slot " + slot + (refusal == null ? "" : " refused: " + refusal));
 		}
 
@@ -516,8 +546,8 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// BuySkill: skill id, the level wanted. A skill point buys the next level. Answer BuySkillReply: skill points
-		/// left, the skill bought (-1: none), then the skill list (id, level, compiled level, recharge left).
+		/// BuySkill: skill id, the level wanted. A skill point buys the next level, up to the highest. Answer BuySkillReply:
+		/// skill points left, the skill bought (-1: none), then the skill list (id, level, highest level, recharge left).
 		/// </summary>
 		private void OnBuySkill(Session s, NetIncomingMessage m)
 		{
@@ -525,7 +555,8 @@ namespace StandInServer
 			int level = m.ReadVariableInt32();
 			Character c = s.Character;
 			Belongings b = BelongingsOf(c);
-			bool bought = b.SkillPoints > 0 && level == SkillLevel(c, skillId) + 1;
+			int maxLevel;
+			bool bought = b.SkillPoints > 0 && level == SkillLevel(c, skillId) + 1 && s_skillMaxLevels.TryGetValue(skillId, out maxLevel) && level <= maxLevel;
 			if (bought) {
 				b.SkillPoints--;
 				if (!c.Skills.Contains(skillId)) {
@@ -614,7 +645,7 @@ namespace StandInServer
 
 		/// <summary>
 		/// TeleportRequest: spawn point id, zone id. A stone the character has found, in its zone, moves it there:
-		/// answer CorrectPlayerPosition (zone, point, position, direction).
+		/// answer CorrectPlayerPosition (zone, the character moved, position, direction).
 		/// </summary>
 		private void OnTeleportRequest(Session s, NetIncomingMessage m)
 		{
@@ -632,7 +663,7 @@ namespace StandInServer
 			c.Z = point[3];
 			NetOutgoingMessage o = Reply(CommandType.CorrectPlayerPosition);
 			o.WriteVariableUInt32((uint)zoneId);
-			o.WriteVariableInt32(pointId);
+			o.WriteVariableInt32((int)c.Id);
 			o.Write(c.X);
 			o.Write(c.Y);
 			o.Write(c.Z);

@@ -47,7 +47,8 @@ public class PlayerPageTests
 	[Fact]
 	public void InventoryEquipsFiltersUnequipsAndDeletes()
 	{
-		string output = InTheWorld(
+		// The worn ring (inventory id 3) dragged off its finger goes to the next free one.
+		string output = InTheWorld(session => Assert.Matches(@"equip 3 slot 8\n[\s\S]*equip 3 slot (9|10|11)\n", session.ServerLog),
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
 			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "show",
 			"click btnWeapons", "frames 5", "show",
@@ -55,7 +56,9 @@ public class PlayerPageTests
 			"click btnUnequip", "frames 30", "click btnArmour", "frames 5", "show",
 			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30",
 			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "click btnDrop", "frames 5",
-			"click btnYes", "frames 30", "show");
+			"click btnYes", "frames 30", "show",
+			"click btnOther", "frames 5", "click InventoryPage/pnlInventory/icon_ring_copper/ImageObject", "frames 30",
+			"click btnJewelry", "frames 5", "drag InventoryPage/EquipmentAnchor/icon_ring_copper/ImageObject 400 0", "frames 30");
 		string equipped = Shown(output, 0), weapons = Shown(output, 1), popup = Shown(output, 2), unequipped = Shown(output, 3), deleted = Shown(output, 4);
 		Assert.Contains("InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject: button", equipped);
 		Assert.DoesNotContain("pnlInventory/icon_shirt_cloth", equipped);
@@ -70,12 +73,16 @@ public class PlayerPageTests
 	public void CharacterPageSpendsAttributePointsAndKeepsTheNumberBoxInRange()
 	{
 		string output = InTheWorld(
+			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "click InventoryPage/pnlMainButton/btnBack", "frames 10",
 			"click btnOptions", "frames 10", "click btnStats", "frames 30", "show",
 			"click btnStrNum", "frames 2", "type pnlNumBox/pageContainer/txtNumItems 9", "frames 2", "show",
 			"click pnlNumBox/pageContainer/btnOK", "frames 2", "click btnCommit", "frames 30", "show",
 			"click btnStrPlus");
 		string before = Shown(output, 0), box = Shown(output, 1), after = Shown(output, 2);
 		Assert.Contains("lblAttributePoints: label \"3\"", before);
+		Assert.Contains("lblArmour: label \"Armour: 2\"", before);
+		Assert.Contains("lblEquipedWeight: label \"Equipped\\nWeight: 1\"", before);
 		int strength = int.Parse(Regex.Match(before, "lblStrVal: label \"(\\d+)\"").Groups[1].Value);
 		Assert.Contains("pnlNumBox/pageContainer/txtNumItems: input \"3\"", box);
 		Assert.Contains("lblAttributePoints: label \"0\"", after);
@@ -84,18 +91,23 @@ public class PlayerPageTests
 	}
 
 	[Fact]
-	public void SkillGoesOnTheHotBarAndAnItemIsUsed()
+	public void SkillIsUpgradedGoesOnTheHotBarAndAnItemIsUsed()
 	{
 		string output = InTheWorld(
 			"click btnOptions", "frames 10", "click btnSkills", "frames 30",
 			"click SkillsPage/pnlMain/pnlScrolling/skill_Rend/skill_rend/ImageObject", "frames 5", "show",
+			"click btnUpgrade", "frames 5", "click btnYes", "frames 30", "show",
 			"click btnEquip", "frames 10", "show",
 			"click SkillsPage/pnlMain/btnItems", "frames 10", "click icon_potion_healing/ImageObject", "frames 5",
 			"click btnUse", "frames 30", "click SkillsPage/pnlMain/btnBack", "frames 10",
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30", "click btnOther", "frames 5", "show");
 		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 0));
-		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 1));
-		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 2));
+		Assert.Contains("pnlSkillPopup/btnUpgrade: button", Shown(output, 0));
+		// level 2 of TextFiles/skills_list costs 6 energy
+		Assert.Contains("lblSkillPoints: label \"Skill Points\\n: 0\"", Shown(output, 1));
+		Assert.Contains("Energy Cost: 6", Shown(output, 1));
+		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 2));
+		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 3));
 	}
 
 	[Fact]
@@ -138,10 +150,11 @@ public class PlayerPageTests
 	[Fact]
 	public void MapShowsTheStonesAndTravelsToOne()
 	{
-		string output = InTheWorld(
+		// The player's next reported position is East Gate's (stone 2 of the stand-in).
+		string output = InTheWorld(session => Assert.Matches(@"teleport (\w+) to point 2 [\s\S]*\] \1 at 40\.0 25\.0", session.ServerLog),
 			"click btnOptions", "frames 10", "click btnMap", "frames 30", "show",
 			"click btnWaypointTR(Clone)", "frames 5", "show",
-			"click pnlConfirmPopup(Clone)/OkButton", "frames 60", "show");
+			"click pnlConfirmPopup(Clone)/OkButton", "frames 200", "show");
 		Assert.Contains("btnWaypointT(Clone)/Background/Label: label \"Village Square\"", Shown(output, 0));
 		Assert.Contains("btnWaypointTR(Clone)/Background/Label: label \"East Gate\"", Shown(output, 0));
 		Assert.Contains("label \"Do you want to fast-travel to East Gate?\"", Shown(output, 1));
@@ -166,6 +179,9 @@ public class PlayerPageTests
 			"click btnOptions", "frames 10", "click btnHelp", "frames 30", "show",
 			"click btnHelpTopic2", "frames 2", "show");
 		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Moving\"", Shown(output, 0));
+		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic1/lblText: label \"Moving\"", Shown(output, 0));
+		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic2/lblText: label \"Fighting\"", Shown(output, 0));
+		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic3/lblText: label \"Items\"", Shown(output, 0));
 		Assert.Contains("HelpPage/pnlRight/lblTitle: label \"Fighting\"", Shown(output, 1));
 		Assert.Contains("HelpPage/pnlLeft/btnHelpTopic2: toggle on", Shown(output, 1));
 	}
