@@ -176,7 +176,7 @@ namespace StandInServer
 			EnterZone(s);
 			Send(s, Reply(CommandType.AllZoningMessagesSent));
 			OnPagesZoneEntered(s);
-			SendSecondPlayerPosition(s);
+			SendPositions(s, NetTime.Now);
 			Log(c.Name + " entered zone " + c.Zone);
 		}
 

@@ -402,7 +402,7 @@ namespace StandInServer
 
 		/// <summary>
 		/// UseItem: inventory id, target type, target id. One of the stack is used up and does its work (health
-		/// back); answer StatsUpdate and InventoryUpdate. An item that does nothing: UseItemReply Rejected, reason.
+		/// back); answer StatsUpdate and UseItemReply Accepted with the inventory and its money. An item that does nothing: UseItemReply Rejected, reason.
 		/// </summary>
 		private void OnUseItem(Session s, NetIncomingMessage m)
 		{
@@ -426,7 +426,10 @@ namespace StandInServer
 			}
 			c.Health = Math.Min(c.MaxHealth, c.Health + heal);
 			SendStats(s);
-			SendInventoryWithMoney(s, b);
+			NetOutgoingMessage o = Reply(CommandType.UseItemReply);
+			o.Write((byte)1);
+			WriteInventoryWithMoney(o, c);
+			Send(s, o);
 			Log("use item " + inventoryId + ": health " + c.Health);
 		}
 

@@ -141,28 +141,6 @@ namespace StandInServer
 			return null;
 		}
 
-		/// <summary>
-		/// Called from OnFinishedZoning: the second player stands still, so its position is sent once when a player
-		/// comes into its zone (BatchZonePositionUpdate: time, count, then id, x, y, z, facing, running).
-		/// </summary>
-		private void SendSecondPlayerPosition(Session s)
-		{
-			Character c = SecondPlayer;
-			if (c.Zone != s.Character.Zone) {
-				return;
-			}
-			NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
-			o.Write(NetTime.Now);
-			o.WriteVariableInt32(1);
-			o.WriteVariableUInt32(c.Id);
-			o.Write(c.X);
-			o.Write(c.Y);
-			o.Write(c.Z);
-			o.Write(c.Direction);
-			o.Write((byte)0);
-			Send(s, o);
-		}
-
 		// ---------------------------------------------------------------- friends
 
 		private List<Character> FriendsOf(Character c)
@@ -593,6 +571,14 @@ namespace StandInServer
 		private Duel DuelOf(Character c)
 		{
 			return m_duels.Find(d => d.Challenger == c || d.Target == c);
+		}
+
+		/// <summary>The character of that id if it is c's opponent in a duel past its countdown, else null.</summary>
+		private Character Opponent(Character c, uint id)
+		{
+			Duel duel = DuelOf(c);
+			Character other = duel == null ? null : (duel.Challenger == c ? duel.Target : duel.Challenger);
+			return other != null && other.Id == id && NetTime.Now >= duel.StartTime ? other : null;
 		}
 
 		private void SendDuelReply(Character to, bool accepted, Character target, string reason)

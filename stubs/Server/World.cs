@@ -58,11 +58,13 @@ namespace StandInServer
 		public Session Caster;
 	}
 
-	/// <summary>What a player does in the zone: the mob it attacks, its next blow, whether it lies dead.</summary>
+	/// <summary>What a player does in the zone: the mob or duel opponent it attacks, its next blow, whether it lies dead, whether it runs.</summary>
 	public class Fighter
 	{
 		public bool InZone;
 		public Mob Target;
+		public Character Foe;
+		public bool Running;
 		public double NextAttack;
 		public bool Dead;
 		/// <summary>When each skill can be used again (skill id, time).</summary>
@@ -116,6 +118,8 @@ namespace StandInServer
 		};
 
 		private const float RespawnMobSeconds = 20f;
+		/// <summary>The target type of a mob in the client's requests (CCharacter.CHARACTER_TYPE); the others are players.</summary>
+		private const int MobTarget = 2;
 
 		private readonly List<Mob> m_mobs = new List<Mob>();
 		private readonly Dictionary<Session, Fighter> m_fighters = new Dictionary<Session, Fighter>();
@@ -264,9 +268,36 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// PlayerMove: server time, x, y, z, facing in degrees, speed. The position is kept and goes to the
-		/// other players of the zone (BatchZonePositionUpdate: time, count, then id, x, y, z, facing, running).
+		/// BatchZonePositionUpdate to the player: time, count, then id, x, y, z, facing, running of every other player
+		/// of its zone, the second player among them (the client hides the players that a batch leaves out).
 		/// </summary>
+		private void SendPositions(Session to, double time)
+		{
+			List<Session> others = PlayersIn(to.Character.Zone, to);
+			bool second = SecondPlayer.Zone == to.Character.Zone;
+			NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
+			o.Write(time);
+			o.WriteVariableInt32(others.Count + (second ? 1 : 0));
+			if (second) {
+				WritePosition(o, SecondPlayer, false);
+			}
+			foreach (Session other in others) {
+				WritePosition(o, other.Character, FighterOf(other).Running);
+			}
+			Send(to, o);
+		}
+
+		private static void WritePosition(NetOutgoingMessage o, Character c, bool running)
+		{
+			o.WriteVariableUInt32(c.Id);
+			o.Write(c.X);
+			o.Write(c.Y);
+			o.Write(c.Z);
+			o.Write(c.Direction);
+			o.Write((byte)(running ? 1 : 0));
+		}
+
+		/// <summary>PlayerMove: server time, x, y, z, facing in degrees, speed. The position is kept and goes to the other players of the zone.</summary>
 		private void OnPlayerMove(Session s, NetIncomingMessage m)
 		{
 			Character c = s.Character;
@@ -278,36 +309,29 @@ namespace StandInServer
 			c.Y = m.ReadFloat();
 			c.Z = m.ReadFloat();
 			c.Direction = m.ReadFloat();
-			float speed = m.ReadFloat();
+			FighterOf(s).Running = m.ReadFloat() > Character.MaxSpeed / 2;
 			foreach (Session other in PlayersIn(c.Zone, s)) {
-				NetOutgoingMessage o = Reply(CommandType.BatchZonePositionUpdate);
-				o.Write(time);
-				o.WriteVariableInt32(1);
-				o.WriteVariableUInt32(c.Id);
-				o.Write(c.X);
-				o.Write(c.Y);
-				o.Write(c.Z);
-				o.Write(c.Direction);
-				o.Write((byte)(speed > Character.MaxSpeed / 2 ? 1 : 0));
-				Send(other, o);
+				SendPositions(other, time);
 			}
 			Log(c.Name + " at " + c.X.ToString("0.0") + " " + c.Z.ToString("0.0"));
 		}
 
-		/// <summary>StartAttackingNPC: server time, target type, mob id. The player's blows fall from now on.</summary>
+		/// <summary>StartAttackingNPC: server time, target type, id. The player's blows fall from now on, on the mob or on its duel opponent.</summary>
 		private void OnStartAttacking(Session s, NetIncomingMessage m)
 		{
 			m.ReadDouble();
-			m.ReadVariableInt32();
+			int type = m.ReadVariableInt32();
 			uint id = m.ReadVariableUInt32();
 			Fighter f = FighterOf(s);
-			Mob mob = m_mobs.Find(x => x.Id == id && !x.Dead);
-			if (s.Character == null || f.Dead || mob == null) {
+			Mob mob = type == MobTarget ? m_mobs.Find(x => x.Id == id && !x.Dead) : null;
+			Character foe = type == MobTarget ? null : Opponent(s.Character, id);
+			if (s.Character == null || f.Dead || (mob == null && foe == null)) {
 				return;
 			}
 			f.Target = mob;
+			f.Foe = foe;
 			f.NextAttack = Math.Max(f.NextAttack, Now);
-			Log(s.Character.Name + " attacks " + mob.Name + " " + mob.Id);
+			Log(s.Character.Name + " attacks " + (mob != null ? mob.Name + " " + mob.Id : foe.Name));
 		}
 
 		/// <summary>StopAttackingNPC: server time.</summary>
@@ -315,25 +339,27 @@ namespace StandInServer
 		{
 			m.ReadDouble();
 			FighterOf(s).Target = null;
+			FighterOf(s).Foe = null;
 		}
 
 		/// <summary>
-		/// UseSkillOnNPC: server time, target type, mob id, skill id. A skill the character knows, ready and
+		/// UseSkillOnNPC: server time, target type, id, skill id. A skill the character knows, ready and
 		/// paid for in energy, hits the mob with the weapon's damage and its bonus, and puts its status effect
-		/// on it; the mob then fights back.
+		/// on it; the mob then fights back. On the player's duel opponent it deals the damage.
 		/// </summary>
 		private void OnUseSkill(Session s, NetIncomingMessage m)
 		{
 			m.ReadDouble();
-			m.ReadVariableInt32();
+			int type = m.ReadVariableInt32();
 			uint id = m.ReadVariableUInt32();
 			int skillId = (int)m.ReadVariableUInt32();
 			Character c = s.Character;
 			Fighter f = FighterOf(s);
-			Mob mob = m_mobs.Find(x => x.Id == id && !x.Dead);
+			Mob mob = type == MobTarget ? m_mobs.Find(x => x.Id == id && !x.Dead) : null;
+			Character foe = type == MobTarget ? null : Opponent(c, id);
 			SkillRule rule = Array.Find(s_skills, x => x.Id == skillId);
 			double ready;
-			if (c == null || f.Dead || mob == null || rule == null || !c.Skills.Contains(skillId) ||
+			if (c == null || f.Dead || (mob == null && foe == null) || rule == null || !c.Skills.Contains(skillId) ||
 				(f.SkillReady.TryGetValue(skillId, out ready) && ready > Now) || c.Energy < rule.EnergyCost) {
 				NetOutgoingMessage refused = Reply(CommandType.SkillInterrupted);
 				refused.WriteVariableInt32(skillId);
@@ -342,15 +368,19 @@ namespace StandInServer
 			}
 			f.SkillReady[skillId] = Now + rule.RechargeSeconds;
 			c.Energy -= rule.EnergyCost;
-			int damage = Math.Max(1, c.Attack / 4 + c.WeaponDamage + rule.BonusDamage - mob.Defence / 2);
-			if (rule.StatusEffect > 0) {
-				mob.Effects.RemoveAll(e => e.Id == rule.StatusEffect);
-				mob.Effects.Add(new StatusEffect { Id = rule.StatusEffect, Level = 1, Ends = Now + rule.EffectSeconds, DamagePerSecond = rule.EffectDamagePerSecond, NextTick = Now + 1, Caster = s });
-				SendMobEffects(mob);
+			int damage = Math.Max(1, c.Attack / 4 + c.WeaponDamage + rule.BonusDamage - (mob != null ? mob.Defence / 2 : foe.Defence / 10));
+			if (foe != null) {
+				HitFoe(s, foe, damage, 2, skillId);
+			} else {
+				if (rule.StatusEffect > 0) {
+					mob.Effects.RemoveAll(e => e.Id == rule.StatusEffect);
+					mob.Effects.Add(new StatusEffect { Id = rule.StatusEffect, Level = 1, Ends = Now + rule.EffectSeconds, DamagePerSecond = rule.EffectDamagePerSecond, NextTick = Now + 1, Caster = s });
+					SendMobEffects(mob);
+				}
+				HitMob(s, mob, damage, 2, skillId);
 			}
-			HitMob(s, mob, damage, 2, skillId);
 			SendStats(s);
-			Log(c.Name + " uses skill " + skillId + " on " + mob.Name + ": " + damage);
+			Log(c.Name + " uses skill " + skillId + " on " + (mob != null ? mob.Name : foe.Name) + ": " + damage);
 		}
 
 		/// <summary>SkillBarUpdate: set id, slot count, then each slot's icon type and id. The hot-bar is kept.</summary>
@@ -509,6 +539,13 @@ namespace StandInServer
 					f.NextAttack = now + Character.AttackSpeed / 1000.0;
 					HitMob(s, f.Target, Math.Max(1, c.Attack / 4 + c.WeaponDamage - f.Target.Defence / 2), 1, -1);
 				}
+				if (f.Foe != null && (f.Dead || Opponent(s.Character, f.Foe.Id) == null)) {
+					f.Foe = null;
+				}
+				if (f.Foe != null && f.NextAttack <= now) {
+					f.NextAttack = now + Character.AttackSpeed / 1000.0;
+					HitFoe(s, f.Foe, Math.Max(1, s.Character.Attack / 4 + s.Character.WeaponDamage - f.Foe.Defence / 10), 1, -1);
+				}
 			}
 			foreach (Mob mob in m_mobs) {
 				if (mob.Dead) {
@@ -547,6 +584,16 @@ namespace StandInServer
 			}
 		}
 
+		/// <summary>A blow (attack type 1) or skill (2) on the player's duel opponent. At 0 the duel ends.</summary>
+		private void HitFoe(Session s, Character foe, int damage, int attackType, int skillId)
+		{
+			foe.Health = Math.Max(0, foe.Health - damage);
+			SendDamage(foe.Zone, 3, s.Character.Id, foe.Id, attackType, skillId, damage, foe.Health, 0);
+			if (foe.Health == 0) {
+				EndDuel(DuelOf(foe));
+			}
+		}
+
 		/// <summary>A mob's blow on a player. At 0 the player dies and the fight ends.</summary>
 		private void HitPlayer(Mob mob, Session s)
 		{
@@ -567,7 +614,7 @@ namespace StandInServer
 		}
 
 		/// <summary>
-		/// CombatDamageMessage to everyone in the zone: one blow (kind 0 player on mob, 1 mob on player: caster,
+		/// CombatDamageMessage to everyone in the zone: one blow (kind 0 player on mob, 1 mob on player, 3 player on player: caster,
 		/// target, attack type, skill, damage, target's health, reaction, damage id), no cancelled blows, then
 		/// the target's health (entity type 1 a mob, 0 a player). Kind -1 sends only the health of the mob given.
 		/// </summary>
@@ -604,7 +651,7 @@ namespace StandInServer
 				} else {
 					o.WriteVariableInt32(targetType);
 					o.WriteVariableInt32((int)target);
-					o.WriteVariableInt32(targetType == 0 && s.Character.Id != target ? health * 100 / Math.Max(1, s.Character.MaxHealth) : health);
+					o.WriteVariableInt32(targetType == 0 && s.Character.Id != target ? health * 100 / Math.Max(1, FindCharacter((int)target).MaxHealth) : health);
 				}
 				Send(s, o);
 			}

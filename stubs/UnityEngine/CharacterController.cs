@@ -1,7 +1,8 @@
 // Stand-in for the game engine's CharacterController. Move sweeps the box round its capsule
 // along the motion against the other active, solid colliders (not those it already overlaps,
-// nor pairs set apart by Physics.IgnoreCollision), stops at the first contact and slides along
-// it with what is left; isGrounded tells whether the last Move was stopped from below.
+// nor those of no size such as other characters' zero-size controllers, nor pairs set apart by
+// Physics.IgnoreCollision), stops at the first contact and slides along it with what is left;
+// isGrounded tells whether the last Move was stopped from below.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,7 +32,7 @@ namespace UnityEngine
 			{
 				if (c == this || c.isTrigger || c.gameObject == gameObject || Physics.IsIgnored(this, c)) continue;
 				Bounds b = c.bounds;
-				if (!b.Intersects(self)) solids.Add(b);
+				if (!b.Intersects(self) && b.size != Vector3.zero) solids.Add(b);
 			}
 			Vector3 position = transform.position;
 			for (int step = 0; step < 3 && motion.sqrMagnitude > 1e-12f; step++)

@@ -91,11 +91,13 @@ public class PlayerPageTests
 			"click SkillsPage/pnlMain/pnlScrolling/skill_Rend/skill_rend/ImageObject", "frames 5", "show",
 			"click btnEquip", "frames 10", "show",
 			"click SkillsPage/pnlMain/btnItems", "frames 10", "click icon_potion_healing/ImageObject", "frames 5",
-			"click btnUse", "frames 30", "click SkillsPage/pnlMain/btnBack", "frames 10",
+			"click btnEquip", "frames 10", "click SkillsPage/pnlMain/btnBack", "frames 10",
+			"click Hud/Hud Camera/Anchor/pnlHud/icon_potion_healing/ImageObject", "frames 30", "show",
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30", "click btnOther", "frames 5", "show");
 		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 0));
 		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 1));
-		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 2));
+		Assert.Contains("pnlHud/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 2));
+		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 3));
 	}
 
 	[Fact]

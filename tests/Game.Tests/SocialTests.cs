@@ -161,12 +161,14 @@ public class SocialTests
 			NewPlayer();
 			string output = session.Run(OnSocialPage("click " + Page + "/btnBack", "frames 30",
 				"point 335 330", "click clickableLayer", "frames 10", "click btnInspect", "frames 60",
-				"click ExamineHUD/pnlRight/btnDuel", "frames 30", "show", "frames 150", "show", "frames 240", "show",
+				"click ExamineHUD/pnlRight/btnDuel", "frames 30", "show", "frames 90", "click btnAttack", "frames 60", "show", "frames 240", "show",
 				"point 335 330", "click clickableLayer", "frames 10", "click btnInspect", "frames 60",
 				"click ExamineHUD/pnlRight/btnDuel", "frames 30", "show"));
 			Assert.Contains(Said + "\"Rowan duel succeded\"", Shown(output, 0));
 			Assert.Matches(Hud + "/pnlDuel/lblTimer: label \"0:0[1-9]\"", Shown(output, 1));
-			Assert.Contains(Hud + "/pnlDuel/lblCountdownToStart: label \"Draw!\"", Shown(output, 2));
+			// his blows fell on Rowan, not on the boar of the same id
+			Assert.Matches(Hud + "/npcStatusRoot/pbNPCHealth: bar 0\\.[0-8]", Shown(output, 1));
+			Assert.Contains(Hud + "/pnlDuel/lblCountdownToStart: label \"Victory!\"", Shown(output, 2));
 			Assert.Contains("Rowan duel failed: Rowan is resting after a duel.", Shown(output, 3));
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using StandInServer;
 using Xunit;
@@ -55,17 +56,20 @@ public class WorldTests
 		{
 			NewPlayer("alice", "Bran");
 			NewPlayer("maeve", "Maeve");
-			// Maeve stays at the start point while Bran walks 5 steps ahead; then she taps where he stands now.
-			Task<string> watcher = Task.Run(() => session.RunAnother(GameSession.SignedIn("maeve", "frames 330", "point 512 352", "click clickableLayer", "frames 5", "show")));
-			session.Run(GameSession.SignedIn("alice", "key w 30", "frames 400"));
-			string watched = await watcher;
-			lock (Accounts.Sync)
+			// Bran walks 5 steps ahead and stands; Maeve comes in after, taps where he stands and steps ahead;
+			// then he walks back to the start point and taps Rowan.
+			Task<string> walker = Task.Run(() => session.Run(GameSession.SignedIn("alice", "key w 30", "frames 1200",
+				"key s 30", "frames 10", "point 335 330", "click clickableLayer", "frames 5", "show")));
+			for (int i = 0; i < 600 && !Regex.IsMatch(session.ServerLog, "Bran at \\S+ [4-9]\\."); ++i)
 			{
-				Character bran = Accounts.CharactersOf(Accounts.Find("alice"), 2)[0];
-				Assert.InRange(bran.Z, 4f, 7f);
+				await Task.Delay(100);
 			}
+			string watched = session.RunAnother(GameSession.SignedIn("maeve", "point 512 352", "click clickableLayer", "frames 5", "show", "key w 10", "frames 10"));
+			string walked = await walker;
 			Assert.Contains(Mobs + "/Bran (1)/floatyLabelTemplate(Clone)/lblName: label \"Bran\"", watched);
 			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Bran (1)\"", watched);
+			Assert.Matches("Maeve at \\S+ [1-9]\\.", session.ServerLog);
+			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Rowan (1)\"", walked);
 		}
 	}
 
@@ -96,9 +100,11 @@ public class WorldTests
 		{
 			NewPlayer("alice", "Bran");
 			string output = session.Run(GameSession.SignedIn("alice",
-				"point 192 340", "click clickableLayer", "frames 5", "click btnAttack", "frames 150", "show",
+				"point 192 340", "click clickableLayer", "frames 5", "click skill_rend/ImageObject", "frames 240", "show",
 				"click btnResWithItem", "frames 10", "show", "click CancelButton", "frames 10",
 				"click btnResWithLeystone", "frames 30", "show"));
+			// Rend made him walk round Rowan to the boar and went out once in reach
+			Assert.Contains("Bran uses skill 1 on Boar", session.ServerLog);
 			Assert.Contains(Hud + "/playerStatusRoot/pbHealth: bar 0.00", Shown(output, 0));
 			Assert.Contains(Hud + "/objResPopup(Clone)/lblTitle: label \"You have died.\"", Shown(output, 0));
 			// no scroll to revive with: the HUD's confirm popup offers the item shop
