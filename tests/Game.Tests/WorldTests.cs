@@ -56,7 +56,7 @@ public class WorldTests
 		{
 			NewPlayer("alice", "Bran");
 			NewPlayer("maeve", "Maeve");
-			// Bran walks 5 steps ahead and stands; Maeve comes in after, taps where he stands and steps ahead;
+			// Bran walks 5 steps ahead and stands; Maeve comes in after, taps where he stands and steps aside;
 			// then he walks back to the start point and taps Rowan.
 			Task<string> walker = Task.Run(() => session.Run(GameSession.SignedIn("alice", "key w 30", "frames 1200",
 				"key s 30", "frames 10", "point 335 330", "click clickableLayer", "frames 5", "show")));
@@ -64,11 +64,11 @@ public class WorldTests
 			{
 				await Task.Delay(100);
 			}
-			string watched = session.RunAnother(GameSession.SignedIn("maeve", "point 512 352", "click clickableLayer", "frames 5", "show", "key w 10", "frames 10"));
+			string watched = session.RunAnother(GameSession.SignedIn("maeve", "point 512 352", "click clickableLayer", "frames 5", "show", "key d 20", "frames 10"));
 			string walked = await walker;
 			Assert.Contains(Mobs + "/Bran (1)/floatyLabelTemplate(Clone)/lblName: label \"Bran\"", watched);
 			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Bran (1)\"", watched);
-			Assert.Matches("Maeve at \\S+ [1-9]\\.", session.ServerLog);
+			Assert.Matches("Maeve at [1-9]\\.", session.ServerLog);
 			Assert.Contains(Hud + "/npcStatusRoot/lblNPCHealth: label \"Rowan (1)\"", walked);
 		}
 	}
