@@ -19,6 +19,7 @@ sealed class GameSession : IDisposable
 	readonly int m_patchPort = FreePort(SocketType.Stream, ProtocolType.Tcp);
 	readonly StringWriter m_serverLog = new StringWriter();
 	readonly TextWriter m_serverLogWriter;
+	readonly StringBuilder m_engineLog = new StringBuilder();
 
 	internal GameSession()
 	{
@@ -31,6 +32,12 @@ sealed class GameSession : IDisposable
 	internal string ServerLog
 	{
 		get { lock (m_serverLogWriter) return m_serverLog.ToString(); }
+	}
+
+	/// <summary>What the clients have written to standard error so far: the engine's log.</summary>
+	internal string EngineLog
+	{
+		get { lock (m_engineLog) return m_engineLog.ToString(); }
 	}
 
 	/// <summary>Lines that sign in from the main menu as the account (password secret1), play the character the list shows, then the lines given.</summary>
@@ -87,7 +94,7 @@ sealed class GameSession : IDisposable
 		info.Environment["PATCH_SERVER_ROOT"] = "http://127.0.0.1:" + m_patchPort + "/";
 		using (Process game = Process.Start(info))
 		{
-			game.ErrorDataReceived += delegate { };
+			game.ErrorDataReceived += (sender, e) => { if (e.Data != null) lock (m_engineLog) m_engineLog.AppendLine(e.Data); };
 			game.BeginErrorReadLine();
 			StringBuilder output = new StringBuilder();
 			game.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };

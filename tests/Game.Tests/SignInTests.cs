@@ -139,6 +139,7 @@ public class SignInTests
 				"frames 150"));
 			Assert.Contains(CreatePage + "/SummaryPage/pnlLeftSummary/inptName: input \"Morwen\"", screen);
 			Assert.Contains(CreatePage + "/SummaryPage/pnlRightSummary/btnClass/lbl: label \"Mage\"", screen);
+			Assert.DoesNotContain("Exception", session.EngineLog);
 			lock (Accounts.Sync)
 			{
 				Character c = Assert.Single(Accounts.CharactersOf(account, 2));
