@@ -49,10 +49,10 @@ public class UICamera : MonoBehaviour
 			genericEventHandler.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 
-	/// Whether a touch can reach the object: active, its collider (if any) on, and not a disabled button.
+	/// Whether a touch can reach the object: active, shown (see IsShown), its collider (if any) on, and not a disabled button.
 	public static bool IsTouchable(GameObject go)
 	{
-		if (go == null || !go.activeInHierarchy) return false;
+		if (go == null || !go.activeInHierarchy || !IsShown(go)) return false;
 		Collider col = go.GetComponent<Collider>();
 		if (col != null && !col.enabled) return false;
 		UIButton button = go.GetComponent<UIButton>();
@@ -60,6 +60,13 @@ public class UICamera : MonoBehaviour
 		UIImageButton imageButton = go.GetComponent<UIImageButton>();
 		if (imageButton != null && !imageButton.isEnabled) return false;
 		return true;
+	}
+
+	/// Not under a panel whose final alpha is 0: the kit neither draws nor hits what is there.
+	static bool IsShown(GameObject go)
+	{
+		UIPanel panel = NGUITools.FindInParents<UIPanel>(go);
+		return panel == null || panel.finalAlpha >= 0.001f;
 	}
 
 	static void BeginTouch(GameObject go)
@@ -122,7 +129,7 @@ public class UICamera : MonoBehaviour
 		return true;
 	}
 
-	/// What the screen shows, one line a shown widget in creation order: its path, then for a label its
+	/// What the screen shows, one line a shown widget (see IsShown) in creation order: its path, then for a label its
 	/// text, for an input its value, for a toggle its state, for a button whether it is enabled, for a progress bar or slider its value.
 	public static string Describe()
 	{
@@ -130,7 +137,7 @@ public class UICamera : MonoBehaviour
 		foreach (Object o in Object.FindObjectsOfType(typeof(MonoBehaviour)))
 		{
 			MonoBehaviour mb = o as MonoBehaviour;
-			if (mb == null || !mb.gameObject.activeInHierarchy) continue;
+			if (mb == null || !mb.gameObject.activeInHierarchy || !IsShown(mb.gameObject)) continue;
 			string line = null;
 			// A disabled button is still shown (greyed); other disabled parts are not.
 			if (mb is UIButton || mb is UIImageButton) line = "button" + (IsTouchable(mb.gameObject) ? "" : " disabled");
