@@ -1721,6 +1721,7 @@ class CController : MonoBehaviour
 		if(!m_obbDecompressor.DidDecompressionComplete())
 		{
 			m_state = ControllerState.PreInit;
+			m_gameShutdownPending = false;
 		}
 		else
 		{

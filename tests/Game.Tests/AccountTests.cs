@@ -32,10 +32,10 @@ public class AccountTests
 		return lines;
 	}
 
-	/// <summary>What the last "show" printed (each starts with the main menu's sign-in button).</summary>
+	/// <summary>What the last "show" printed (a blank line ends each).</summary>
 	static string LastShow(string screen)
 	{
-		return screen.Substring(screen.LastIndexOf("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button"));
+		return screen.Substring(screen.LastIndexOf("\n\n", screen.Length - 2) + 2);
 	}
 
 	static string[] CreateAccount(string name, string password)

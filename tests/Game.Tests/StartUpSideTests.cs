@@ -175,6 +175,7 @@ public class StartUpSideTests : IDisposable
 			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatToggle/btnChatToggle", screen.Substring(0, resumed));
 			Assert.DoesNotContain("Switch/Switch Camera", screen.Substring(resumed));
 			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnContinue: button", screen.Substring(resumed));
+			Assert.DoesNotContain("LoadingScreenTemplate", screen.Substring(resumed));
 		}
 	}
 
