@@ -2,6 +2,7 @@
 // of the stand-in's own runs it: the start (and the tests) call EngineLoop.Step() once a frame.
 // A frame: Time advances; pending Starts; Update; coroutines; LateUpdate; a level load asked for by
 // Application.LoadLevel*; the Destroys of the frame; Input's presses of the frame are dropped. Application.Quit sets QuitRequested.
+// Between SetPaused(true) and SetPaused(false) (the app in the background) no frame runs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +20,7 @@ namespace UnityEngine
 		static readonly Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
 		static readonly Stopwatch s_clock = Stopwatch.StartNew();
 		static double s_lastStep = -1;
+		static bool s_paused;
 
 		/// Set by Application.Quit: the start ends its loop.
 		public static bool QuitRequested { get; internal set; }
@@ -38,9 +40,10 @@ namespace UnityEngine
 			Step(dt);
 		}
 
-		/// One frame of the given length in seconds.
+		/// One frame of the given length in seconds; none while the app is in the background, as the engine's loop stands still there.
 		public static void Step(float deltaTime)
 		{
+			if (s_paused) return;
 			Time.Advance(deltaTime);
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 			{
@@ -68,6 +71,7 @@ namespace UnityEngine
 		/// OnApplicationPause(paused) to every live script, as when the app goes to or comes from the background.
 		public static void SetPaused(bool paused)
 		{
+			s_paused = paused;
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
 				if (mb.m_live && !mb.m_destroyed) Call(mb, "OnApplicationPause", paused, false);
 		}
