@@ -170,7 +170,7 @@ public class StartUpSideTests : IDisposable
 	{
 		using (GameSession session = new GameSession())
 		{
-			string screen = session.Run(EnterTheWorld("show", "pause", "resume", "frames 150", "show"));
+			string screen = session.Run(EnterTheWorld("show", "pause", "frames 30", "resume", "frames 150", "show"));
 			int resumed = screen.LastIndexOf("\n\n", screen.Length - 2);
 			Assert.Contains("Switch/Switch Camera/Anchor/pnlChatToggle/btnChatToggle", screen.Substring(0, resumed));
 			Assert.DoesNotContain("Switch/Switch Camera", screen.Substring(resumed));
