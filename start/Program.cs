@@ -6,7 +6,8 @@
 //   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
 //                     (PATH#N: the N-th of the objects that have that path, as show lists them)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
-//   drag PATH DX [DY] a drag on the widget at PATH by DX (and DY) pixels, then its release
+//   drag PATH DX [DY] a finger put down on the widget at PATH (the pointer there, the mouse button
+//                     held), moved by DX (and DY) pixels over ten frames, then lifted there
 //   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
 //                     OnPress false; no click)
 //   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
@@ -168,7 +169,13 @@ public static class Program
 		case "type":
 			return Widget(words, 3) is GameObject input ? (UICamera.Type(input, words[2] == "\"\"" ? string.Empty : words[2]) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "drag":
-			return Widget(words, 3) is GameObject bar ? (UICamera.Drag(bar, Delta(words[2])) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
+			string[] parts = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			int numbers = parts.Length > 3 && float.TryParse(parts[parts.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? 2 : 1;
+			if (parts.Length >= 3)
+			{
+				words = new string[] { words[0], string.Join(" ", parts, 1, parts.Length - 1 - numbers), string.Join(" ", parts, parts.Length - numbers, numbers) };	// a path may hold spaces; the last one or two numbers are the move
+			}
+			return Widget(words, 3) is GameObject bar ? (UICamera.Drag(bar, Delta(words[2]), () => Execute("frames 1")) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "show":
 			return UICamera.Describe();
 		case "sounds":

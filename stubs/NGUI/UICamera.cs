@@ -94,25 +94,55 @@ public class UICamera : MonoBehaviour
 		return true;
 	}
 
-	/// A drag of the object by delta (pixels): OnPress(true), the focus moves to it, OnDrag in ten
-	/// equal steps (the touch's delta set for each), OnPress(false); no OnClick, as the touch moved.
-	/// Returns false (and sends nothing) when a touch cannot reach it.
-	public static bool Drag(GameObject go, Vector2 delta)
+	/// A finger dragging the object by delta (pixels), as a person's finger would: it is put down on
+	/// the object (the pointer there, the mouse button held and, on a phone platform, a touch),
+	/// OnPress(true), the focus moves to it; then in ten equal steps the pointer moves, OnDrag is sent
+	/// (the touch's delta set) and frame (an engine frame) runs; OnPress(false) where it ends, as the
+	/// finger is lifted; no OnClick, as the touch moved. Returns false (and sends nothing) when a touch
+	/// cannot reach it.
+	public static bool Drag(GameObject go, Vector2 delta, System.Action frame)
 	{
 		if (!IsTouchable(go)) return false;
+		Vector2 at = ScreenPosition(go);
+		Finger(at, TouchPhase.Began, true);
 		BeginTouch(go);
 		Notify(go, "OnPress", true);
 		selectedObject = go;
+		frame();
 		const int steps = 10;
 		Vector2 step = new Vector2(delta.x / steps, delta.y / steps);
 		for (int i = 0; i < steps; i++)
 		{
+			at += step;
+			Finger(at, TouchPhase.Moved, true);
 			currentTouch.delta = step;
 			Notify(go, "OnDrag", step);
+			frame();
 		}
+		Finger(at, TouchPhase.Ended, false);
 		Notify(go, "OnPress", false);
 		EndTouch();
+		frame();
+		Input.SetTouches();
 		return true;
+	}
+
+	/// The pointer at the screen position, the mouse button down or up and, on a phone platform, the touch there in that phase.
+	static void Finger(Vector2 at, TouchPhase phase, bool down)
+	{
+		Input.mousePosition = new Vector3(at.x, at.y, 0f);
+		Input.SetMouseButton(0, down);
+		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+			Input.SetTouches(new Touch { position = at, phase = phase });
+	}
+
+	/// Where the object is on the screen (pixels from the bottom left): its position seen from the
+	/// camera it lies under, one unit a pixel, the camera at the screen's centre.
+	static Vector2 ScreenPosition(GameObject go)
+	{
+		Camera camera = NGUITools.FindInParents<Camera>(go);
+		Vector3 local = camera != null ? camera.transform.InverseTransformPoint(go.transform.position) : go.transform.position;
+		return new Vector2(local.x + Screen.width / 2f, local.y + Screen.height / 2f);
 	}
 
 	/// The keyboard's text into the object: a tap on it (see Click) gives it the focus, its UIInput

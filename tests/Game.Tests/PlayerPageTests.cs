@@ -47,8 +47,9 @@ public class PlayerPageTests
 	[Fact]
 	public void InventoryEquipsFiltersUnequipsAndDeletes()
 	{
-		// The worn ring (inventory id 3) dragged off its finger goes to the next free one.
-		string output = InTheWorld(session => Assert.Matches(@"equip 3 slot 8\n[\s\S]*equip 3 slot (9|10|11)\n", session.ServerLog),
+		// The worn ring (inventory id 3) dragged a few pixels stays on its finger and opens its popup, which follows a drag;
+		// dragged onto the other hand's first ring slot it goes there.
+		string output = InTheWorld(session => Assert.Matches(@"equip 3 slot 8\n(?![\s\S]*slot 9)[\s\S]*equip 3 slot 10\n", session.ServerLog),
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
 			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "show",
 			"click btnWeapons", "frames 5", "show",
@@ -58,7 +59,8 @@ public class PlayerPageTests
 			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "click btnDrop", "frames 5",
 			"click btnYes", "frames 30", "show",
 			"click btnOther", "frames 5", "click InventoryPage/pnlInventory/icon_ring_copper/ImageObject", "frames 30",
-			"click btnJewelry", "frames 5", "drag InventoryPage/EquipmentAnchor/icon_ring_copper/ImageObject 400 0", "frames 30");
+			"click btnJewelry", "frames 5", "drag InventoryPage/EquipmentAnchor/icon_ring_copper/ImageObject 6 3", "frames 30",
+			"drag pnlPopup/SlicedSprite (popup) 100 50", "frames 5", "show", "drag InventoryPage/EquipmentAnchor/icon_ring_copper/ImageObject 400 0", "frames 30");
 		string equipped = Shown(output, 0), weapons = Shown(output, 1), popup = Shown(output, 2), unequipped = Shown(output, 3), deleted = Shown(output, 4);
 		Assert.Contains("InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject: button", equipped);
 		Assert.DoesNotContain("pnlInventory/icon_shirt_cloth", equipped);
@@ -67,6 +69,7 @@ public class PlayerPageTests
 		Assert.Contains("pnlPopup/btnUnequip: button", popup);
 		Assert.Contains("InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject: button", unequipped);
 		Assert.DoesNotContain("icon_shirt_cloth", deleted);
+		Assert.Contains("pnlPopup/lblTitle: label \"Copper Ring\"", Shown(output, 5));
 	}
 
 	[Fact]
