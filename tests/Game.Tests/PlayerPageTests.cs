@@ -153,11 +153,17 @@ public class PlayerPageTests
 	[Fact]
 	public void MapShowsTheStonesAndTravelsToOne()
 	{
-		// The player's next reported position is East Gate's (stone 2 of the stand-in).
-		string output = InTheWorld(session => Assert.Matches(@"teleport (\w+) to point 2 [\s\S]*\] \1 at 40\.0 25\.0", session.ServerLog),
+		// The player's next reported position is East Gate's (stone 2 of the stand-in); at East Gate and then at
+		// Village Square (0, 0) the player stands on the ground.
+		string output = InTheWorld(session => {
+				Assert.Matches(@"teleport (\w+) to point 2 [\s\S]*\] \1 at 40\.0 25\.0", session.ServerLog);
+				Assert.Matches(@"CorrectPlayerData \(40\.0, -?0\.\d, 25\.0\)[\s\S]*CorrectPlayerData \(0\.0, -?0\.\d, 0\.0\)", session.EngineLog);
+			},
 			"click btnOptions", "frames 10", "click btnMap", "frames 30", "show",
 			"click btnWaypointTR(Clone)", "frames 5", "show",
-			"click pnlConfirmPopup(Clone)/OkButton", "frames 200", "show");
+			"click pnlConfirmPopup(Clone)/OkButton", "frames 200", "show",
+			"click btnOptions", "frames 10", "click btnMap", "frames 30",
+			"click btnWaypointT(Clone)", "frames 5", "click pnlConfirmPopup(Clone)/OkButton", "frames 200");
 		Assert.Contains("btnWaypointT(Clone)/Background/Label: label \"Village Square\"", Shown(output, 0));
 		Assert.Contains("btnWaypointTR(Clone)/Background/Label: label \"East Gate\"", Shown(output, 0));
 		Assert.Contains("label \"Do you want to fast-travel to East Gate?\"", Shown(output, 1));
