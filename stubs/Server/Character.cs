@@ -50,7 +50,7 @@ namespace StandInServer
 		public readonly int[] HudSlotTypes = new int[HudSlots];
 		public readonly int[] HudSlotIds = new int[HudSlots];
 
-		/// <summary>The skills it knows (ids of the client's TextFiles/skills_list.txt), at level 1 unless bought higher (Belongings.SkillLevels).</summary>
+		/// <summary>The skills it knows (ids of the client's TextFiles/skills_list.txt), at level 0 (the first) unless bought higher (Belongings.SkillLevels).</summary>
 		public readonly System.Collections.Generic.List<int> Skills = new System.Collections.Generic.List<int>();
 
 		/// <summary>The skill a new character of every class starts with, on the first slot of its hot-bar.</summary>

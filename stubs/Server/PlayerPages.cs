@@ -76,8 +76,8 @@ namespace StandInServer
 		/// <summary>The abilities of TextFiles/ability_list that can be learned, and their price in coins.</summary>
 		private static readonly Dictionary<int, int> s_abilityPrices = new Dictionary<int, int> { { 1, 0 }, { 2, 10 }, { 3, 10 } };
 
-		/// <summary>The skills of TextFiles/skills_list and their highest level.</summary>
-		private static readonly Dictionary<int, int> s_skillMaxLevels = new Dictionary<int, int> { { 1, 2 }, { 200, 1 } };
+		/// <summary>The skills of TextFiles/skills_list and their highest level (levels count from 0).</summary>
+		private static readonly Dictionary<int, int> s_skillMaxLevels = new Dictionary<int, int> { { 1, 1 }, { 200, 0 } };
 
 		/// <summary>Fast-travel stones (TextFiles/map_list): spawn point id, its zone and where it stands.</summary>
 		private static readonly Dictionary<int, float[]> s_teleportPoints = new Dictionary<int, float[]> {
@@ -191,14 +191,14 @@ namespace StandInServer
 			WriteSkills(o, c);
 		}
 
-		/// <summary>The level of a skill the character knows (1 unless bought higher), 0 for one it does not know.</summary>
+		/// <summary>The level of a skill the character knows (0, the first, unless bought higher), -1 for one it does not know.</summary>
 		private static int SkillLevel(Character c, int skillId)
 		{
 			int level;
 			if (!c.Skills.Contains(skillId)) {
-				return 0;
+				return -1;
 			}
-			return BelongingsOf(c).SkillLevels.TryGetValue(skillId, out level) ? level : 1;
+			return BelongingsOf(c).SkillLevels.TryGetValue(skillId, out level) ? level : 0;
 		}
 
 		/// <summary>The skills (id, level, highest level, seconds until ready) as NetworkManager.readSkillList reads them.</summary>

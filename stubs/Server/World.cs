@@ -374,7 +374,7 @@ namespace StandInServer
 			} else {
 				if (rule.StatusEffect > 0) {
 					mob.Effects.RemoveAll(e => e.Id == rule.StatusEffect);
-					mob.Effects.Add(new StatusEffect { Id = rule.StatusEffect, Level = 1, Ends = Now + rule.EffectSeconds, DamagePerSecond = rule.EffectDamagePerSecond, NextTick = Now + 1, Caster = s });
+					mob.Effects.Add(new StatusEffect { Id = rule.StatusEffect, Level = SkillLevel(c, skillId), Ends = Now + rule.EffectSeconds, DamagePerSecond = rule.EffectDamagePerSecond, NextTick = Now + 1, Caster = s });
 					SendMobEffects(mob);
 				}
 				HitMob(s, mob, damage, 2, skillId);

@@ -105,10 +105,12 @@ public class PlayerPageTests
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30", "click btnOther", "frames 5", "show");
 		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 0));
 		Assert.Contains("pnlSkillPopup/btnUpgrade: button", Shown(output, 0));
-		Assert.Contains("pnlScrolling/skill_Rend/labelContainer/labelObject: label \"Rend\\n2/3\"", Shown(output, 0));
-		// level 2 of TextFiles/skills_list costs 6 energy
+		Assert.Contains("pnlScrolling/skill_Rend/labelContainer/labelObject: label \"Rend\\n1/2\"", Shown(output, 0));
+		// level 1 (the second) of TextFiles/skills_list costs 6 energy
 		Assert.Contains("lblSkillPoints: label \"Skill Points\\n: 0\"", Shown(output, 1));
 		Assert.Contains("Energy Cost: 6", Shown(output, 1));
+		Assert.Contains("pnlScrolling/skill_Rend/labelContainer/labelObject: label \"Rend\\n2/2\"", Shown(output, 1));
+		Assert.DoesNotContain("btnUpgrade", Shown(output, 1));
 		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 2));
 		Assert.Contains("pnlScrolling/item_Healing Draught/labelContainer/labelObject: label \"Healing Draught\\n5\"", Shown(output, 3));
 		Assert.Contains("pnlHud/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 4));
