@@ -3,16 +3,18 @@
 // through the engine stand-in's loop and reads typed lines from standard input, as a person at the
 // device would act:
 //   frames N          run N frames (about 30 a second)
-//   click PATH        a tap on the widget at PATH (OnPress true, OnPress false, OnClick)
+//   click PATH        a tap on the widget at PATH: a finger put down on it (the pointer there, the
+//                     mouse button held; where `point` left the pointer on the widget, there) and
+//                     lifted (OnPress true, OnPress false, OnClick)
 //                     (PATH#N: the N-th of the objects that have that path, as show lists them)
 //   type PATH TEXT    the keyboard's text into the input at PATH, then its submit ("" types nothing)
 //   drag PATH DX [DY] a finger put down on the widget at PATH (the pointer there, the mouse button
 //                     held), moved by DX (and DY) pixels over ten frames, then lifted there
-//   hold PATH N       a finger held on the widget at PATH for N frames (OnPress true, the frames,
-//                     OnPress false; no click)
+//   hold PATH N       a finger put down on the widget at PATH as click does, held for N frames
+//                     (OnPress true, the frames, OnPress false; no click)
 //   key KEY N         the key (w, a, s, d ...) held down for N frames, then let go
 //   point X Y         the pointer put at screen position X Y (pixels from the bottom left), where
-//                     the next tap falls
+//                     the next tap on a widget that lies there falls (clickableLayer: the world)
 //   show              each active widget with its text: what the screen shows
 //   sounds            each playing audio source with its clip: what the speaker plays
 //   images            each shown texture widget with its texture: the pictures the screen shows
@@ -136,18 +138,7 @@ public static class Program
 			words = new string[] { words[0], line.Trim().Substring(words[0].Length).Trim() };	// a name may hold spaces
 			return Widget(words, 2) is GameObject button ? (UICamera.Click(button) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "hold":
-			if (!(Widget(words, 3) is GameObject held))
-			{
-				return "not found: " + Path(words);
-			}
-			if (!UICamera.IsTouchable(held))
-			{
-				return "not touchable: " + words[1];
-			}
-			UICamera.Notify(held, "OnPress", true);
-			Execute("frames " + words[2]);
-			UICamera.Notify(held, "OnPress", false);
-			return string.Empty;
+			return Widget(words, 3) is GameObject held ? (UICamera.Hold(held, () => Execute("frames " + words[2]), false) ? string.Empty : "not touchable: " + words[1]) : "not found: " + Path(words);
 		case "key":
 			if (words.Length < 3 || !Enum.TryParse(words[1], true, out KeyCode key))
 			{

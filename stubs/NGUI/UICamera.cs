@@ -80,18 +80,52 @@ public class UICamera : MonoBehaviour
 		currentTouch = null;
 	}
 
-	/// A tap on the object: OnPress(true), the focus moves to it, OnPress(false), OnClick.
+	/// A tap on the object, as a person's finger would: it is put down on the object (see Press),
+	/// OnPress(true), the focus moves to it, then lifted there: OnPress(false), OnClick.
 	/// Returns false (and sends nothing) when a tap cannot reach it.
 	public static bool Click(GameObject go)
 	{
+		return Hold(go, () => { }, true);
+	}
+
+	/// A finger put down on the object (see Press), OnPress(true), the focus moves to it; held
+	/// while held (engine frames) runs; lifted there: OnPress(false) and, when click, OnClick.
+	/// Returns false (and sends nothing) when a touch cannot reach it.
+	public static bool Hold(GameObject go, System.Action held, bool click)
+	{
 		if (!IsTouchable(go)) return false;
+		Vector2 at = Press(go);
 		BeginTouch(go);
 		Notify(go, "OnPress", true);
 		selectedObject = go;
+		held();
+		Finger(at, TouchPhase.Ended, false);
 		Notify(go, "OnPress", false);
-		Notify(go, "OnClick", null);
+		if (click) Notify(go, "OnClick", null);
 		EndTouch();
+		Input.SetTouches();
 		return true;
+	}
+
+	/// The finger put down on the object: where the pointer already lies on its collider (as
+	/// `point` puts it on the full-screen clickableLayer), else on the object's position.
+	static Vector2 Press(GameObject go)
+	{
+		Vector2 at = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+		if (!Covers(go, at)) at = ScreenPosition(go);
+		Finger(at, TouchPhase.Began, true);
+		return at;
+	}
+
+	/// Whether the screen position lies on the object's box collider (seen from its camera, one unit a pixel).
+	static bool Covers(GameObject go, Vector2 at)
+	{
+		BoxCollider box = go.GetComponent<BoxCollider>();
+		Camera camera = NGUITools.FindInParents<Camera>(go);
+		if (box == null || camera == null) return false;
+		Vector3 local = go.transform.InverseTransformPoint(camera.transform.TransformPoint(new Vector3(at.x - Screen.width / 2f, at.y - Screen.height / 2f, 0f)));
+		Vector3 from = box.center - box.size * 0.5f, to = box.center + box.size * 0.5f;
+		return local.x >= from.x && local.x <= to.x && local.y >= from.y && local.y <= to.y;
 	}
 
 	/// A finger dragging the object by delta (pixels), as a person's finger would: it is put down on

@@ -47,21 +47,25 @@ public class PlayerPageTests
 	[Fact]
 	public void InventoryEquipsFiltersUnequipsAndDeletes()
 	{
+		// A tap on an item in the grid opens its popup and equips nothing; its Equip does.
 		// The worn ring (inventory id 3) dragged a few pixels stays on its finger and opens its popup, which follows a drag;
 		// dragged onto the other hand's first ring slot it goes there.
 		string output = InTheWorld(session => Assert.Matches(@"equip 3 slot 8\n(?![\s\S]*slot 9)[\s\S]*equip 3 slot 10\n", session.ServerLog),
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
-			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "show",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "show", "click btnEquip", "frames 30", "show",
 			"click btnWeapons", "frames 5", "show",
 			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "show",
 			"click btnUnequip", "frames 30", "click btnArmour", "frames 5", "show",
-			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "click btnEquip", "frames 30",
 			"click InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject", "frames 5", "click btnDrop", "frames 5",
 			"click btnYes", "frames 30", "show",
-			"click btnOther", "frames 5", "click InventoryPage/pnlInventory/icon_ring_copper/ImageObject", "frames 30",
+			"click btnOther", "frames 5", "click InventoryPage/pnlInventory/icon_ring_copper/ImageObject", "frames 30", "click btnEquip", "frames 30",
 			"click btnJewelry", "frames 5", "drag InventoryPage/EquipmentAnchor/icon_ring_copper/ImageObject 6 3", "frames 30",
 			"drag pnlPopup/SlicedSprite (popup) 100 50", "frames 5", "show", "drag InventoryPage/EquipmentAnchor/icon_ring_copper/ImageObject 400 0", "frames 30");
-		string equipped = Shown(output, 0), weapons = Shown(output, 1), popup = Shown(output, 2), unequipped = Shown(output, 3), deleted = Shown(output, 4);
+		string tapped = Shown(output, 0), equipped = Shown(output, 1), weapons = Shown(output, 2), popup = Shown(output, 3), unequipped = Shown(output, 4), deleted = Shown(output, 5);
+		Assert.Contains("pnlPopup/lblTitle: label \"Cloth Shirt\"", tapped);
+		Assert.Contains("pnlPopup/btnEquip: button", tapped);
+		Assert.DoesNotContain("EquipmentAnchor/icon_shirt_cloth", tapped);
 		Assert.Contains("InventoryPage/EquipmentAnchor/icon_shirt_cloth/ImageObject: button", equipped);
 		Assert.DoesNotContain("pnlInventory/icon_shirt_cloth", equipped);
 		Assert.Contains("InventoryPage/pnlInventory/icon_sword_rusty/ImageObject: button", weapons);
@@ -69,7 +73,7 @@ public class PlayerPageTests
 		Assert.Contains("pnlPopup/btnUnequip: button", popup);
 		Assert.Contains("InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject: button", unequipped);
 		Assert.DoesNotContain("icon_shirt_cloth", deleted);
-		Assert.Contains("pnlPopup/lblTitle: label \"Copper Ring\"", Shown(output, 5));
+		Assert.Contains("pnlPopup/lblTitle: label \"Copper Ring\"", Shown(output, 6));
 	}
 
 	[Fact]
@@ -77,7 +81,7 @@ public class PlayerPageTests
 	{
 		string output = InTheWorld(
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30",
-			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "click InventoryPage/pnlMainButton/btnBack", "frames 10",
+			"click InventoryPage/pnlInventory/icon_shirt_cloth/ImageObject", "frames 30", "click btnEquip", "frames 30", "click InventoryPage/pnlMainButton/btnBack", "frames 10",
 			"click btnOptions", "frames 10", "click btnStats", "frames 30", "show",
 			"click btnStrNum", "frames 2", "type pnlNumBox/pageContainer/txtNumItems 9", "frames 2", "show",
 			"click pnlNumBox/pageContainer/btnOK", "frames 2", "click btnCommit", "frames 30", "show",
@@ -102,6 +106,7 @@ public class PlayerPageTests
 			"click SkillsPage/pnlMain/pnlScrolling/skill_Rend/skill_rend/ImageObject", "frames 5", "show",
 			"click btnUpgrade", "frames 5", "click btnYes", "frames 30", "show",
 			"click btnEquip", "frames 10", "show",
+			"click SkillsPage/pnlLeft/skill_rend/ImageObject", "frames 10", "show", "drag SkillsPage/pnlLeft/skill_rend/ImageObject 300 0", "frames 10",
 			"click SkillsPage/pnlMain/btnItems", "frames 10", "show", "click icon_potion_healing/ImageObject", "frames 5",
 			"click btnEquip", "frames 10", "click SkillsPage/pnlMain/btnBack", "frames 10",
 			"click Hud/Hud Camera/Anchor/pnlHud/icon_potion_healing/ImageObject", "frames 30", "show",
@@ -115,9 +120,13 @@ public class PlayerPageTests
 		Assert.Contains("pnlScrolling/skill_Rend/labelContainer/labelObject: label \"Rend\\n2/2\"", Shown(output, 1));
 		Assert.DoesNotContain("btnUpgrade", Shown(output, 1));
 		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 2));
-		Assert.Contains("pnlScrolling/item_Healing Draught/labelContainer/labelObject: label \"Healing Draught\\n5\"", Shown(output, 3));
-		Assert.Contains("pnlHud/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 4));
-		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 5));
+		// a tap on the hot-bar skill opens its popup and leaves it there; a drag off the hot bar takes it off
+		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 3));
+		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 3));
+		Assert.Contains("pnlScrolling/item_Healing Draught/labelContainer/labelObject: label \"Healing Draught\\n5\"", Shown(output, 4));
+		Assert.Contains("pnlHud/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 5));
+		Assert.DoesNotContain("skill_rend", Shown(output, 5));
+		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 6));
 	}
 
 	[Fact]
