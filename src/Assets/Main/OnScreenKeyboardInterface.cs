@@ -156,10 +156,12 @@ namespace Assets.Main
 			//Deactivate objects camera - wo save rendering this way. really, we save very little. Except maybe for
 			//collision detection as it has to check a smaller depth to make sure all clicks types are catered for
 			CUtilities.RecursiveFind(root, "ControllerOverlaysCamera").SetActive(false);
-			// Destroy is deferred to frame end, which is why Open checks colliderObject before
-			// rebuilding.
+			// Destroy is deferred to frame end, so the references are cleared here to let Open
+			// rebuild at once.
 			GameObject.Destroy(colliderObject);
 			GameObject.Destroy(offKeyboardCollider);
+			colliderObject = null;
+			offKeyboardCollider = null;
 		}
 
 		private void ColliderPressed(GameObject go, bool isPressed)
