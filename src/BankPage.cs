@@ -241,8 +241,11 @@ class BankPage : MonoBehaviour, iItemPopupHandler, INumBoxOwner, IButtonHandler,
         {//The repeated enabling and disabling of cameras must Happen in seperate ticks
             EnableCameras();
 
-            m_game.m_hud.m_SwitchHud.setChatSwitchMenuToActive(true);
-            m_game.screenFinishedLoading(CGame.GameScreen.Bank);
+            if (m_game != null)
+            {
+                m_game.m_hud.m_SwitchHud.setChatSwitchMenuToActive(true);
+                m_game.screenFinishedLoading(CGame.GameScreen.Bank);
+            }
 
             m_bFirstUpdate = false;
         }
