@@ -43,9 +43,20 @@ internal class CheckAccountAvailableTask : BaseTask {
         CUtilities.logDebug("testAccountAvailability address=" + account_availability_addr);
         var request = (HttpWebRequest)WebRequest.Create(account_availability_addr);
         
-        // A non-OK status or a network failure throws from GetResponse, which is not caught here,
-        // so the flags below are left as they were.
-        var response = (HttpWebResponse)request.GetResponse();
+        // A non-OK status or a network failure throws from GetResponse; it is caught here, an
+        // alert is shown and the flags are cleared.
+        HttpWebResponse response = null;
+        try {
+            response = (HttpWebResponse)request.GetResponse();
+        }
+        catch (WebException e)
+        {
+            CUtilities.logDebug("CheckAccountAvailableTask :: webException " + e.Message);
+            controller.CreateAlert("Account Creation", "Unable to check Account Availability.\nPlease try again.");
+            AccountCreate.AccountPassed = false;
+            AccountCreate.RequestingAccountAvailable = false;
+            return false;
+        }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if(response.StatusCode == HttpStatusCode.OK) {
             Stream stream = response.GetResponseStream();
@@ -214,7 +225,18 @@ internal class CreateGuestAccountTask : BaseTask {
         CUtilities.logDebug("CreateAccountTask address=" + account_creation_addr);
         var request = (HttpWebRequest)WebRequest.Create(account_creation_addr);
 
-        var response = (HttpWebResponse)request.GetResponse();
+        HttpWebResponse response = null;
+        try {
+            response = (HttpWebResponse)request.GetResponse();
+        }
+        catch (WebException e)
+        {
+            CUtilities.logDebug("CreateGuestAccountTask :: webException " + e.Message);
+            controller.CreateAlert("Account Creation", "Unable to create account.\nPlease try again.");
+            AccountCreate.AccountPassed = false;
+            AccountCreate.RequestingAccountAvailable = false;
+            return false;
+        }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if (response.StatusCode == HttpStatusCode.OK)
         {
@@ -307,7 +329,18 @@ internal class CreateAccountTask : BaseTask {
         CUtilities.logDebug("CreateAccountTask address=" + CUtilities.PATCH_SERVER_ROOT + "createAccount.aspx");
         var request = (HttpWebRequest)WebRequest.Create(account_creation_addr);
 
-        var response = (HttpWebResponse)request.GetResponse();
+        HttpWebResponse response = null;
+        try {
+            response = (HttpWebResponse)request.GetResponse();
+        }
+        catch (WebException e)
+        {
+            CUtilities.logDebug("CreateAccountTask :: webException " + e.Message);
+            controller.CreateAlert("Account Creation", "Unable to create account.\nPlease try again.");
+            AccountCreate.AccountPassed = false;
+            AccountCreate.RequestingAccountAvailable = false;
+            return false;
+        }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if (response.StatusCode == HttpStatusCode.OK)
         {
@@ -406,7 +439,18 @@ internal class RegisterGuestAccountTask : BaseTask {
         CUtilities.logDebug("CreateAccountTask address=" + CUtilities.PATCH_SERVER_ROOT + "registerGuestAccount.aspx");
         var request = (HttpWebRequest)WebRequest.Create(account_creation_addr);
 
-        var response = (HttpWebResponse)request.GetResponse();
+        HttpWebResponse response = null;
+        try {
+            response = (HttpWebResponse)request.GetResponse();
+        }
+        catch (WebException e)
+        {
+            CUtilities.logDebug("RegisterGuestAccountTask :: webException " + e.Message);
+            controller.CreateAlert("Account Creation", "Unable to register account.\nPlease try again.");
+            AccountCreate.AccountPassed = false;
+            AccountCreate.RequestingAccountAvailable = false;
+            return false;
+        }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if (response.StatusCode == HttpStatusCode.OK)
         {
