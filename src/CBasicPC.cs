@@ -331,9 +331,18 @@ class CBasicPC : CSocialPlayerCharacter, IBasicEntity
                 case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_SKIN:
                 case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_SKIN_COLOUR:
                     int skinSlotIndex = buffer.ReadVariableInt32();
-                    // Every face, hair and skin slot is stored into m_faceID; the slot itself is
+                    // Each face, hair and skin slot is stored into its own field; the slot itself is
                     // passed to the appearance below.
-                    m_faceID = skinSlotIndex;
+                    switch ((HW_CHARACTER_SLOT_IDS)slot)
+                    {
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_FACE: m_faceID = skinSlotIndex; break;
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_HAIR: m_hairID = skinSlotIndex; break;
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_HAIR_COLOUR: m_hairColourID = skinSlotIndex; break;
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_FACE_ACCESSORY: m_faceAccessoryID = skinSlotIndex; break;
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_FACE_ACCESSORY_COLOUR: m_faceAccessoryColour = skinSlotIndex; break;
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_SKIN: m_skinID = skinSlotIndex; break;
+                        case HW_CHARACTER_SLOT_IDS.HW_SLOT_IDS_SKIN_COLOUR: m_skinColourID = skinSlotIndex; break;
+                    }
 
                     if (character != null && character.CharacterData != null && character.CharacterData.GetAppearance() != null)
                     {
