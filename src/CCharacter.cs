@@ -1506,7 +1506,7 @@ internal class CCharacter
                 Vector3 finishOffPos = finishOff.GetPos();
                 Vector3 posDiff = finishOffPos - m_position;
 
-                SetDirection(-posDiff.x, -posDiff.z);
+                SetDirection(posDiff.x, posDiff.z);
             }
 
             m_isAnimating = false;
@@ -1541,7 +1541,7 @@ internal class CCharacter
             // completes.
             if (!controlledUsedEffect)
             {
-                PlayDamages(ATTACK_TYPE.ATTACK_TYPE_ATTACK_TRIGGERED_SKILL, -1, true, finishOff, false);
+                PlayDamages(ATTACK_TYPE.ATTACK_TYPE_ATTACK_TRIGGERED_SKILL, skillID, true, finishOff, false);
             }
         }
 
