@@ -163,16 +163,16 @@ internal class CCombatManager
                         }
                         else if (currentCharacter.GetTimeTillActionWillComplete() < currentTime && (currentCharacter.CharacterData.CharacterDetails.GetHealth() > 0))
                         {
-							if(currentCharacter.GetPendingAction() > 0)
+							if(currentCharacter.GetPendingAction() >= 0)
 							{
 								// A pending action holds the character in the list untouched until
 								// it clears.
 								continue;
 							}
 							
-                            // Queued skills are only started for skill IDs above zero, so ID 0 is
-                            // never started here.
-                            if (currentCharacter.GetNextSkill() > 0 && currentCharacter.GetNextSkillTarget() != null)
+                            // Queued skills are started for any skill ID of zero or above; -1
+                            // means nothing is queued.
+                            if (currentCharacter.GetNextSkill() >= 0 && currentCharacter.GetNextSkillTarget() != null)
                             {
                                 StartNextSkill(currentCharacter);
                             }
@@ -551,6 +551,8 @@ internal class CCombatManager
 
         if (skillTemplate == null)
         {
+            theCaster.SetNextSkill(-1);
+            theCaster.SetNextSkillTarget(null);
             return false;
         }
 
