@@ -742,7 +742,7 @@ internal class CGame : MonoBehaviour
                 }
                 else if (tokens[0].Equals("MD5_DEFAULT_SELECT_RAD"))
                 {
-                    float radius = float.Parse(tokens[1]);
+                    float radius = float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -2383,6 +2383,15 @@ internal class CGame : MonoBehaviour
             {
                 if (targetMob == m_theMobs[i])
                 {
+                    CMD5_ModelController targetMD5 = targetMob.GetModelController();
+                    if (targetMD5 != null)
+                    {
+                        if (m_selectedEntity == targetMD5)
+                        {
+                            deSelectSelectedEntity();
+                        }
+                        m_activeEntities.Remove(targetMD5);
+                    }
                     m_theMobs[i].DestroyModel();
                     m_theMobs.RemoveAt(i);
                     break;
@@ -2962,7 +2971,7 @@ internal class CGame : MonoBehaviour
                     }
                     else if (tokens[0].Equals("SHADOW_STRENGTH"))
                     {
-                        m_shadowStrength = float.Parse(tokens[1]);
+                        m_shadowStrength = float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else if (tokens[0].Equals("LIGHT_WEIGHTS"))
                     {
@@ -2976,15 +2985,15 @@ internal class CGame : MonoBehaviour
                     {
                         // Colour directives hold 0 to 255 byte values that are scaled into Unity's
                         // 0 to 1 range. Example: 128 becomes about 0.5.
-                        m_gameCamera.backgroundColor = new Color(float.Parse(tokens[1]) / 255, float.Parse(tokens[2]) / 255, float.Parse(tokens[3]) / 255);
+                        m_gameCamera.backgroundColor = new Color(float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture) / 255, float.Parse(tokens[2], System.Globalization.CultureInfo.InvariantCulture) / 255, float.Parse(tokens[3], System.Globalization.CultureInfo.InvariantCulture) / 255);
                     }
                     else if (tokens[0].Equals("AMBIENT_COLOUR"))
                     {
-                      RenderSettings.ambientLight = new Color(float.Parse(tokens[1]) / 255, float.Parse(tokens[2]) / 255, float.Parse(tokens[3]) / 255);
+                      RenderSettings.ambientLight = new Color(float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture) / 255, float.Parse(tokens[2], System.Globalization.CultureInfo.InvariantCulture) / 255, float.Parse(tokens[3], System.Globalization.CultureInfo.InvariantCulture) / 255);
                     }
                     else if (tokens[0].Equals("AMBIENT_COLOUR_NO_LIGHTING") && !CController.m_SelectedDeviceSpecification.m_realtimeLighting)
                     {
-                        RenderSettings.ambientLight = new Color(float.Parse(tokens[1]) / 255, float.Parse(tokens[2]) / 255, float.Parse(tokens[3]) / 255);                        
+                        RenderSettings.ambientLight = new Color(float.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture) / 255, float.Parse(tokens[2], System.Globalization.CultureInfo.InvariantCulture) / 255, float.Parse(tokens[3], System.Globalization.CultureInfo.InvariantCulture) / 255);                        
                     }
                     else if (tokens[0].Equals("OCCLUSION_OPTIONAL"))
                     {
@@ -5731,6 +5740,18 @@ internal class CGame : MonoBehaviour
         if (m_basicMobs != null)
         {
             m_basicMobs.Clear();
+        }
+        if (m_mobsToLoad != null)
+        {
+            m_mobsToLoad.Clear();
+        }
+        if (m_entitiesAttackingMobs != null)
+        {
+            m_entitiesAttackingMobs.Clear();
+        }
+        if (m_entitiesAttackingPlayers != null)
+        {
+            m_entitiesAttackingPlayers.Clear();
         }
 
         if (m_otherPlayers != null)
