@@ -163,16 +163,23 @@ class CH_ClanNetworkHandler
         if (m_controller.m_game != null)
         {
             m_controller.m_game.SocialListsUpdated();
-            oldClanMembers = m_controller.m_game.GetClan().GetClanMembers(); 
+            CClan currentClan = m_controller.m_game.GetClan();
+            if (currentClan != null)
+            {
+                oldClanMembers = currentClan.GetClanMembers(); 
+            }
             
             //trawl through and set to false
-            for (int m = 0; m < oldClanMembers.Count; m++)
+            for (int m = 0; oldClanMembers != null && m < oldClanMembers.Count; m++)
             {
                 m_networkManager.removeFromGlobalSocialList(oldClanMembers[m],  CSocialPlayerCharacter.Flags.ClanMember);
             }
             // Cleared in place because it is the clan's own list object, which
             // ReadToClanSocialList fills again below.
-            oldClanMembers.Clear();
+            if (oldClanMembers != null)
+            {
+                oldClanMembers.Clear();
+            }
         }
         
         
