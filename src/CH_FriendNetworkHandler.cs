@@ -113,8 +113,11 @@ class CH_FriendNetworkHandler
         
         // else, set the time to be time since the app started
         m_lastFriendRequestTime = m_controller.timeSinceAppStarted();
-        // Unlike the throttled path above, this line does not check m_game for null.
-        m_controller.m_game.m_pending[1] = true;
+        // The pending flag lives on the game screen, so it is only set when one exists.
+        if (m_controller.m_game != null)
+        {
+            m_controller.m_game.m_pending[1] = true;
+        }
         Lidgren.Network.NetOutgoingMessage msg = m_networkManager.createMessage(NetworkManager.NetworkCommandType.ClientFriendRequest);
         msg.WriteVariableInt32(characterID);
         
