@@ -342,11 +342,12 @@ public class CInGameTextBox
             m_ChatInput.value = currentText.Substring(0,m_maxTextLength);
             nextChar = '\0';
         }
-        // Fires when the text begins with r in either case, a space is typed, and a last whisper
+        // Fires when the text is just r in either case, a space is typed, and a last whisper
         // is known. The input is then rewritten to the whisper prefix for that person.
-        if (currentText.ToLower().StartsWith("r") && nextChar == ' ' && m_lastWhisper.Length > 0) {
+        if (currentText.ToLower() == "r" && nextChar == ' ' && m_lastWhisper.Length > 0) {
             SetWhisperTarget(m_lastWhisper);
             m_ChatInput.value = "w " + m_lastWhisper + ", ";
+            nextChar = '\0';
         }
         return nextChar;
     }
