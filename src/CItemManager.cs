@@ -84,6 +84,7 @@ public class CItemManager
 
 		ReadIconsFromFile("icon_list");
 		ReadItemsFromFile("item_list");
+		m_defaultTemplate = GetItemTemplateForID (DEFAULT_NULL_TEMPLATE_ID);
 	}
 
 	private void releaseIconImages()
@@ -132,11 +133,6 @@ public class CItemManager
 				m_iconTemplates.Add(iconTemplate);
 			}
 		}
-		
-		// The default template is looked up in m_theItems. That list is filled by
-		// ReadItemsFromFile, which runs after this method, so at this point the lookup finds
-		// nothing.
-		m_defaultTemplate = GetItemTemplateForID (DEFAULT_NULL_TEMPLATE_ID);
 	}
 	
 	/// <summary>
