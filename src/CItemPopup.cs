@@ -1306,16 +1306,13 @@ internal class CItemPopup : IButtonHandler
     {
         if (!down)
         { // On release
-            // Looks the sprite up by name across the whole scene, not through m_pnlPopup. With
-            // more than one popup open, this may find another popup's sprite.
-            GameObject popupSprite = GameObject.Find("SlicedSprite (popup)");
-            // Pointer position relative to the popup's top-left corner, built from the sprite's
-            // localScale and the screen size. A press released within 50 units of that corner
-            // counts as a click on the closing cross.
-            float x = CGame.getPointerPos().x + (popupSprite.transform.localScale.x - Screen.width) / 2 - m_pnlPopup.transform.localPosition.x;
+            // Pointer position relative to the popup's top-left corner, built from the background
+            // sprite's width and height and the screen size. A press released within 50 units of
+            // that corner counts as a click on the closing cross.
+            float x = CGame.getPointerPos().x + ((float)m_imgBackground.width - Screen.width) / 2 - m_pnlPopup.transform.localPosition.x;
             // The y value is flipped against the sprite height, so it grows downward from the
             // popup's top edge, matching the top-left test below.
-            float y = popupSprite.transform.localScale.y - (CGame.getPointerPos().y + (popupSprite.transform.localScale.y - Screen.height) / 2 - m_pnlPopup.transform.localPosition.y);
+            float y = m_imgBackground.height - (CGame.getPointerPos().y + ((float)m_imgBackground.height - Screen.height) / 2 - m_pnlPopup.transform.localPosition.y);
             if ((x < 50) && (y < 50) && m_hasClosingCross)
             {
                 m_popupHandler.closePopup();
