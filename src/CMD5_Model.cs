@@ -211,6 +211,7 @@ class CMD5_Model : IHelpTarget
 			}
 		}
 
+		AnimationClip prevAnimation = cur_animation;
 		SetUpModel(m_ResourceManager, theCharacter, m_rootObject.name, priority);
 		m_rootObject.transform.parent = preParent;
 
@@ -224,9 +225,9 @@ class CMD5_Model : IHelpTarget
 
 		// The clip is reapplied because a rig change cleared the clip cache and the current
 		// animation.
-		if (cur_animation != null)
+		if (prevAnimation != null)
 		{
-			AnimationClip clip = cur_animation;
+			AnimationClip clip = prevAnimation;
 			setAnimation(clip);
 		}
 
@@ -1500,13 +1501,12 @@ class CMD5_Model : IHelpTarget
 		checkIsVisible();
 
 		CheckBoundUpdating();
-		bool cameraVisible = m_isFullyLoaded && CameraAlpha > 0.5f && m_visible;
-
 		// A loaded model with no components counts as visible so its particles still show.
 		if (m_modelComponents.Count == 0 && m_isFullyLoaded)
 		{
 			m_visible = true;
 		}
+		bool cameraVisible = m_isFullyLoaded && CameraAlpha > 0.5f && m_visible;
 
 		for(int i=0; i<m_ParticleAttachments.Count; i++)
 		{
