@@ -244,7 +244,8 @@ public class CMD5_ModelController : C3DEntity
 	internal bool m_bInStandAnimation = false;
 	private float m_idleStandCounter = 0.0f;
 	/// <summary>
-	/// -1 means that no idle period has started yet.
+	/// -1 means that no idle period has started yet; otherwise the time up to which idle time
+	/// has been added to the counter.
 	/// </summary>
 	private double m_idleStandStart = -1;
 	
@@ -538,7 +539,13 @@ public class CMD5_ModelController : C3DEntity
 	{
 		m_currentModel.update (m_pos, m_scale);
 		if (m_bInStandAnimation)
-			m_idleStandCounter += (float)(m_Controller.SystemcurrentTimeSeconds() - m_idleStandStart);
+		{
+			// Counted in hundredths of a second, as its readers take it; each frame adds only the
+			// time since the last one, so a reader's reset to 0 starts the count again.
+			double now = m_Controller.SystemcurrentTimeSeconds();
+			m_idleStandCounter += (float)((now - m_idleStandStart) * 100.0);
+			m_idleStandStart = now;
+		}
 	}
 	
 	/// <summary>
@@ -658,9 +665,9 @@ public class CMD5_ModelController : C3DEntity
 						{
 							CUtilities.logDebug ("failed to find " + m_keyBones [k].m_bone_name + " in " + m_currentModel.m_rootObject.name + "\n" + e.Message + "\n" + e.StackTrace);
 						}
-						// Breaking here ends the search after the first match, so whichever attach
-						// bone comes first in m_keyBones is the only dummy that gets created.
-						break;
+						// The search only ends once both dummy attach points have been created.
+						if (attachmentPoints.dummy1 != null && attachmentPoints.dummy2 != null)
+							break;
 					}
 					if (m_keyBones [k].m_bone_id == (int) particleTemplate.m_attachBone2)
 					{
@@ -675,7 +682,8 @@ public class CMD5_ModelController : C3DEntity
 						{
 							CUtilities.logDebug ("failed to find " + m_keyBones [k].m_bone_name + " in " + m_currentModel.m_rootObject.name + "\n" + e.Message + "\n" + e.StackTrace);
 						}
-						break;
+						if (attachmentPoints.dummy1 != null && attachmentPoints.dummy2 != null)
+							break;
 					}
 				}
 				emitter = m_Controller.m_Emitters.Append (m_currentModel.m_rootObject, particleTemplate, m_Controller.SystemcurrentTimeSeconds(), particleTemplate.m_scale * m_scale, 5.0f);
