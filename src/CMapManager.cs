@@ -1,6 +1,7 @@
 using System.IO;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using MapLinkOrientation = CSRetroMapLayout.MapLinkOrientation;
 
@@ -214,18 +215,18 @@ class CMapManager {
 				
 				string[] values = line.Split(',');
 				CMap newMap = new CMap();
-				// Parsing uses the current culture, so float fields depend on the machine's
-				// decimal separator.
+				// Floats are parsed with the invariant culture, so the file's dot decimals read the
+				// same on every machine.
 				newMap.m_zoneID = int.Parse (values[0]);
 				int numLinkPoints = int.Parse (values[1]);
 				int numStonePoints = int.Parse (values[2]);
 				newMap.m_mapFile = values[3];
 				
 				//Coordinates
-				newMap.m_left = float.Parse(values[4]);
-				newMap.m_right = float.Parse(values[5]);
-				newMap.m_bottom = float.Parse(values[6]);
-				newMap.m_top = float.Parse(values[7]);
+				newMap.m_left = float.Parse(values[4], CultureInfo.InvariantCulture);
+				newMap.m_right = float.Parse(values[5], CultureInfo.InvariantCulture);
+				newMap.m_bottom = float.Parse(values[6], CultureInfo.InvariantCulture);
+				newMap.m_top = float.Parse(values[7], CultureInfo.InvariantCulture);
 				
 				// Example: left -100, right 300, bottom 0, top 200 gives centre (100,100), width
 				// 400 and height 200.
@@ -239,9 +240,9 @@ class CMapManager {
 					values = line.Split(',');
 					int destination_zoneID = int.Parse (values[0]);
 					int minLevel = int.Parse (values[1]);
-					float point_x = float.Parse (values[2]);
-					float point_y = float.Parse (values[3]);
-					float point_z = float.Parse (values[4]);
+					float point_x = float.Parse (values[2], CultureInfo.InvariantCulture);
+					float point_y = float.Parse (values[3], CultureInfo.InvariantCulture);
+					float point_z = float.Parse (values[4], CultureInfo.InvariantCulture);
 					MapLinkOrientation mappointOrientation;
 					// Field 5 of a link line is skipped; the orientation is read from field 6, so
 					// link lines need at least seven fields.
@@ -259,9 +260,9 @@ class CMapManager {
 					values = line.Split(';');
 					int destination_spawnPointID = int.Parse (values[0]);
 					string stoneName = values[1];
-					float stone_x = float.Parse (values[2]);
-					float stone_y = float.Parse (values[3]);
-					float stone_z = float.Parse (values[4]);
+					float stone_x = float.Parse (values[2], CultureInfo.InvariantCulture);
+					float stone_y = float.Parse (values[3], CultureInfo.InvariantCulture);
+					float stone_z = float.Parse (values[4], CultureInfo.InvariantCulture);
 					// Only the exact text "1" enables free travel.
 					bool freeTravel = (values [5] == "1");
 					MapLinkOrientation mappointOrientation;
