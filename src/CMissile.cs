@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -54,18 +55,18 @@ class CMissileComponent
 		m_3dsFile=object3ds;
 		m_particleEffect=game.m_controller.m_ParticleFileConfigManager.getConfig(int.Parse(sections[2]));
 		m_splash=int.Parse(sections[3]);
-		m_scale = float.Parse(sections[4]);
+		m_scale = float.Parse(sections[4], CultureInfo.InvariantCulture);
 		m_attachBone1 = (BONE_POSITION)( int.Parse(sections[5]));
-		m_attachBone1Offset = new Vector3(float.Parse(sections[6]),float.Parse(sections[7]),float.Parse(sections[8])); 
+		m_attachBone1Offset = new Vector3(float.Parse(sections[6], CultureInfo.InvariantCulture),float.Parse(sections[7], CultureInfo.InvariantCulture),float.Parse(sections[8], CultureInfo.InvariantCulture)); 
 		m_attachBone2 = (BONE_POSITION)( int.Parse(sections[9]));
 		// Offsets are read as x, y, z in consecutive fields, e.g. "0,1.5,0" gives (0,1.5,0).
-		m_attachBone2Offset = new Vector3(float.Parse(sections[10]),float.Parse(sections[11]),float.Parse(sections[12])); ;
-		m_startTime = double.Parse(sections[13]);
-		m_pc_length = float.Parse(sections[14]);
-		float r = float.Parse(sections[15]);
-		float g = float.Parse(sections[16]);
-		float b = float.Parse(sections[17]);
-		float a = float.Parse(sections[18]);
+		m_attachBone2Offset = new Vector3(float.Parse(sections[10], CultureInfo.InvariantCulture),float.Parse(sections[11], CultureInfo.InvariantCulture),float.Parse(sections[12], CultureInfo.InvariantCulture)); ;
+		m_startTime = double.Parse(sections[13], CultureInfo.InvariantCulture);
+		m_pc_length = float.Parse(sections[14], CultureInfo.InvariantCulture);
+		float r = float.Parse(sections[15], CultureInfo.InvariantCulture);
+		float g = float.Parse(sections[16], CultureInfo.InvariantCulture);
+		float b = float.Parse(sections[17], CultureInfo.InvariantCulture);
+		float a = float.Parse(sections[18], CultureInfo.InvariantCulture);
 		// Colour channels are read as 0..1 floats, not 0..255 bytes.
 		m_colour=new Color(r,g,b,a);
 
