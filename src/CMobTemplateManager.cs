@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -174,25 +175,25 @@ public class CMobTemplateManager
 				string[] sections=detString.Split(',');
 				int mob_id=int.Parse(sections[0]);
 				int templateID=int.Parse(sections[1]);
-				float mobRadius=float.Parse(sections[2]);
+				float mobRadius=float.Parse(sections[2], CultureInfo.InvariantCulture);
 				// The name is split on commas, so a name containing a comma shifts every later
 				// field and the parse fails.
 				string mobname=sections[3];
 				int attack_speed=int.Parse(sections[4]);
 				int weapon_subtype=int.Parse(sections[5]);
-				float attack_range=float.Parse(sections[6]);
+				float attack_range=float.Parse(sections[6], CultureInfo.InvariantCulture);
 				int missile_id=int.Parse(sections[7]);
 				int mob_race=int.Parse(sections[8]);
-				double missile_speed=double.Parse(sections[9]);
-				float select_radius=float.Parse(sections[10]);
-				float select_height=float.Parse(sections[11]);
+				double missile_speed=double.Parse(sections[9], CultureInfo.InvariantCulture);
+				float select_radius=float.Parse(sections[10], CultureInfo.InvariantCulture);
+				float select_height=float.Parse(sections[11], CultureInfo.InvariantCulture);
 
 				float offsetY=0.0f;
 				CCharacterData.DISPLAY_NAME_TYPE nameType=CCharacterData.DISPLAY_NAME_TYPE.DNT_ALWAYS_ON;
 				// Older rows with only 12 fields keep offset 0 and an always-on name.
 				if(sections.Length>12)
 				{
-					offsetY=float.Parse(sections[12]);
+					offsetY=float.Parse(sections[12], CultureInfo.InvariantCulture);
 				}
 				if(sections.Length>13)
 				{
