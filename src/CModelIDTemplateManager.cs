@@ -250,7 +250,7 @@ class CModelIDTemplateManager
                                 int shaderTemplateID = int.Parse(componentSplit[10]);
                                 
                                 ShaderSpecification shaderSpec = m_Controller.m_shaderManager.getShaderSpec(shaderTemplateID);
-                                float alphaCutoff = float.Parse(componentSplit[11]);
+                                float alphaCutoff = float.Parse(componentSplit[11], System.Globalization.CultureInfo.InvariantCulture);
 
                                 CTextureTemplate texture2Template = getTextureTemplate(texture2id);
                                 modelIDTemplate.addComponent(
@@ -305,7 +305,7 @@ class CModelIDTemplateManager
                                 RACE_TYPE race_type = (RACE_TYPE)int.Parse(componentSplit[5]);
                                 int texture2id = int.Parse(componentSplit[6]);
                                 int shaderTemplateID = int.Parse(componentSplit[7]);
-                                float alphaCutoff = float.Parse(componentSplit[8]);
+                                float alphaCutoff = float.Parse(componentSplit[8], System.Globalization.CultureInfo.InvariantCulture);
 
                                 ShaderSpecification shaderSpec = m_Controller.m_shaderManager.getShaderSpec(shaderTemplateID);
 
@@ -433,7 +433,7 @@ class CModelIDTemplateManager
                     int colourblue = int.Parse(split[3]);
                     bool npcOnly = (split[4] == "1" ? true : false);
 
-                    CColourTemplate colour = new CColourTemplate(colourid, colourred, colourgreen, colourblue);
+                    CColourTemplate colour = new CColourTemplate(colourid, colourred, colourgreen, colourblue, npcOnly);
                     m_HairAndBeardColourTemplates.Add(colour);
                     if (!npcOnly)
                     {
@@ -468,8 +468,8 @@ class CModelIDTemplateManager
                     int colourblue = int.Parse(split[3]);
                     bool npcOnly = (split[4] == "1" ? true : false);
 
-                    // Only skin colours pass npcOnly into the template; the player skin list below
-                    // holds the colours where it is false.
+                    // Skin colours, like hair and beard colours, pass npcOnly into the template; the
+                    // player skin list below holds the colours where it is false.
                     CColourTemplate colour = new CColourTemplate(colourid, colourred, colourgreen, colourblue, npcOnly);
                     m_SkinColourTemplates.Add(colour);
                     if (!npcOnly)
@@ -519,12 +519,12 @@ class CModelIDTemplateManager
                 {
                     mobTemplate.m_ModelIDTemplate_Ids[i] = int.Parse(split[i + 1]);
                 }
-                mobTemplate.m_baseHeight = float.Parse(split[21]);
+                mobTemplate.m_baseHeight = float.Parse(split[21], System.Globalization.CultureInfo.InvariantCulture);
                 // Column 22 is optional; without it the death drop duration keeps the default of 1
                 // set in CMobAppearanceTemplate.
                 if (split.Length > 22)
                 {
-                    mobTemplate.m_deathDropDuration = float.Parse(split[22]);
+                    mobTemplate.m_deathDropDuration = float.Parse(split[22], System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 m_MobAppearanceTemplates.Add(mobTemplate);
@@ -1059,7 +1059,7 @@ class CModelIDTemplateManager
 
     /// <summary>
     /// The result depends on the m_npcOnly stored in the hair and beard colour template. The loader
-    /// builds those templates without passing the flag, and it sorts them into the player list
+    /// builds those templates with the flag, and it also sorts them into the player list
     /// separately.
     /// </summary>
     public bool getHairColourIsValidForPlayer(int modelID)
