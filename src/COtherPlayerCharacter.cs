@@ -153,7 +153,7 @@ class COtherPlayerCharacter : CCharacter
             timeLeft = (float)(m_serverTimeAtLastUpdate - m_Controller.m_networkManager.getServerTime() - timeSinceLastMove);
         }
 
-        if (timeLeft < 0.0)
+        if (timeLeft <= 0.0)
         {            
             // Late updates get a tiny time left, making the speed high enough to snap on.
             timeLeft = 0.01f;
@@ -173,7 +173,7 @@ class COtherPlayerCharacter : CCharacter
         // how far will we move per millisecond
         float perMilliSecondMoveDistance = m_currentSpeed * timeSinceLastMove;
 
-        if (distance < perMilliSecondMoveDistance )
+        if (distance <= perMilliSecondMoveDistance )
         {            
 	        // arrived at the destination		        		 
             if (m_modelController != null)
