@@ -36,10 +36,14 @@ internal class CPan
 		m_EndPanPos = endPanPos;
 		
 		// Example: start 350 and end 10 gives start -10, so the pan turns 20 degrees instead of
-		// 340. Only this one direction is corrected.
+		// 340. The opposite direction is corrected the same way.
 		if((startPanXAngle - endPanXAngle) > 180) 
 		{
 			startPanXAngle -= 360;
+		}
+		else if((endPanXAngle - startPanXAngle) > 180) 
+		{
+			startPanXAngle += 360;
 		}
 		
 		m_StartPanXAngle = startPanXAngle;
