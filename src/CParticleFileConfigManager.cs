@@ -36,9 +36,9 @@ internal class CParticleFileConfigManager
                            
                 CParticleTemplate particleTemplate = (CParticleTemplate)m_Controller.m_resourceManager.addParticleTemplate(particle_template_name);
 
-                // Parsing uses the current culture, so the decimal separator must match the device
-                // locale.
-                float defaultRange = Single.Parse(stringValues[2]);
+                // Parsing uses the invariant culture, so the data file's dot decimal separator is
+                // read the same on every device locale.
+                float defaultRange = Single.Parse(stringValues[2], System.Globalization.CultureInfo.InvariantCulture);
                    
                 CParticleFileConfig parsedResult = new CParticleFileConfig(config_id, particleTemplate, defaultRange);
                 m_ParticleFileConfigs.Add(parsedResult);
