@@ -1025,9 +1025,9 @@ internal class CUI_Hud : IButtonHandler, IIconProcessor
 
         icon.setFilledSprite(m_game.m_atlas, "grey_wipe", wipeAmount);
         
-        // This stores the wipe fraction, not a time, into the field that IconClicked adds to the
-        // recharge period and compares with the clock.
-        m_itemRechargeTime = wipeAmount;
+        // This keeps the latest recharge start time, from a press or from itemUsed(), in the field
+        // that IconClicked adds to the recharge period and compares with the clock.
+        m_itemRechargeTime = Math.Max(m_itemRechargeTime, m_lastRechargeTime);
     }
 
     public void setRechargeTime(double currentTime)
