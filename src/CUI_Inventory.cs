@@ -183,8 +183,8 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
         }
         INVENTORY_DRAW_STARTY = 0.22f * Screen.height + SCALED_BOX_SEPARATION / 2f;
 
-        // If the preview model fails to load, the screen still opens. Later code that uses
-        // m_pcModel or m_characterCam assumes the load worked.
+        // If the preview model fails to load, the screen still opens without it; code that uses
+        // m_pcModel or m_characterCam checks them for null.
         try
         {
             m_game = GameObject.Find("GameController").GetComponent<CGame>();
@@ -232,9 +232,10 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
                 m_pcModel.playAnimation(false, true);
             }
         }
-        catch (Exception)
+        catch (Exception e)
         {
             //Dont kill it if we cant load the character as needed
+            CUtilities.logDebug("Inventory model load failed: " + e);
         }
 
 
@@ -268,6 +269,7 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
         {
             m_chkHideEquip.value = m_game.GetPlayer().CharacterData.GetAppearance().GetShowFashion();
             m_chkShowHelmet.value = m_game.GetPlayer().CharacterData.GetAppearance().GetShowHeadGear();
+            m_currentGender = m_game.GetPlayer().GetGender();
             m_inventoryItemContainer.SetUp(m_pnlInventory, m_pnlInventory.GetComponent<UIPanel>(), this, m_game.GetPlayer().GetGender(), m_game.m_NumberFont);
             m_inventoryItemContainer.InventFilter = m_game.m_lastInventoryButton;
         }
@@ -302,9 +304,12 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
             layout();
         }
 
-        // This runs outside the null checks, so m_game and m_characterCam must be set by the try
-        // block above.
-        m_characterCam.enabled = true;
+        // This runs outside the null check on m_game, so m_game must be set by the try block
+        // above.
+        if (m_characterCam != null)
+        {
+            m_characterCam.enabled = true;
+        }
         m_game.m_hud.m_SwitchHud.setSwitchMenuToActive(true);
         // Only weapons and other need changing here. The toggles start with armour active, which
         // matches the default filter.
@@ -443,7 +448,7 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
     internal void refreshModel()
     {
         CPlayableCharacter player = m_game.GetPlayer();
-        if (player.GetModelBase() != null && player.GetModelController() != null)
+        if (m_pcModel != null && player.GetModelBase() != null && player.GetModelController() != null)
         {
             Vector3 localPos = m_pcModel.m_currentModel.m_rootObject.transform.localPosition;
             Quaternion localRot = m_pcModel.m_currentModel.m_rootObject.transform.localRotation;
@@ -465,7 +470,7 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
     private DateTime m_lastInventUpdateTime = DateTime.Now;
     /// <summary>
     /// The cameras are enabled and loading is reported on the first frame only. m_pcModel.update
-    /// runs every frame and needs the preview model to exist.
+    /// runs every frame while the preview model exists.
     /// </summary>
     private void Update()
     {
@@ -475,7 +480,10 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
             m_game.screenFinishedLoading(CGame.GameScreen.Inventory);
             m_bFirstUpdate = false;
 		}
-        m_pcModel.update();
+        if (m_pcModel != null)
+        {
+            m_pcModel.update();
+        }
     }
 
     /// <summary>
@@ -488,12 +496,13 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
         float timeSinceLastUpdate = (float)(dt - m_lastInventUpdateTime).TotalSeconds;
         m_lastInventUpdateTime = dt;
 
-        Vector3 currentTranslation = m_pcModel.m_currentModel.m_rootObject.transform.localPosition;
+        Vector3 currentTranslation = m_pcModel != null ? m_pcModel.m_currentModel.m_rootObject.transform.localPosition : Vector3.zero;
 
 
         // Zooming in lowers both z and y. The branch runs while either axis is still above its
-        // target, and each axis is clamped so it stops exactly on the target.
-        if (m_current_zoom_z > m_target_zoom_z || m_current_zoom_y > m_target_zoom_y)
+        // target, and each axis is clamped so it stops exactly on the target. Without a preview
+        // model nothing moves.
+        if (m_pcModel != null && (m_current_zoom_z > m_target_zoom_z || m_current_zoom_y > m_target_zoom_y))
         {
             Vector3 newModelPosition = currentTranslation;
             m_current_zoom_z -= (timeSinceLastUpdate * m_zoomZPerSec);
@@ -513,7 +522,7 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
             
             m_pcModel.m_currentModel.m_rootObject.transform.localPosition = newModelPosition;
         }
-        else if (m_current_zoom_z < m_target_zoom_z || m_current_zoom_y < m_target_zoom_y)
+        else if (m_pcModel != null && (m_current_zoom_z < m_target_zoom_z || m_current_zoom_y < m_target_zoom_y))
         {
             Vector3 newModelPosition = currentTranslation;
             m_current_zoom_z += (timeSinceLastUpdate * m_zoomZPerSec);
@@ -1520,6 +1529,10 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
     }
     private void equipmentDragged(GameObject go, Vector2 drag)
     {
+        if (m_pcModel == null)
+        {
+            return;
+        }
         // Rotation is a horizontal drag as a share of the overlay's collider width, with a full
         // width giving 180 degrees. Vertical drag moves the model only once zoom-in has finished,
         // clamped to the range from -0.1 to 1.1.
@@ -1596,7 +1609,10 @@ class CUI_Inventory : MonoBehaviour, IItemDeletePopupHandler, iItemPopupHandler,
 
     internal void DestroyObjects()
     {
-        m_pcModel.DestroyModel();
+        if (m_pcModel != null)
+        {
+            m_pcModel.DestroyModel();
+        }
     }
 
     public void backToPremiumPopup(int serverID){
