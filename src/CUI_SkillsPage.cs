@@ -815,7 +815,7 @@ private ListVisible m_ListVisible;
 		int foundPos = 0;
 		for(int loop=0;loop<m_currentSlotSet.GetNumSlotsInSet();loop++)
 		{
-			if(m_SlotIcons[loop].m_iconType==ICON_TYPE.NONE)
+			if(m_currentSlotSet.GetSlot(loop).m_itemType==ICON_TYPE.NONE)
 			{
 				foundPos = loop;
 				break;
