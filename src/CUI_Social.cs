@@ -592,7 +592,7 @@ class CUI_Social : MonoBehaviour, INumBoxOwner, IButtonHandler
         if (m_bRequiresUpdate)
         {
             m_bRequiresUpdate = false;
-            updateForPage(m_currentPage, false);
+            updateForPage(m_currentPage, m_bSearching);
         }
     }
 
@@ -1366,7 +1366,7 @@ class CUI_Social : MonoBehaviour, INumBoxOwner, IButtonHandler
                     longID = player.m_serverID;
                 }
 
-                if (!isGrouped(player.m_serverID))
+                if (!isGrouped(longID))
                 {
                     player = null;
                     if (m_selectedPlayer != -1)
@@ -1591,6 +1591,7 @@ class CUI_Social : MonoBehaviour, INumBoxOwner, IButtonHandler
             if (m_selectedPlayer != -1)
             {
                 player = getSocialPlayerFromListWithServerID(m_selectedPlayer);
+                if (player == null) return;
                 m_game.m_hud.m_SwitchHud.m_playerToPlayerConversation.SetWhisperTarget(player.m_name);
                 m_game.m_hud.m_SwitchHud.m_playerToPlayerConversation.showChatWindow(true);
                 m_game.m_hud.m_SwitchHud.m_playerToPlayerConversation.showEntryWindow("w " + player.m_name + ", ");
@@ -1618,7 +1619,7 @@ class CUI_Social : MonoBehaviour, INumBoxOwner, IButtonHandler
                 longID = player.m_serverID;
             }
 
-            if (isBlocked(m_selectedPlayer) == false)
+            if (player != null && isBlocked(m_selectedPlayer) == false)
             {
                 m_controller.AddConfirmPopup("Are you sure you want to block " + player.m_name + "?", PopupDataContainer.POPUP_TYPE.POPUP_BLOCK, HW_SOUND_EFFECT_ID.HW_SEI_POPUP, player.m_serverID, 30, -1);
             }
@@ -1645,7 +1646,7 @@ class CUI_Social : MonoBehaviour, INumBoxOwner, IButtonHandler
                 longID = player.m_serverID;
             }
 
-            if (isBlocked(m_selectedPlayer) == true)
+            if (player != null && isBlocked(m_selectedPlayer) == true)
             {
                 m_game.m_controller.m_networkManager.FriendNetworkHandler.sendUnblockCharacter(player.m_serverID);
             }
