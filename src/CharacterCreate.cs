@@ -1915,7 +1915,8 @@ internal class CharacterCreate :
 
     /// <summary>
     /// Off Summary, this steps back one stage; from Summary it leaves creation, returning to
-    /// character select if any world has characters and to the main menu otherwise.
+    /// character select if a last username is stored or any world has characters, and to the
+    /// main menu otherwise.
     /// </summary>
     private void GoBack()
     {
@@ -1929,9 +1930,10 @@ internal class CharacterCreate :
                 m_controller.SavedCharacterData = null;
             }
 
-            if (m_controller.m_settings.GetLastLoginUserName()!= null)
+            if (!string.IsNullOrEmpty(m_controller.m_settings.GetLastLoginUserName()))
             {
                 m_controller.ScreenController.StartCharacterSelect();
+                return;
             }
             //Check to see if we have any characters at the moment.
             bool bHaveACharacter = false;
