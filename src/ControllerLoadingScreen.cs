@@ -347,7 +347,7 @@ internal class ControllerLoadingScreen : BasicLoadingScreen
                 int newBackgroundIndex = UnityEngine.Random.Range(1, 4);
                 if (newBackgroundIndex == currentIndex)
                 {
-                    if (newBackgroundIndex == 5)
+                    if (newBackgroundIndex == 3)
                     {
                         newBackgroundIndex--;
                     }
