@@ -636,12 +636,12 @@ class ConversationHUD
 				return true;
 			}
 			
-			// Passes if any one of the listed quests is available.
+			// Passes if any one of the listed quests is not available.
 			for ( int quest_param = 1; quest_param < cond_parameter_count; quest_param++ )
 			{
 				int cond_quest_id_B = System.Int32.Parse(conditionStringSplit[quest_param]);
 			
-				if (questHolder.IsAvailable(cond_quest_id_B))
+				if (!questHolder.IsAvailable(cond_quest_id_B))
 					return true;
 			}
 			
