@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -92,20 +93,20 @@ internal class DeviceSpecification
 		m_isTablet = (line[3] == "1" ? true : false);
 		int.TryParse(line[4], out m_horizontalRes);
 		int.TryParse(line[5], out m_verticalRes);
-		float.TryParse(line[6], out m_minOSVersion);
+		float.TryParse(line[6], NumberStyles.Float, CultureInfo.InvariantCulture, out m_minOSVersion);
 		int.TryParse(line[7], out m_gen);
 		int.TryParse(line[8], out m_minGraphicsMem);
 		int.TryParse(line[9], out m_minSystemMem);
 		m_shadowLevel = (ShadowLevels)int.Parse(line[10]);
-		float.TryParse(line[11], out m_scale);
+		float.TryParse(line[11], NumberStyles.Float, CultureInfo.InvariantCulture, out m_scale);
 		int.TryParse(line[12], out m_qualitySetting);
 		int.TryParse(line[13], out m_atlasSet);
-		float.TryParse(line[14], out m_drawDistance);
-		float.TryParse(line[15], out m_detailDistance);
+		float.TryParse(line[14], NumberStyles.Float, CultureInfo.InvariantCulture, out m_drawDistance);
+		float.TryParse(line[15], NumberStyles.Float, CultureInfo.InvariantCulture, out m_detailDistance);
 		int.TryParse(line[16], out m_animationCache);
 		m_use_deferred = (line[17] == "1" ? true : false);
-		float.TryParse(line[18], out m_landscapeFar);
-		float.TryParse(line[19], out m_landscapeLOD);
+		float.TryParse(line[18], NumberStyles.Float, CultureInfo.InvariantCulture, out m_landscapeFar);
+		float.TryParse(line[19], NumberStyles.Float, CultureInfo.InvariantCulture, out m_landscapeLOD);
 		m_realtimeLighting = (line[20] == "1" ? true : false);
 		int.TryParse(line[21], out m_rank);
 		m_alwaysOcclude = (line[22] == "1" ? true : false);
