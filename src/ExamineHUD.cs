@@ -442,7 +442,10 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
     {
         m_backgroundCam.enabled = true;
         m_foregroundCam.enabled = true;
-        m_characterCam.enabled = true;
+        if (m_characterCam != null)
+        {
+            m_characterCam.enabled = true;
+        }
     }
 
     private bool m_bFirstUpdate = true;
@@ -452,13 +455,19 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
         // from the server.
         setButtons();
 
-        m_pcModel.update();
+        if (m_pcModel != null)
+        {
+            m_pcModel.update();
+        }
 
         // The icon layout and camera enabling run once, on the first frame, after which the screen
         // reports itself loaded.
         if (m_bFirstUpdate)
         {
-            layoutEquipment();
+            if (m_basicPC != null)
+            {
+                layoutEquipment();
+            }
             EnableCameras();
 
             m_game.screenFinishedLoading(CGame.GameScreen.Examine);
@@ -658,6 +667,12 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
         float dt = (float)((newTime - m_lastInventUpdateTime).TotalSeconds);
 
         m_lastInventUpdateTime = newTime;
+
+        // The rest of this method only moves the preview model.
+        if (m_pcModel == null)
+        {
+            return;
+        }
 
         Vector3 currentPosition = m_pcModel.m_currentModel.m_rootObject.transform.localPosition;
 
@@ -895,6 +910,10 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
             // The basic PC record is looked up again for each slot from the selected entity, so
             // the icons reflect its current equipment.
             m_basicPC = m_game.getBasicPC((int)playerCharacter.CharacterData.m_ServerCharacter_id);
+            if (m_basicPC == null)
+            {
+                break;
+            }
             CItemTemplate itemTemplate = m_controller.m_masterItemsManager.GetItemTemplateForID(m_basicPC.m_equipment[i]);
 
             CIcon icon = null;
@@ -1119,6 +1138,10 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
 
     private void equipmentDragged(GameObject go, Vector2 drag)
     {
+        if (m_pcModel == null)
+        {
+            return;
+        }
         // Horizontal drag is negated so the model turns with the finger; a full overlay width
         // equals pi.
         float angleChange = -drag.x / m_characterDraggableSpace.x;
@@ -1172,13 +1195,17 @@ class ExamineHUD : MonoBehaviour, iItemPopupHandler, IButtonHandler, IIconProces
     {
         CIcon icon = getIcon(gameObject);
 
-        if (icon == null)
+        if (icon == null || icon.m_server_id < 0)
         {
             return;
         }
 
         CUtilities.logDebug("icon up");
         CItemTemplate itemTemplate = m_controller.m_masterItemsManager.GetItemTemplateForID(m_basicPC.m_equipment[icon.m_server_id]);
+        if (itemTemplate == null)
+        {
+            return;
+        }
         CItem item = new CItem(itemTemplate);
 
         setupPopup(item, false);
