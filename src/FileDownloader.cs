@@ -55,8 +55,8 @@ public class FileDownloader {
            WebHeaderCollection headers = request.GetResponse().Headers;
            string datestr = headers.Get("Last-Modified");
            Debug.Log("mod date="+ datestr);
-           // Throws when Last-Modified is absent or unparsable, and the catch then leaves fs and
-           // ns null, so Update does nothing and m_complete stays false.
+           // Throws when Last-Modified is absent or unparsable; the catch then marks the download
+           // complete with fs and ns null and no file written.
            DateTime date = DateTime.Parse(datestr);
                 // Any existing file is deleted first, so the File.Exists branch below is never
                 // taken and every download starts from byte 0.
@@ -102,8 +102,12 @@ public class FileDownloader {
                 ns = request.GetResponse().GetResponseStream();
             }
         catch(Exception e) {
-            if (fs!=null)
+            if (fs!=null) {
                 fs.Close();
+                fs=null;
+                File.Delete(m_strFilename);
+            }
+            m_complete = true;
             
             Debug.Log("Error occured during downloading" + e.Message);
             System.Console.Write(e.StackTrace);
@@ -157,10 +161,11 @@ public class FileDownloader {
 		      } 
            } catch(Exception e) {
 			   Debug.Log("Exception in download "+e);
-               // ns is left open on failure; marking complete stops further reads from the broken
-               // stream.
+               // ns is left open on failure; the partial file is removed and marking complete
+               // stops further reads from the broken stream.
                fs.Close();
                fs=null;
+               File.Delete(m_strFilename);
                m_complete = true;
            }
 
