@@ -379,6 +379,15 @@ class GameSettings
 			m_savePassword = PlayerPrefs.GetInt( "SAVE_PASS" ) == 1;	
 		}
 		
+		if ( PlayerPrefs.HasKey( "TAC_ACCEPT" ) )
+		{
+			System.DateTime tacAccept;
+			if ( System.DateTime.TryParse( PlayerPrefs.GetString( "TAC_ACCEPT" ), out tacAccept ) )
+			{
+				m_lastTACAccept = tacAccept;
+			}
+		}
+		
 		if ( PlayerPrefs.HasKey( "PATCH" ) )
 		{
 			m_localPatchVersion = PlayerPrefs.GetInt( "PATCH");	
