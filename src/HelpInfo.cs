@@ -286,6 +286,7 @@ internal class HelpInfo
             }
             if (m_helpModel != null)
             {
+                m_helpModel.SetActive(true);
                 Vector3 playerPos = player.GetPos();
                 Vector3 diffVec = playerPos - pos;
                 diffVec.y = 0;
@@ -351,7 +352,7 @@ internal class HelpInfo
         {
             if (m_helpModel != null)
             {
-                // With no target, the arrow is only deactivated; nothing here turns it back on.
+                // With no target, the arrow is only deactivated until a target is found again.
                 m_helpModel.SetActive(false);
             }
         }
