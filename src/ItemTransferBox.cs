@@ -1046,9 +1046,8 @@ class ItemTransferBox : MonoBehaviour, IImportantItemPopupHandler, iItemPopupHan
         {
             CItem selectedItem = theItem;
 
-            // This stamp check is looser than the drag check: with 3 stamps and 3 items attached
-            // it still allows the move.
-            if (selectedItem != null && ((m_playerInventory.getInventoryCount(21948)) >= (m_mailInventory.m_InventoryItems.Count)))
+            // This stamp check matches the drag check, counting the item being attached.
+            if (selectedItem != null && ((m_playerInventory.getInventoryCount(21948) - 1) >= (m_mailInventory.m_InventoryItems.Count + 1)))
             {
                 AttemptTransaction(selectedItem);
             }
