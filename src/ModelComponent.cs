@@ -457,6 +457,11 @@ public class ModelComponent
 			m_resourceManager.RemoveReference(m_meshTemplate);
 			m_meshTemplate = null;
 		}
+		if ( m_material != null )
+		{
+			UnityEngine.Object.Destroy(m_material);
+			m_material = null;
+		}
 	}
 	//------------------------------------------------------------------
 	//------------------------------------------------------------------
