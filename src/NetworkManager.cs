@@ -1341,7 +1341,7 @@ public class NetworkManager  {
 	private void processSkillListUpdateMessage(NetIncomingMessage msg) {
 		CUtilities.logDebug("processSkillsListupdate");
 		int skillsPoints = msg.ReadVariableInt32();
-		if (m_controller.m_game != null) {
+		if (m_controller.m_game != null && m_controller.m_game.GetPlayer() != null) {
 			m_controller.m_game.GetPlayer().CharacterData.CharacterDetails.m_skillPoints = skillsPoints;
 		}
 		readSkillList(msg);
@@ -1652,7 +1652,7 @@ public class NetworkManager  {
 	private void ProcessBuySkillReplyMessage(NetIncomingMessage buffer) {
 		int skillsPoints = buffer.ReadVariableInt32();
 		int uniqueID = buffer.ReadVariableInt32();
-		if (m_controller.m_game != null) {
+		if (m_controller.m_game != null && m_controller.m_game.GetPlayer() != null) {
 			m_controller.m_game.GetPlayer().CharacterData.CharacterDetails.m_skillPoints = skillsPoints;
 		}
 		readSkillList(buffer);
@@ -2415,7 +2415,7 @@ public class NetworkManager  {
 				int level = buffer.ReadVariableInt32();
 				int compiledLevel = buffer.ReadVariableInt32();
 				float timeLeft = buffer.ReadFloat();
-				if (temp != null) {
+				if (temp != null && c != null) {
 					CSkillTemplate skilltemp = temp.GetSkillTemplateForID(uniqueID);
 					double isUsableAfter = -1;
 					if (timeLeft > 0) {
