@@ -199,6 +199,7 @@ class ObbDecompressor
 			Debug.Log("Patching Complete!");
 			m_controller.setupPreLoadingScreen();
 			m_controller.setState (CController.ControllerState.Init_App);
+			SetDecompressionComplete();
 		}
 		float percent = (m_decompressionFileCounter * 100) / m_decompressFileTotal;
 		m_controller.ControllerLoadingScreen.updateUpdateDetailsText("Patching Game: " + (int)percent + "%");
