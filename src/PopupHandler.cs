@@ -54,6 +54,6 @@ public class PopupHandler : MonoBehaviour
 	internal Vector3 getRelPointerOffset() {
 		// The pointer's y is negated and z is always zero.
 		return new Vector3( CGame.getPointerPos().x - gameObject.transform.localPosition.x + transform.localScale.x,
-			-CGame.getPointerPos().y - gameObject.transform.localPosition.x + transform.localScale.x, 0.0f);
+			-CGame.getPointerPos().y - gameObject.transform.localPosition.y + transform.localScale.y, 0.0f);
 	}
 }
