@@ -145,6 +145,9 @@ class ResetPassword : MonoBehaviour, UIMainMenuSubPage, IButtonHandler
 	
 	private void GoBack()
 	{
+		if(m_mainMenu == null)
+			return;
+		
 		if(m_mainMenu.m_previousOptionsPage == UIMainMenu.SIGNIN_PAGES.SignInOptions)
 		{
 			m_mainMenu.SetNextPage(UIMainMenu.SIGNIN_PAGES.SignInOptions);
