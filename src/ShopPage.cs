@@ -1282,7 +1282,9 @@ class ShopPage : MonoBehaviour, IImportantItemPopupHandler, iItemPopupHandler, I
                 }
                 else
                 {
-                    ShowImportantItemPopup(true, theItem);
+                    CItem itemVersion = new CItem(theItem);
+                    itemVersion.m_number = 1;
+                    ShowImportantItemPopup(true, itemVersion);
                 }
             }
         }
@@ -1323,7 +1325,7 @@ class ShopPage : MonoBehaviour, IImportantItemPopupHandler, iItemPopupHandler, I
                 m_inventoryIcons[icon.m_index].Destroy();
                 m_inventoryIcons[icon.m_index] = m_draggingIcon;
                 m_draggingIcon.deSelect(m_pnlInventory.gameObject);
-                m_draggingIcon.setPosition(new Vector3(INVENTORY_DRAW_STARTX + (retVal % m_numColumns) * SCALED_BOX_SEPARATION, INVENTORY_DRAW_STARTY + (retVal / m_numColumns) * SCALED_BOX_SEPARATION, m_iconDepth));
+                m_draggingIcon.setPosition(new Vector3(INVENTORY_DRAW_STARTX + (icon.m_index % m_numColumns) * SCALED_BOX_SEPARATION, INVENTORY_DRAW_STARTY + (icon.m_index / m_numColumns) * SCALED_BOX_SEPARATION, m_iconDepth));
 
                 //This was just a click not a drag. Tell it to open a popup
                 if(retVal == icon.m_index && m_game != null)
