@@ -337,9 +337,13 @@ internal class StatusEffectGrid : IStatusPopupHolder, IIconProcessor
 			level_templateID = effectLevel.m_templateID;
 		}
 		
-		// Assumes the effect has a level; with none the ID stays -1, the lookup returns null and
-		// reading m_iconID below throws.
+		// With no level the ID stays -1 and the lookup returns null; the box is then left without
+		// data.
 		CStatusEffectInfo sEffectInfo = m_controller.m_game.GetStatusManager().GetStatusEffectInfoForID(level_templateID);
+		if (sEffectInfo == null)
+		{
+			return;
+		}
 			
 		int iconID = sEffectInfo.m_iconID;
 		string icon = m_controller.m_game.GetSkillTemplateManager().getSkillIconFilenameForIconID(iconID);
@@ -375,6 +379,10 @@ internal class StatusEffectGrid : IStatusPopupHolder, IIconProcessor
 		
 		CStatusEffectInfo sEffectInfo = m_controller.m_game.GetStatusManager().GetStatusEffectInfoForID(level_templateID);
 			
+		if (sEffectInfo == null)
+		{
+			return;
+		}
 		int iconID = sEffectInfo.m_iconID;
 		string icon = m_controller.m_game.GetSkillTemplateManager().getSkillIconFilenameForIconID(iconID);
 		if (icon != null)
