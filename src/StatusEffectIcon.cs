@@ -48,8 +48,11 @@ internal class StatusEffectIcon
 		}
 		
 		m_noLongerRequired = false;
-		// Dereferenced without a null check, so a null statusEffect throws here despite the "Blank
-		// icon" branch above.
+		// A blank icon has no effect to look up, so only the root object is built.
+		if (statusEffect == null)
+		{
+			return;
+		}
 		m_server_id = statusEffect.m_statusEffectTemplate.m_ID;
 		
 		CStatusEffectManager statusManager = null;
