@@ -265,6 +265,7 @@ public class Texture2DAtlasManager
                 if(listToPass.Count < numTexs || !m_limitSize)
                 {
                     listToPass.Add(texLoaded);
+                    maxImageDim = newMax;
                 }
                 else
                 {
@@ -275,9 +276,10 @@ public class Texture2DAtlasManager
                     m_atlasList.Add(texAtlasLoaded);
                     
                     listToPass.Clear();
-                    // The texture that did not fit opens the next batch. maxImageDim never
-                    // changes, so the count rests only on the current texture's side.
+                    // The texture that did not fit opens the next batch, and its side becomes
+                    // the batch's largest side so far.
                     listToPass.Add(texLoaded);
+                    maxImageDim = imageSize;
                 }
             }
         }
