@@ -540,15 +540,15 @@ public class  UIOptions : MonoBehaviour, UIMainMenuSubPage, IButtonHandler
 	
 	public UIMainMenu.SIGNIN_PAGES GetPageType() 
 	{
-		// The second branch tests the same value as the first, so it is never reached. Only
-		// SignInOptions gives AccountOptions; every other page gives MainMenuOptions.
+		// SignInOptions and AccountOptions report themselves; every other page gives
+		// MainMenuOptions.
 		if (m_mainMenu.m_previousOptionsPage == UIMainMenu.SIGNIN_PAGES.SignInOptions)
 		{
-			return UIMainMenu.SIGNIN_PAGES.AccountOptions;
-		}
-		else if (m_mainMenu.m_previousOptionsPage == UIMainMenu.SIGNIN_PAGES.SignInOptions)
-		{
 			return UIMainMenu.SIGNIN_PAGES.SignInOptions;
+		}
+		else if (m_mainMenu.m_previousOptionsPage == UIMainMenu.SIGNIN_PAGES.AccountOptions)
+		{
+			return UIMainMenu.SIGNIN_PAGES.AccountOptions;
 		}
 		
 		return UIMainMenu.SIGNIN_PAGES.MainMenuOptions;
