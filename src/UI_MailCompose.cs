@@ -305,16 +305,17 @@ public class UI_MailCompose : MonoBehaviour, INumBoxOwner, IButtonHandler
 			draft.SetMessage(m_inptBody.GetComponentInChildren<UILabel>().text);
 			draft.SetAttachedGold(m_currentlyAddedCoins);
 			// The item attachment is only set when the draft has none yet. An inventory already on
-			// the draft is kept, and its items-attached flag is left alone.
+			// the draft is kept, and the items-attached flag follows its current item count.
 			CInventory attached = draft.GetAttachedInventory();
 			if(attached == null) {
 				draft.SetAttachedInventory(m_attachedItems);
-				if(m_attachedItems.m_InventoryItems.Count > 0){
-					draft.SetItemsAttached(true);
-				}
-				else{
-					draft.SetItemsAttached(false);
-				}
+				attached = m_attachedItems;
+			}
+			if(attached.m_InventoryItems.Count > 0){
+				draft.SetItemsAttached(true);
+			}
+			else{
+				draft.SetItemsAttached(false);
 			}
 
 			// The waiting flag is set and the recipient is cleared before the request goes out, so
