@@ -176,22 +176,24 @@ public class UI_NumBox : MonoBehaviour, IButtonHandler
 		if ( button == m_btnPlus )
 		{
 			CurrentNum = m_currentNum + 1;
-			UpdateScrollBar();
 			
 			if ( m_owner != null )
 			{
 				m_owner.NumBox_NumberChanged( ref m_currentNum, this );
 			}
+			UpdateScrollBar();
+			UpdateScrollText();
 		}
 		else if ( button == m_btnMinus )
 		{
 			CurrentNum = m_currentNum - 1;
-			UpdateScrollBar();
 			
 			if ( m_owner != null )
 			{
 				m_owner.NumBox_NumberChanged( ref m_currentNum, this );
 			}
+			UpdateScrollBar();
+			UpdateScrollText();
 		}
 		else if ( button == m_btnOK )
 		{
