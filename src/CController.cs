@@ -1611,7 +1611,7 @@ class CController : MonoBehaviour
 				   bool minScale = (strCmds[5].Equals("Y"));
 				   float scaleSpeed = int.Parse(strCmds[6]);
 				   LOOPING_TYPE loopingType = (LOOPING_TYPE)int.Parse(strCmds[7]);
-				   float cycleTime = float.Parse(strCmds[8]);
+				   float cycleTime = float.Parse(strCmds[8], System.Globalization.CultureInfo.InvariantCulture);
 				   
 				   C3DSConfigs newConfigItem = new C3DSConfigs(objectID, filePath, numMips, scaleWith3d,maxScale,minScale,scaleSpeed,loopingType,cycleTime);
 				   

@@ -129,16 +129,16 @@ public class CItemTemplate
 		m_maxCharges = int.Parse(columns[column++]);
 		m_armour = int.Parse(columns[column++]);
 		m_attackSpeed = int.Parse(columns[column++]);
-		m_range = float.Parse(columns[column++]);
+		m_range = float.Parse(columns[column++], System.Globalization.CultureInfo.InvariantCulture);
 		m_weight = int.Parse(columns[column++]);
 		m_skillLinkID = int.Parse(columns[column++]);
 		m_skillLinkLevel = int.Parse(columns[column++]);
 		m_equipSkillID = int.Parse(columns[column++]);
 		m_procSkillID = int.Parse(columns[column++]);
 		m_procSkillLevel = int.Parse(columns[column++]);
-		m_procSkillChance = float.Parse(columns[column++]);
+		m_procSkillChance = float.Parse(columns[column++], System.Globalization.CultureInfo.InvariantCulture);
 		m_missileID = int.Parse(columns[column++]);
-		m_missile_speed = double.Parse(columns[column++]);
+		m_missile_speed = double.Parse(columns[column++], System.Globalization.CultureInfo.InvariantCulture);
 
 		int count = int.Parse(columns[column++]);
 		for (int i = 0; i < count; i++)

@@ -249,11 +249,11 @@ public class CModelIDParticleComponent
         m_component_id = int.Parse(sections[0]);
         int particleConfigID = int.Parse(sections[1]);
         m_particleEffect = controller.m_ParticleFileConfigManager.getConfig(particleConfigID);   
-        m_scale = float.Parse(sections[2]);
+        m_scale = float.Parse(sections[2], System.Globalization.CultureInfo.InvariantCulture);
         m_attachBone1 = (BONE_POSITION)(int.Parse(sections[3]));
-        m_attachBone1Offset = new Vector3(float.Parse(sections[4]),float.Parse(sections[5]),float.Parse(sections[6]));
+        m_attachBone1Offset = new Vector3(float.Parse(sections[4], System.Globalization.CultureInfo.InvariantCulture),float.Parse(sections[5], System.Globalization.CultureInfo.InvariantCulture),float.Parse(sections[6], System.Globalization.CultureInfo.InvariantCulture));
         m_attachBone2 = (BONE_POSITION)(int.Parse(sections[7]));
-        m_attachBone2Offset = new Vector3(float.Parse(sections[8]), float.Parse(sections[9]), float.Parse(sections[10]));
+        m_attachBone2Offset = new Vector3(float.Parse(sections[8], System.Globalization.CultureInfo.InvariantCulture), float.Parse(sections[9], System.Globalization.CultureInfo.InvariantCulture), float.Parse(sections[10], System.Globalization.CultureInfo.InvariantCulture));
         m_orientateToBones = sections[11]=="1" ? true : false;
         m_slot = (CInventory.EQUIP_SLOT)slot;
     }

@@ -57,16 +57,16 @@ internal class CSkillEffectComponent
 		}
 		m_particleEffect = game.m_controller.m_ParticleFileConfigManager.getConfig(int.Parse(sections[2]));
 		m_effectType = (SpellEffectType)int.Parse(sections[3]);
-		m_scale = float.Parse(sections[4]);
+		m_scale = float.Parse(sections[4], System.Globalization.CultureInfo.InvariantCulture);
 		m_attachBone1 = (BONE_POSITION)int.Parse(sections[5]);
-		m_attachBone1Offset = new Vector3(float.Parse(sections[6]), float.Parse(sections[7]), float.Parse(sections[8]));
+		m_attachBone1Offset = new Vector3(float.Parse(sections[6], System.Globalization.CultureInfo.InvariantCulture), float.Parse(sections[7], System.Globalization.CultureInfo.InvariantCulture), float.Parse(sections[8], System.Globalization.CultureInfo.InvariantCulture));
 		m_attachBone2 = (BONE_POSITION)int.Parse(sections[9]);
-		m_attachBone2Offset = new Vector3(float.Parse(sections[10]), float.Parse(sections[11]), float.Parse(sections[12]));
-		m_startTime = double.Parse(sections[13]);
-		m_pc_length = float.Parse(sections[14]);
+		m_attachBone2Offset = new Vector3(float.Parse(sections[10], System.Globalization.CultureInfo.InvariantCulture), float.Parse(sections[11], System.Globalization.CultureInfo.InvariantCulture), float.Parse(sections[12], System.Globalization.CultureInfo.InvariantCulture));
+		m_startTime = double.Parse(sections[13], System.Globalization.CultureInfo.InvariantCulture);
+		m_pc_length = float.Parse(sections[14], System.Globalization.CultureInfo.InvariantCulture);
 		m_3ds_uses_skill_colour = int.Parse(sections[15]) == 1;
 		m_orientateToBones = int.Parse(sections[16]) == 1;
-		m_duration = double.Parse(sections[17]);
-		m_speed = float.Parse(sections[18]);
+		m_duration = double.Parse(sections[17], System.Globalization.CultureInfo.InvariantCulture);
+		m_speed = float.Parse(sections[18], System.Globalization.CultureInfo.InvariantCulture);
 	}
 }

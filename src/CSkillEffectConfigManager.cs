@@ -27,7 +27,7 @@ internal class CSkillEffectConfigManager
 				int configID = int.Parse(sections[0]);
 				int componentCount = int.Parse(sections[1]);
 				HW_SOUND_EFFECT_ID soundActionID = (HW_SOUND_EFFECT_ID)int.Parse(sections[2]);
-				double blockingTime = double.Parse(sections[3]);
+				double blockingTime = double.Parse(sections[3], System.Globalization.CultureInfo.InvariantCulture);
 				CSkillEffectConfig config = new CSkillEffectConfig(configID, soundActionID, blockingTime);
 				for (int count = 0; count < componentCount; count++)
 				{

@@ -746,7 +746,7 @@ class CSkillTemplateManager
 				int alpha = int.Parse(array[14]);
 				int statusEffectID = int.Parse(array[15]);
 				int stat_modifier = int.Parse( array[ 16 ] );
-				float stat_modifier_divisor = float.Parse( array[ 17 ] );
+				float stat_modifier_divisor = float.Parse( array[ 17 ] , System.Globalization.CultureInfo.InvariantCulture);
 				// Only the exact text "True" enables the weapon attack.
 				bool includes_weapon_attack = array[ 18 ] == "True";
 				int avoidanceType = int.Parse( array[ 19 ] );

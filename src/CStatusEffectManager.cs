@@ -165,12 +165,12 @@ internal class CStatusEffectManager
 						string[] tokensLevel = strLevel.Split(',');
 						
 						level_templateLevel = int.Parse(tokensLevel[0]); 
-						level_unModifiedAmount = double.Parse(tokensLevel[1]); 
+						level_unModifiedAmount = double.Parse(tokensLevel[1], System.Globalization.CultureInfo.InvariantCulture); 
 						// Field 3 is passed into the baseAmount parameter and field 1 into amount,
 						// so the level line is in the order level, amount, duration, baseAmount,
 						// pvp.
-						level_amount = double.Parse(tokensLevel[3]); 
-						level_duration = double.Parse(tokensLevel[2]);
+						level_amount = double.Parse(tokensLevel[3], System.Globalization.CultureInfo.InvariantCulture); 
+						level_duration = double.Parse(tokensLevel[2], System.Globalization.CultureInfo.InvariantCulture);
 						level_pvp = tokensLevel[4] == "1";
 					}
 					

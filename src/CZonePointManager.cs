@@ -48,8 +48,8 @@ internal class CZonePointManager
 				string[] split = line.Split(',');
 				int id = int.Parse(split[0]);
 				ZONEPOINT_OBJECT_TYPES type = (ZONEPOINT_OBJECT_TYPES)int.Parse(split[1]);
-				Vector3 position = new Vector3(float.Parse(split[2]), float.Parse(split[3]), float.Parse(split[4]));
-				Vector3 size = new Vector3(float.Parse(split[5]), float.Parse(split[6]), float.Parse(split[7]));
+				Vector3 position = new Vector3(float.Parse(split[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(split[3], System.Globalization.CultureInfo.InvariantCulture), float.Parse(split[4], System.Globalization.CultureInfo.InvariantCulture));
+				Vector3 size = new Vector3(float.Parse(split[5], System.Globalization.CultureInfo.InvariantCulture), float.Parse(split[6], System.Globalization.CultureInfo.InvariantCulture), float.Parse(split[7], System.Globalization.CultureInfo.InvariantCulture));
 				int destinationZone = int.Parse(split[8]);
 				int minLevel = int.Parse(split[9]);
 				int questCompleted = int.Parse(split[10]);

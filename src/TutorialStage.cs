@@ -130,7 +130,7 @@ internal class TutorialStage
             foreach (string param in parameters.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 float tempFloat = 0;
-                if (float.TryParse(param, out tempFloat))
+                if (float.TryParse(param, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tempFloat))
                 {
                     parameterList.Add(tempFloat);
                 }
@@ -202,7 +202,7 @@ internal class TutorialStage
             {
                 // Unlike condition params, action params use float.Parse, so one malformed value
                 // throws and stops the load, leaving the query and database open.
-                float tempFloat = float.Parse(param);
+                float tempFloat = float.Parse(param, System.Globalization.CultureInfo.InvariantCulture);
                 parameterList.Add(tempFloat);
             }
 
