@@ -73,11 +73,14 @@ public class AccountTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			string screen = session.Run(CreateAccount("alice", "secret1"));
+			string screen = session.Run(Lines(CreateAccount("alice", "secret1"),
+				"click UICharacterCreate/UICharacterCreatePanel/btnBack", "frames 60", "show"));
 			Assert.Equal(StandInServer.RegistrationType.Normal, StandInServer.Accounts.Find("alice").Type);
 			Assert.DoesNotContain(CreatePage, screen);
 			Assert.DoesNotContain(Alert, screen);
 			Assert.Contains(CharacterCreateTitle, screen);
+			// Back from the new account's character creation goes to its character select
+			Assert.Contains(CharacterSelectTitle, LastShow(screen));
 		}
 	}
 
@@ -117,6 +120,18 @@ public class AccountTests
 			string screen = session.Run(CreateAccount("Alice", "other12"));
 			Assert.Contains(Alert + "/Text: label \"Account Name is already in use.\\nPlease try another\"", screen);
 			Assert.Contains(CreatePage + "/btnCreateAccount: button", screen);
+		}
+	}
+
+	[Fact]
+	public void CreateAccountWithThePatchServerDownSaysSoEachTime()
+	{
+		using (GameSession session = new GameSession())
+		{
+			StandInServer.Server.Stop();
+			string screen = session.Run(Lines(CreateAccount("alice", "secret1"),
+				"click " + Alert + "/OkButton", "click " + CreatePage + "/btnCreateAccount", "frames 90", "show"));
+			Assert.Contains(Alert + "/Text: label \"Unable to check Account Availability.\\nPlease try again.\"", LastShow(screen));
 		}
 	}
 

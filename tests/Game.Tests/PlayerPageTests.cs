@@ -109,6 +109,7 @@ public class PlayerPageTests
 			"click SkillsPage/pnlLeft/skill_rend/ImageObject", "frames 10", "show", "drag SkillsPage/pnlLeft/skill_rend/ImageObject 300 0", "frames 10",
 			"click SkillsPage/pnlMain/btnItems", "frames 10", "show", "click icon_potion_healing/ImageObject", "frames 5",
 			"click btnEquip", "frames 10", "click SkillsPage/pnlMain/btnBack", "frames 10",
+			"click Hud/Hud Camera/Anchor/pnlHud/icon_potion_healing/ImageObject", "frames 30",
 			"click Hud/Hud Camera/Anchor/pnlHud/icon_potion_healing/ImageObject", "frames 30", "show",
 			"click btnOptions", "frames 10", "click btnInventory", "frames 30", "click btnOther", "frames 5", "show");
 		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 0));
@@ -124,6 +125,7 @@ public class PlayerPageTests
 		Assert.Contains("SkillsPage/pnlLeft/skill_rend/ImageObject: button", Shown(output, 3));
 		Assert.Contains("pnlSkillPopup/lblTitle: label \"Rend\"", Shown(output, 3));
 		Assert.Contains("pnlScrolling/item_Healing Draught/labelContainer/labelObject: label \"Healing Draught\\n5\"", Shown(output, 4));
+		// a second tap while the draught recharges uses none
 		Assert.Contains("pnlHud/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 5));
 		Assert.DoesNotContain("skill_rend", Shown(output, 5));
 		Assert.Contains("InventoryPage/pnlInventory/icon_potion_healing/NumberObject: label \"4\"", Shown(output, 6));

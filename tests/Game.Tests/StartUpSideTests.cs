@@ -61,7 +61,14 @@ public class StartUpSideTests : IDisposable
 	{
 		using (GameSession session = new GameSession())
 		{
+			// a server without the file ends the download with none
+			Directory.Move(Path.Combine(m_dir, "source"), Path.Combine(m_dir, "kept"));
 			string screen = RunOnAndroid(session, "frames 30", "show", "touch");
+			Assert.Contains("DownloadingScreenTemplate/rootlblTips/lblUpdateDetails: label \"Download\\nfinished.", screen);
+			Assert.False(File.Exists(Path.Combine(m_dir, "obb", "main.obb")));
+			Directory.Move(Path.Combine(m_dir, "kept"), Path.Combine(m_dir, "source"));
+
+			screen = RunOnAndroid(session, "frames 30", "show", "touch");
 			Assert.Contains("DownloadingScreenTemplate/rootlblTips/lblUpdateDetails: label \"Download\\nfinished.", screen);
 			Assert.True(File.Exists(Path.Combine(m_dir, "obb", "main.obb")));
 
@@ -83,6 +90,11 @@ public class StartUpSideTests : IDisposable
 			string screen = RunOnAndroid(session, WatchFrames(45).Concat(new[] { "frames 60", "show" }).ToArray());
 			Assert.Contains("rootlblTips/lblTips: label \"Installing: the game files are being unpacked on this device.\"", screen);
 			Assert.Contains("lblUpdateDetails: label \"Patching\\nGame: ", screen);
+			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
+			// the next start unpacks nothing again
+			screen = RunOnAndroid(session, WatchFrames(45).Concat(new[] { "frames 60", "show" }).ToArray());
+			Assert.DoesNotContain("lblUpdateDetails: label \"Installing", screen);
+			Assert.DoesNotContain("lblUpdateDetails: label \"Patching", screen);
 			Assert.Contains("UIMainMenu/UIMainMenuPanel/container/btnSignIn: button", screen);
 		}
 	}
