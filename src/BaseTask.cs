@@ -22,6 +22,18 @@ internal abstract class BaseTask {
 		
 	public BaseTask.TaskType m_TaskType;
 	internal abstract bool TakeAction(CController controller);
+
+	/// <summary>
+	/// An account request that got no answer: the alert is shown and the account creation flags are
+	/// cleared; gives false, as TakeAction does for a caught WebException.
+	/// </summary>
+	protected static bool AccountRequestFailed(CController controller, string task, WebException e, string message) {
+		CUtilities.logDebug(task + " :: webException " + e.Message);
+		controller.CreateAlert("Account Creation", message);
+		AccountCreate.AccountPassed = false;
+		AccountCreate.RequestingAccountAvailable = false;
+		return false;
+	}
 }
 
 
@@ -51,11 +63,7 @@ internal class CheckAccountAvailableTask : BaseTask {
         }
         catch (WebException e)
         {
-            CUtilities.logDebug("CheckAccountAvailableTask :: webException " + e.Message);
-            controller.CreateAlert("Account Creation", "Unable to check Account Availability.\nPlease try again.");
-            AccountCreate.AccountPassed = false;
-            AccountCreate.RequestingAccountAvailable = false;
-            return false;
+            return AccountRequestFailed(controller, "CheckAccountAvailableTask", e, "Unable to check Account Availability.\nPlease try again.");
         }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if(response.StatusCode == HttpStatusCode.OK) {
@@ -231,11 +239,7 @@ internal class CreateGuestAccountTask : BaseTask {
         }
         catch (WebException e)
         {
-            CUtilities.logDebug("CreateGuestAccountTask :: webException " + e.Message);
-            controller.CreateAlert("Account Creation", "Unable to create account.\nPlease try again.");
-            AccountCreate.AccountPassed = false;
-            AccountCreate.RequestingAccountAvailable = false;
-            return false;
+            return AccountRequestFailed(controller, "CreateGuestAccountTask", e, "Unable to create account.\nPlease try again.");
         }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if (response.StatusCode == HttpStatusCode.OK)
@@ -335,11 +339,7 @@ internal class CreateAccountTask : BaseTask {
         }
         catch (WebException e)
         {
-            CUtilities.logDebug("CreateAccountTask :: webException " + e.Message);
-            controller.CreateAlert("Account Creation", "Unable to create account.\nPlease try again.");
-            AccountCreate.AccountPassed = false;
-            AccountCreate.RequestingAccountAvailable = false;
-            return false;
+            return AccountRequestFailed(controller, "CreateAccountTask", e, "Unable to create account.\nPlease try again.");
         }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if (response.StatusCode == HttpStatusCode.OK)
@@ -445,11 +445,7 @@ internal class RegisterGuestAccountTask : BaseTask {
         }
         catch (WebException e)
         {
-            CUtilities.logDebug("RegisterGuestAccountTask :: webException " + e.Message);
-            controller.CreateAlert("Account Creation", "Unable to register account.\nPlease try again.");
-            AccountCreate.AccountPassed = false;
-            AccountCreate.RequestingAccountAvailable = false;
-            return false;
+            return AccountRequestFailed(controller, "RegisterGuestAccountTask", e, "Unable to register account.\nPlease try again.");
         }
         CUtilities.logDebug("response Code " + response.StatusCode);
         if (response.StatusCode == HttpStatusCode.OK)
