@@ -36,9 +36,7 @@ internal class AtlasSetManager
                         string folderName = input_array[2];
                         string filePrefix = input_array[3];
 
-                        // Prefix and folder are passed in the order opposite to the constructor's
-                        // parameter names, so the file's third column lands in m_folderName.
-                        AtlasSet theSet = new AtlasSet(atlasSetID, atlasName, filePrefix, folderName);
+                        AtlasSet theSet = new AtlasSet(atlasSetID, atlasName, folderName, filePrefix);
                         m_atlasSets.Add(theSet);
                     }
                 }

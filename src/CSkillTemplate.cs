@@ -67,8 +67,8 @@ class CSkillTemplateLevelComponent
 
 	public CSkillTemplateLevelComponent( string[] array )
 	{
-		// Columns 0 to 6 hold base damage, initial damage, cast time, recharge, energy cost,
-		// success chance and charging protection.
+		// Columns 1 to 6 hold initial damage, cast time, recharge, energy cost, success chance and
+		// charging protection, and column 8 the base damage (column 0 is the level number).
 		m_initialDamage	 = Double.Parse( array[ 1 ] );
 
 		m_castingTime = Double.Parse( array[ 2 ] );
@@ -76,7 +76,7 @@ class CSkillTemplateLevelComponent
 		m_energyCost = Int32.Parse( array[ 4 ] );
 		m_chanceOfSuccess = Int32.Parse( array[ 5 ] );
 		m_chargingProtection = Int32.Parse( array[ 6 ] );
-		m_baseDamage = Double.Parse( array[ 0 ] );
+		m_baseDamage = Double.Parse( array[ 8 ] );
 	}
 
 	public int getUnModifiedDamage()

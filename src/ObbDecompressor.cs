@@ -94,9 +94,8 @@ class ObbDecompressor
 			m_controller.setState (CController.ControllerState.Init_App);
             SetDecompressionComplete();
 		}
-		// Integer percentage; until stage 0 sets a nonzero total this divides by zero, so callers
-		// rely on the archive being found first.
-		float percent = (m_decompressionFileCounter * 100) / m_decompressFileTotal;
+		// Integer percentage; 0 until stage 0 has found the archive and set the total.
+		float percent = (m_decompressFileTotal > 0) ? (m_decompressionFileCounter * 100) / m_decompressFileTotal : 0;
 		m_controller.ControllerLoadingScreen.updateUpdateDetailsText("Installing Game: " + (int)percent + "%");
 	}
 
